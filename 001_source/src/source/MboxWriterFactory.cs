@@ -1,0 +1,16 @@
+using TORTEZA.Writer;
+
+namespace TORTEZA.MboxWriter
+{
+    /// <summary>
+    /// //Mbox factory class who inheritted in writer factory
+    /// </summary>
+    public class MboxWriterFactory : IWriterFactory
+    {
+        public override IWriter CreateInstance(Writer.SysWriterCommon.CreateWriterParams p_objCreateParam)
+        {
+            MboxWriterExecution obj = new MboxWriterExecution(p_objCreateParam);
+            return obj;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Timers;
+using System.Resources;
+using Chilkat;
+
+namespace GMailBackupLib
+{
+    class GmailBackupEngineConstants
+    {
+        public GmailBackupEngineConstants()
+        { }
+    }
+}

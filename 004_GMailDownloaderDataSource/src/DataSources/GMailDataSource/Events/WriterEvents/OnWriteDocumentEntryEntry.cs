@@ -1,0 +1,6 @@
+namespace GoogleMailDownloaderDataSource.Events.WriterEvents
+{
+    class OnWriteDocumentEntryEntry
+    {
+    }
+}

@@ -1,0 +1,16 @@
+using DataSourceCommon;
+using Logger;
+using Reader;
+
+namespace GoogleMailDownloaderDataSource.Classes
+{
+    public class CC
+    {
+        public string m_userName = null;
+        public string m_emailAddress = null;
+
+        public CC()
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TORTEZA.OAuthWebMailReader
+{
+    class CommonLiterals
+    {
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace TORTEZA.Writer.SysWriterCommon
+{
+    internal class AddressFields
+    {
+    }
+}
