@@ -1,6 +1,7 @@
 using System;
 using Chilkat;
-namespace GMailBackupLib
+using GMailBackupLib;
+namespace GoogleMailDownloaderDataSource.Events
 {
     #region Event Arguments
 
@@ -102,6 +103,9 @@ namespace GMailBackupLib
         int m_percentageMail;
         string m_Error;
         bool m_Read;
+
+        public OnMailReadEventArgs(string userName, string IMAPhostName, string folderName, string folderPath, Email email, int percentageMail, string error)
+            : this(userName, IMAPhostName, folderName, folderPath, email, percentageMail, error, false) { }
 
         public OnMailReadEventArgs(string userName, string IMAPhostName, string folderName, string folderPath, Email email, int percentageMail, string error, bool seen)
         {

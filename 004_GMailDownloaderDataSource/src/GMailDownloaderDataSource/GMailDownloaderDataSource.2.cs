@@ -590,9 +590,9 @@ namespace GoogleMailDownloaderDataSource
                         m_ISNetworkNotAvailable = true;
                         m_bPause = true;
                         m_bIsCompleteUser = false;
-                        if (ContactListUpdated != null)
+                        if (OnNetworkFail != null)
                         {
-                            ContactListUpdated(m_objClassSourceCredentials.STR_USER_NAME, "Network Failure");
+                            OnNetworkFail(m_objClassSourceCredentials.STR_USER_NAME, "Network Failure");
                         }
                         break;
 

@@ -11,7 +11,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
 
-using ChilkatDotNet2;
+using Chilkat;
 
 using Logger;
 using DataSource;
@@ -244,8 +244,8 @@ namespace GoogleMailDownloaderDataSource
 
               GoogleMailDownloaderDataSource.Events.WriterEvents.OnWriteOutputFileFromUserName l_objOnWriteOutputFileFromUserName = new GoogleMailDownloaderDataSource.Events.WriterEvents.OnWriteOutputFileFromUserName(
                   m_UserName, strpath, p_strOutputFormat );
-                if (OnWriteOutputFileFromUserName != null)
-                    OnWriteOutputFileFromUserName(this, l_objOnWriteOutputFileFromUserName);
+                if (OnWriteFileType != null)
+                    OnWriteFileType(this, l_objOnWriteOutputFileFromUserName);
 
                 p_strDestFolderwithUserName = strpath;
 
@@ -282,9 +282,9 @@ namespace GoogleMailDownloaderDataSource
                 {
                     m_ISNetworkNotAvailable = false;
                     m_bIsCompleteUser = false;
-                    if (NetworkFailureErrorMessage != null)
-                        NetworkFailureErrorMessage("Network not available");
-                    OnFolderNotFound(m_UserName, "Network failure");
+                    if (OnStatus != null)
+                        OnStatus("Network not available");
+                    OnNetworkFail(m_UserName, "Network failure");
                    
                 }
                 else
@@ -422,8 +422,8 @@ namespace GoogleMailDownloaderDataSource
 
                 m_Reader2Obj.eveContactEntry += new ContactEntry(m_Reader2Obj_eveContactEntry);
 
-                m_Reader2Obj.eveNetworkFailure -= new NetworkFailure(m_Reader2Obj_eveNetworkFailure);
-                m_Reader2Obj.eveNetworkFailure += new NetworkFailure(m_Reader2Obj_eveNetworkFailure);
+                m_Reader2Obj.eveNetworkFailure -= new TORTEZA.Reader.Reader2.ICloudReader.NetworkFailure(m_Reader2Obj_eveNetworkFailure);
+                m_Reader2Obj.eveNetworkFailure += new TORTEZA.Reader.Reader2.ICloudReader.NetworkFailure(m_Reader2Obj_eveNetworkFailure);
 
                 TORTEZA.MailExaminerCommon.DownloadParams objDownMailboxParam = new TORTEZA.MailExaminerCommon.DownloadParams();
                 objDownMailboxParam.m_objMode = Mode.LIVE;
@@ -504,8 +504,8 @@ namespace GoogleMailDownloaderDataSource
                     Objitem.bChkAll = true;
                 objDownMailboxParam.m_ObjScanObjectList = Objitem;
 
-                if (NetworkFailureErrorMessage != null)
-                    NetworkFailureErrorMessage("Downloading Started...");
+                if (OnStatus != null)
+                    OnStatus("Downloading Started...");
 
                 m_Reader2Obj.Scan(objDownMailboxParam);
 
@@ -530,14 +530,14 @@ namespace GoogleMailDownloaderDataSource
                     }
                     if (m_iErrorCode == 1 || m_iErrorCode == 3)
                     {
-                        if (NetworkFailureErrorMessage != null)
-                            NetworkFailureErrorMessage(l_strErrorCode);
+                        if (OnStatus != null)
+                            OnStatus(l_strErrorCode);
                         m_Reader2Obj.Serialize(m_StrSerializePath);
                     }
 
                     if (m_iErrorCode == 4)
                     {
-                        OnInvalidUser(m_UserName);
+                        OnLoginFailed(m_UserName);
                     }
                     if (m_iErrorCode == 2)
                     {
@@ -573,8 +573,8 @@ namespace GoogleMailDownloaderDataSource
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void m_Reader2Obj_eveNetworkFailure(string p_uerName, string p_ErrorMess)
         {
-            if (OnFolderNotFound != null)
-                OnFolderNotFound(p_uerName, p_ErrorMess);
+            if (OnNetworkFail != null)
+                OnNetworkFail(p_uerName, p_ErrorMess);
         }
         // Happens when the contact data is available
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -618,7 +618,7 @@ namespace GoogleMailDownloaderDataSource
 
                 if (!m_objFileWriteManager.m_objAddedFolderList.ContainsKey(l_objCalendarFolder.m_folderPath))
                 {
-                    m_objEmail_OnWriteFolder(l_objCalendarFolder);
+                    m_objFileWriteManager.writeFolder(l_objCalendarFolder);
                 }
 
                 if (m_objClassDownLoadOptions.EMLFORMAT == OUTPUT_MAILSTORE_TYPE.PST)
@@ -627,7 +627,7 @@ namespace GoogleMailDownloaderDataSource
                 AppointmentItem l_apptItem = null;
                 l_apptItem = (AppointmentItem)p_objCalendar;
                 l_apptItem.m_objIPMClassType = IPMClassType.IPM_APPOINTMENT;
-                CreateParams l_objCreateParams = new CreateParams();
+                TORTEZA.Writer.CreateParams l_objCreateParams = new TORTEZA.Writer.CreateParams();
                 l_objCreateParams.DestinationFileNameWithoutExtension = filePathWithName;
                 l_objCreateParams.objGenericMsgItem = l_apptItem;
 
@@ -698,8 +698,8 @@ namespace GoogleMailDownloaderDataSource
                 float FreeSpace = (df.AvailableFreeSpace / (1024 * 1024));
                 if (FreeSpace < 10)
                 {
-                    if (OnDiskSpaceProblem != null)
-                        OnDiskSpaceProblem(m_UserName);
+                    if (eventOnDriveFull != null)
+                        eventOnDriveFull(m_UserName);
                 }
 
                 m_objExceptionLogger.LogError(CLASS_NAME, "moveDocument", ex);

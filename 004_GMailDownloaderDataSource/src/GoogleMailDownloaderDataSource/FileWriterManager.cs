@@ -90,7 +90,7 @@ namespace GoogleMailDownloaderDataSource
 
                 String applicationWorkingFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
-                String tempFolderPath = applicationWorkingFolder + "\\TORTEZATemp";
+                String tempFolderPath = Path.Combine(applicationWorkingFolder, "TORTEZATemp");
                 m_TempPath = tempFolderPath;
                 if (!Directory.Exists(tempFolderPath))
                 {
@@ -597,7 +597,7 @@ namespace GoogleMailDownloaderDataSource
                 {
                     sEmail = sEmail.Substring(0, 10) + "Trimmed_File";
                 }
-                strDestination = strDestination + "\\" + sEmail + ".vcf";
+                strDestination = Path.Combine(strDestination, sEmail + ".vcf");
                 if (!CreateNewPathForFileAlreadyExistFile(ref strDestination))
                 {
                     if (File.Exists(strDestination))
@@ -756,31 +756,31 @@ namespace GoogleMailDownloaderDataSource
                     string destPath = string.Empty;
                     if (folderName.Length == 1)
                     {
-                        destPath = ee.EML_WRITE_DESTINATION_PATH + '\\' + folderName[0];
+                        destPath = Path.Combine(ee.EML_WRITE_DESTINATION_PATH, folderName[0]);
                     }
                     else {
                         if (ee.ISOAuth)
                         {
                             for (int i = 1; i < folderName.Length; i++)
                             {
-                                filenamewithfoldername = filenamewithfoldername + "\\" + folderName[i];
+                                filenamewithfoldername = Path.Combine(filenamewithfoldername, folderName[i]);
                             }
                             filenamewithfoldername = filenamewithfoldername.Replace("\"", "");
                             filenamewithfoldername = RemoveInvalidCharsFromFileName(filenamewithfoldername);
                             lock (lockobj)
                             {
-                                destPath = ee.EML_WRITE_DESTINATION_PATH + filenamewithfoldername;
+                                destPath = Path.Combine(ee.EML_WRITE_DESTINATION_PATH, filenamewithfoldername);
                             }
                         }
                         else {
                             for (int i = 1; i < folderName.Length; i++)
                             {
-                                filenamewithfoldername = filenamewithfoldername + "\\" + folderName[i];
+                                filenamewithfoldername = Path.Combine(filenamewithfoldername, folderName[i]);
                             }
                             filenamewithfoldername = filenamewithfoldername.TrimStart('"');
                             filenamewithfoldername = filenamewithfoldername.Replace("\"", "");
                             filenamewithfoldername = RemoveInvalidCharsFromFileName(filenamewithfoldername);
-                            destPath = ee.EML_WRITE_DESTINATION_PATH + filenamewithfoldername;
+                            destPath = Path.Combine(ee.EML_WRITE_DESTINATION_PATH, filenamewithfoldername);
                         }
                     }
                     oldEMLName = string.Empty;
@@ -788,7 +788,7 @@ namespace GoogleMailDownloaderDataSource
 
                     lock (lockobj)
                     {
-                        oldEMLName = destPath + "\\" + ee.SYS_MESSAGING_MAIL.Subject + ".eml";
+                        oldEMLName = Path.Combine(destPath, ee.SYS_MESSAGING_MAIL.Subject + ".eml");
                     }
 
                     if (!Directory.Exists(destPath))
@@ -808,7 +808,7 @@ namespace GoogleMailDownloaderDataSource
                         }
                         catch (Exception)
                         {
-                            destPath = ee.EML_WRITE_DESTINATION_PATH + "\\" + "CDTPL";
+                            destPath = Path.Combine(ee.EML_WRITE_DESTINATION_PATH, "CDTPL");
                             Directory.CreateDirectory(destPath);
                         }
                     }
@@ -851,7 +851,7 @@ namespace GoogleMailDownloaderDataSource
                 char[] invalidFileNameChars = Path.GetInvalidFileNameChars();
                 foreach (char c in invalidFileNameChars)
                 {
-                    if (c.Equals('\\') || c.Equals('"'))
+                    if (c.Equals('\\') || c.Equals('"') || c.Equals(Path.DirectorySeparatorChar))
                     {
                         continue;
                     }
@@ -898,7 +898,7 @@ namespace GoogleMailDownloaderDataSource
                     string destPath=string.Empty;
                     if (folderName.Length == 1)
                     {
-                        destPath = ee.EML_WRITE_DESTINATION_PATH + '\\' + folderName[0];
+                        destPath = Path.Combine(ee.EML_WRITE_DESTINATION_PATH, folderName[0]);
                     }
                     else
                     {
@@ -920,7 +920,7 @@ namespace GoogleMailDownloaderDataSource
                         }
                     }
 
-                    oldEMLName = destPath + "\\" + ee.SYS_MESSAGING_MAIL.Subject + ".eml";
+                    oldEMLName = Path.Combine(destPath, ee.SYS_MESSAGING_MAIL.Subject + ".eml");
 
 
                     if (!Directory.Exists(destPath))
@@ -1077,7 +1077,7 @@ namespace GoogleMailDownloaderDataSource
                 {
                     f_new_strFilePath = System.IO.Path.GetFileNameWithoutExtension(f_strSrcFilepath);
                     f_new_strFilePath = f_new_strFilePath + "(" + i + ")";
-                    f_new_strFilePath = fullpath + "\\" + f_new_strFilePath + ext;
+                    f_new_strFilePath = Path.Combine(fullpath, f_new_strFilePath + ext);
                     i++;
                 }
             }
@@ -1163,7 +1163,7 @@ namespace GoogleMailDownloaderDataSource
                 string destPath = string.Empty;
                 if (folderName.Length == 1)
                 {
-                    destPath = ee.EML_WRITE_DESTINATION_PATH + '\\' + folderName[0];
+                    destPath = Path.Combine(ee.EML_WRITE_DESTINATION_PATH, folderName[0]);
                 }
                 else
                 {
@@ -1262,7 +1262,7 @@ namespace GoogleMailDownloaderDataSource
                 string destPath = string.Empty;
                 if (folderName.Length == 1)
                 {
-                    destPath = ee.EML_WRITE_DESTINATION_PATH + '\\' + folderName[0];
+                    destPath = Path.Combine(ee.EML_WRITE_DESTINATION_PATH, folderName[0]);
                 }
                 else
                 {
@@ -1831,7 +1831,7 @@ namespace GoogleMailDownloaderDataSource
             string xmlPath = string.Empty;
             try
             {
-                xmlPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\SYSDLLPaths.xml";
+                xmlPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "SYSDLLPaths.xml");
                 m_objExceptionLogger.LogError(CLASS_NAME, "LoadTheWriterDLLFromXML", "--->File Name = " + xmlPath);
 
                 if (!File.Exists(xmlPath))
@@ -1875,7 +1875,7 @@ namespace GoogleMailDownloaderDataSource
             return true;
         }
 
-        private bool LoadTheReaderDLLFromXML()
+        internal bool LoadTheReaderDLLFromXML()
         {
 
             string connStr = string.Empty;
@@ -1883,7 +1883,7 @@ namespace GoogleMailDownloaderDataSource
             string xmlPath = string.Empty;
             try
             {
-                xmlPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\SYSReaderDLLPaths.xml";
+                xmlPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "SYSReaderDLLPaths.xml");
                 m_objExceptionLogger.LogError(CLASS_NAME, "LoadTheReaderDLLFromXML", "--->File Name = " + xmlPath);
 
                 if (!File.Exists(xmlPath))
@@ -1935,7 +1935,7 @@ namespace GoogleMailDownloaderDataSource
             {
                 param = new object[1];
                 CreateWriterParams obj = new CreateWriterParams();
-                obj.objMode = Mode.SERIAL;
+                obj.objMode = Mode.CREATE;
 
                 obj.p_strPath = ee.DESTINATION_PATH;
                 if (!System.IO.File.Exists(obj.p_strPath))

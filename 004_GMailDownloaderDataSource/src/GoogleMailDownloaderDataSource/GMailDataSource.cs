@@ -7,7 +7,7 @@ using log4net;
 
 using DataSourceCommon;
 
-using MailExaminerCommon;
+using TORTEZA.MailExaminerCommon;
 
 namespace GoogleMailDownloaderDataSource
 {

@@ -2,7 +2,6 @@ namespace GoogleMailDownloaderDataSource
 {
     #region "Usings"
     using TORTEZA.SysMessagingItems;
-    using TORTEZA.UIGadgets;
     using DataSource;
     using DataSourceCommon;
     using DDay.iCal;
@@ -704,7 +703,7 @@ namespace GoogleMailDownloaderDataSource
                 float freeMegaBytes = curDriveInfo.AvailableFreeSpace / 1048576;
                 if (freeMegaBytes < 10)
                 {
-                    if (av != null) av(m_UserName);
+                    if (eventOnDriveFull != null) eventOnDriveFull(m_UserName);
                 }
                 #endregion
                 m_objExceptionLogger.LogError(CLASS_NAME, "WriteCalenderEntry", objException.Message + objException.StackTrace + "\n");

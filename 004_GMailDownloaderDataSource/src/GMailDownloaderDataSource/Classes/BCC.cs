@@ -1,8 +1,7 @@
 using Chilkat;
 using DataSourceCommon;
-using GoogleMailDownloaderDataSource.Source_Code.Common;
 using Logger;
-using Reader;
+using TORTEZA.Reader;
 
 namespace GoogleMailDownloaderDataSource.Classes
 {

@@ -1,6 +1,6 @@
 using DataSourceCommon;
 using Logger;
-using Reader;
+using TORTEZA.Reader;
 
 namespace GoogleMailDownloaderDataSource.Classes
 {

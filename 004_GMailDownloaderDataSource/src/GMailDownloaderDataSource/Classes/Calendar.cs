@@ -6,7 +6,7 @@ using log4net;
 using System;
 using System.IO;
 using System.Linq;
-using Reader;
+using TORTEZA.Reader;
 using DDay.iCal;
 using Logger;
 

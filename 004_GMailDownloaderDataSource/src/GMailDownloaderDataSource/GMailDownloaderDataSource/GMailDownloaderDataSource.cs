@@ -33,7 +33,7 @@ using System.Reflection;
 
 namespace GoogleMailDownloaderDataSource
 {
-    public partial class GMailDownloaderDataSource : DataSource.IGMailDownloaderDataSource
+    public partial class GMailDownloaderDataSource : IGMailDownloaderDataSource
     {
         #region FUNCTIONS
 
@@ -238,8 +238,8 @@ namespace GoogleMailDownloaderDataSource
                    
                 #endregion
 
-                if (ar != null)
-                    ar("Downloading Started...");
+                if (OnStatus != null)
+                    OnStatus("Downloading Started...");
                 m_Reader2Obj.Scan(f_objDNSParams);
                 m_iErrorCode = m_Reader2Obj.GetLastErrorCode(out strLicenseKeys);
 
@@ -248,8 +248,8 @@ namespace GoogleMailDownloaderDataSource
                 #region ErrorCode
                 if (m_iErrorCode == 1 || m_iErrorCode == 3)
                 {
-                    if (ar != null)
-                        ar(strLicenseKeys);
+                    if (OnStatus != null)
+                        OnStatus(strLicenseKeys);
                     string Error = "NetworkNorAvaliable";
                     m_objExceptionLogger.LogError(CLASS_NAME, _MethodName, Error, null);
                     m_bPause = true;
@@ -260,10 +260,10 @@ namespace GoogleMailDownloaderDataSource
                     m_iErrorCode = iErrorCode;
                     if (iErrorCode == 0 || iErrorCode == 1 || iErrorCode == 3)
                     {
-                        if (aq != null)
+                        if (OnNetworkFail != null)
                         {
                             m_objExceptionLogger.LogInformation("OnNetworkFail");
-                            aq(m_UserName, m_iErrorCode.ToString());
+                            OnNetworkFail(m_UserName, m_iErrorCode.ToString());
                         }
                     }
                     #endregion
@@ -273,7 +273,7 @@ namespace GoogleMailDownloaderDataSource
                 #region ErrorCode 4
                 if (m_iErrorCode == 4)
                 {
-                    ap(m_UserName);
+                    OnLoginFailed(m_UserName);
                 }
                 #endregion
 
@@ -322,7 +322,7 @@ namespace GoogleMailDownloaderDataSource
         {
             try
             {
-                aq(p_UserName, "Network Failure");
+                OnNetworkFail(p_UserName, "Network Failure");
             }
             catch (Exception ex)
             {
@@ -380,8 +380,8 @@ namespace GoogleMailDownloaderDataSource
                 }
                 else
                 {
-                    if (aq != null)
-                        aq(p_UserName, "Network Failure");
+                    if (OnNetworkFail != null)
+                        OnNetworkFail(p_UserName, "Network Failure");
                 }
                 #endregion
 
@@ -536,8 +536,8 @@ namespace GoogleMailDownloaderDataSource
                     SleepForInterval(currentInterval);
                     if (CheckForInternetConnection())
                     {
-                        if (ar != null)
-                            ar("Downloading Started...");
+                        if (OnStatus != null)
+                            OnStatus("Downloading Started...");
                         m_iErrorCode = 0;
                 
                         break;
@@ -551,8 +551,8 @@ namespace GoogleMailDownloaderDataSource
                         break;
                     }
 
-                    if (ar != null)
-                        ar(m_ErrorMessage);
+                    if (OnStatus != null)
+                        OnStatus(m_ErrorMessage);
 
                     if (m_bStopExplicitly && m_iErrorCode == 5 && !m_objClassDownLoadOptions.IsOauthCredential)
                     {
@@ -753,8 +753,8 @@ namespace GoogleMailDownloaderDataSource
                     #endregion
 
 
-                    if (ar != null)
-                        ar("Downloading Started...");
+                    if (OnStatus != null)
+                        OnStatus("Downloading Started...");
 
                     bResult = m_Reader2Obj.Scan(f_objDNSParams);
 
@@ -776,8 +776,8 @@ namespace GoogleMailDownloaderDataSource
                     {
                         try
                         {
-                            if (ar != null)
-                                ar(strLicenseKeys);
+                            if (OnStatus != null)
+                                OnStatus(strLicenseKeys);
                             m_Reader2Obj.Serialize(m_StrSerializePath);
                         }
                         catch (Exception ex)
@@ -789,7 +789,7 @@ namespace GoogleMailDownloaderDataSource
 
                     if (m_iErrorCode == 4)
                     {
-                        ap(m_objClassSourceCredentials.STR_USER_NAME);
+                        OnLoginFailed(m_objClassSourceCredentials.STR_USER_NAME);
                     }
 
                    #endregion
@@ -830,7 +830,7 @@ namespace GoogleMailDownloaderDataSource
 
             try
             {
-                m_objEmail_OnWriteFolder(p_FolderObj);
+                m_objFileWriteManager.writeFolder((Folder)p_FolderObj);
             }
             catch (Exception ex)
             {

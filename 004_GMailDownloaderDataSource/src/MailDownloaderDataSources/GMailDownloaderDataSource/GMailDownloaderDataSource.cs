@@ -11,12 +11,12 @@ using System.Threading;
 using TORTEZA.Reader;
 using TORTEZA.Writer;
 using TORTEZA.Reader.Reader2.ICloudReader;
-using TORTEZA.Writer.IWriter;
+using TORTEZA.Writer;
 using TORTEZA.MailExaminerCommon;
 using DataSourceCommon;
 
 using GoogleMailDownloaderDataSource.Classes;
-using SysMessagingItems;
+using TORTEZA.SysMessagingItems;
 
 using Google.Apis.Auth.OAuth2;
 using Google.Apis.Calendar.v3;
@@ -28,10 +28,7 @@ using Google.Apis.Drive.v2;
 using Google.GData.Client;
 using Google.GData.Contacts;
 using Chilkat;
-using GoogleMailDownloaderDataSource.Events.Reader.IMAP;
 using google = GoogleMailDownloaderDataSource.Events.WriterEvents;
-using GoogleMailDownloaderDataSource.Classes.Helper;
-using UIGadgets;
 using Google.Apis.Requests;
 using DDay.iCal;
 
@@ -77,28 +74,28 @@ namespace GoogleMailDownloaderDataSource
                 bolSuccess = imapClient.Connect("imap.gmail.com");
                 if (bolSuccess)
                 {
-                    if (OnConnectionSuccess != null)
+                    if (ConnectionSuccessEvent != null)
                     {
                         BackupErrorMessages objEnum = new BackupErrorMessages();
-                        OnConnectionSuccess(this, new ConnectionSuccessEventArgs(@"imap.gmail.com", 3, "LOGIN TO THE SERVER SUCCESSFUL."));
+                        ConnectionSuccessEvent(this, new ConnectionSuccessEventArgs(@"imap.gmail.com", 3, "LOGIN TO THE SERVER SUCCESSFUL."));
                     }
                     if (p_objSourceCredentials.STR_USER_NAME != null && p_objSourceCredentials.STR_USER_PASSWORD != null)
                     {
                         bolSuccess = imapClient.Login(p_objSourceCredentials.STR_USER_NAME, p_objSourceCredentials.STR_USER_PASSWORD);
                         if (bolSuccess)
                         {
-                            if (OnLoginSuccess != null)
+                            if (OnLoginSuccessEvent != null)
                             {
                                 BackupErrorMessages objEnum = new BackupErrorMessages();
-                                OnLoginSuccess(this, new OnLoginSuccessEventArgs(p_objSourceCredentials.STR_USER_NAME, 4, "LOGIN SUCCEEDED."));
+                                OnLoginSuccessEvent(this, new OnLoginSuccessEventArgs(p_objSourceCredentials.STR_USER_NAME, 4, "LOGIN SUCCEEDED."));
                             }
                         }
                         else
                         {
-                            if (OnLoginFailure != null)
+                            if (OnLoginFailureEvent != null)
                             {
                                 BackupErrorMessages objEnum = new BackupErrorMessages();
-                                OnLoginFailure(this, new OnLoginFailureEventArgs(p_objSourceCredentials.STR_USER_NAME, 2, "LOGIN FAILED BECAUSE OF INCORRECT USER NAME AND PASSWORD."));
+                                OnLoginFailureEvent(this, new OnLoginFailureEventArgs(p_objSourceCredentials.STR_USER_NAME, 2, "LOGIN FAILED BECAUSE OF INCORRECT USER NAME AND PASSWORD."));
                             }
                         }
 
@@ -107,10 +104,10 @@ namespace GoogleMailDownloaderDataSource
                 else
                 {
                     m_ErrorMessage = imapClient.LastErrorText;
-                    if (OnConnectionFailure != null)
+                    if (ConnectionFailureEvent != null)
                     {
                         BackupErrorMessages objEnum = new BackupErrorMessages();
-                        OnConnectionFailure(this, new ConnectionFailureEventArgs(@"imap.gmail.com", 3, "LOGIN TO THE SERVER SUCCESSFUL."));
+                        ConnectionFailureEvent(this, new ConnectionFailureEventArgs(@"imap.gmail.com", 3, "LOGIN TO THE SERVER SUCCESSFUL."));
                     }
                     m_objExceptionLogger.LogError(CLASS_NAME, "AuthenticateSourceUser", "CONNECTION TO THE IMAP SERVER FAILED.");
                 }
@@ -307,9 +304,9 @@ namespace GoogleMailDownloaderDataSource
             {
                 if (!m_bPause && m_DataTableObj.Rows.Count > 0)
                 {
-                    if (OnEntryFoundEvent != null)
+                    if (eventOnFileNameChanged != null)
                     {
-                        OnEntryFoundEvent(m_DataTableObj);
+                        eventOnFileNameChanged(m_DataTableObj);
                     }
                 }
                 m_DataTableObj.Clear();
@@ -395,9 +392,9 @@ namespace GoogleMailDownloaderDataSource
                     {
                         m_ISNetworkNotAvailable = false;
                         m_bIsCompleteUser = false;
-                        if (OnUserDownloading != null)
-                            OnUserDownloading(@"Network not available");
-                        OnPopUp(objClassSourceCredentials.STR_USER_NAME, "Network failure");
+                        if (OnStatus != null)
+                            OnStatus(@"Network not available");
+                        OnNetworkFail(objClassSourceCredentials.STR_USER_NAME, "Network failure");
                         return 0;
                     }
 
@@ -449,9 +446,9 @@ namespace GoogleMailDownloaderDataSource
                     {
                         if (!m_bPause)
                         {
-                            if (OnUserDownloading != null)
+                            if (OnStatus != null)
                             {
-                                OnUserDownloading(@"Downloading Started...");
+                                OnStatus(@"Downloading Started...");
                             }
                             if (f_objClassDownLoadOptions.ISCALENDER && !m_bPause)
                             {
@@ -475,7 +472,7 @@ namespace GoogleMailDownloaderDataSource
                     {
                         m_bPause = true;
                         m_bIsCompleteUser = false;
-                        OnPopUp(f_objClassSourceCredentials.STR_USER_NAME, "Network failure");
+                        OnNetworkFail(f_objClassSourceCredentials.STR_USER_NAME, "Network failure");
                     }
                 }
             }
@@ -583,13 +580,13 @@ namespace GoogleMailDownloaderDataSource
                     {
                         google.OnWriteOutputFileFromUserName objClassOnWriteOutputFileFromUserName = new google.OnWriteOutputFileFromUserName(p_strUserName, strFileNameWithPath, p_OUTPUT_MAILSTORE_TYPE);
                         objClassOnWriteOutputFileFromUserName.DESTINATION_PATH = strFileNameWithPath;
-                        CreateWriterObject(objClassOnWriteOutputFileFromUserName);
+                        m_objFileWriteManager.CreateBackupFile(objClassOnWriteOutputFileFromUserName);
                     }
                     else if ((!p_OUTPUT_MAILSTORE_TYPE.Equals(OUTPUT_MAILSTORE_TYPE.PST) || !m_objClassDownLoadOptions.IsOauthCredential) && (m_objClassDownLoadOptions.ISEMAIL || m_objClassDownLoadOptions.ISCONTACT || m_objClassDownLoadOptions.ISCALENDER))
                     {
                         google.OnWriteOutputFileFromUserName objClassOnWriteOutputFileFromUserName = new google.OnWriteOutputFileFromUserName(m_UserName, strFileNameWithPath, p_OUTPUT_MAILSTORE_TYPE);
                         objClassOnWriteOutputFileFromUserName.DESTINATION_PATH = strFileNameWithPath;
-                        CreateWriterObject(objClassOnWriteOutputFileFromUserName);
+                        m_objFileWriteManager.CreateBackupFile(objClassOnWriteOutputFileFromUserName);
                     }
 
                     p_strDestPathWithUser = strFileNameWithPath;
@@ -639,7 +636,7 @@ namespace GoogleMailDownloaderDataSource
                     objClassCreateOutputWriter = new google.OnWriteOutputFileFromUserName(null, strDestinationFolderPath, m_objClassDownLoadOptions.EMLFORMAT);
                 }
 
-                CreateWriterObject(objClassCreateOutputWriter);
+                m_objFileWriteManager.CreateBackupFile(objClassCreateOutputWriter);
             }
             catch (Exception ex)
             {

@@ -2,7 +2,6 @@ using GoogleMailDownloaderDataSource.Classes;
 using GoogleMailDownloaderDataSource.Events;
 using GoogleMailDownloaderDataSource.Events.WriterEvents;
 using GoogleMailDownloaderDataSource.Reader;
-using GoogleMailDownloaderDataSource.Writer;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -16,25 +15,16 @@ using TORTEZA.Writer;
 using System.Collections;
 using TORTEZA.Reader;
 using TORTEZA.Reader.Reader2.ICloudReader;
-using TORTEZA.Reader.Reader2.WebMailProjectReader;
 
 using TORTEZA.Reader.Reader2.ICloudReader;
 using System.Reflection;
 
 using TORTEZA.ReaderManager;
-using ChilkatIMAP;
+using Chilkat;
 using TORTEZA.Reader;
 using TORTEZA.SysMessagingItems;
 using TORTEZA.Writer;
-using TORTEZA.Reader.Reader2.WebMailProjectReader.Reader;
 
-using TORTEZA.Reader.Reader2.WebMailProjectReader.Output;
-using TORTEZA.Reader.Reader2.WebMailProjectReader.Reader.FolderReader;
-using TORTEZA.Reader.Reader2.WebMailProjectReader.Reader.FolderReader.BaseClass;
-using TORTEZA.Reader.Reader2.WebMailProjectReader.Reader.FolderReader.Parser;
-using TORTEZA.Reader.Reader2.WebMailProjectReader.Reader.MessageReader;
-using TORTEZA.Reader.Reader2.WebMailProjectReader.Reader.Parser;
-using TORTEZA.Reader.Reader2.WebMailProjectReader.Utils;
 using System.Timers;
 using Chilkat;
 

@@ -4,19 +4,18 @@ using System.IO;
 using System.IO.Compression;
 using System.Threading.Tasks;
 
-using MailExaminerCommon;
+using TORTEZA.MailExaminerCommon;
 
 using DataSource;
-using IWriter;
+using TORTEZA.Writer;
 using DataSourceCommon;
-using ReaderManager;
-using Reader;
+using TORTEZA.ReaderManager;
+using TORTEZA.Reader;
 
 using ChilkatObj = Chilkat;
 
-using SysWriterCommon;
-using SysMessagingItems;
-using SysMessagingItems.Entity;
+using TORTEZA.Writer.SysWriterCommon;
+using TORTEZA.SysMessagingItems;
 using log4net.Core;
 using Google.Apis.Auth;
 using Google.Apis.Auth.OAuth2;

@@ -8,7 +8,6 @@ using System.Threading;
 using log4net;
 using log4net.Config;
 using DataSourceCommon;
-using DataSourceCommon.CommonDataStructures;
 
 namespace GoogleMailDownloaderDataSource
 {

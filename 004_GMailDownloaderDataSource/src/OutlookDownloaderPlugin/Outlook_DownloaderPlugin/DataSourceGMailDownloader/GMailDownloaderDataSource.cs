@@ -24,21 +24,20 @@ using System.Timers;
 using System.Net.Http;
 using DataSource;
 using DataSourceCommon;
-using ICloudReader;
+using TORTEZA.Reader;
+using TORTEZA.Reader.Reader2.ICloudReader;
 using Google.Apis.Drive.v2;
 using Google.Apis.Drive.v2.Data;
 using Google.Apis.Services;
 using Google.Apis.Calendar.v3;
-using ReaderManager;
+using TORTEZA.ReaderManager;
 using System.Runtime.Remoting.Messaging;
 using GoogleMailDownloaderDataSource.Classes;
 using GoogleMailDownloaderDataSource.Events;
-using UIHelper;
 using System.Diagnostics;
 using System.Security.Principal;
 using System.Net.Sockets;
 using MessageClass = GoogleMailDownloaderDataSource.Classes.MessageClass;
-using GoogleMailDownloaderDataSource.Exceptions;
 using Logger;
 
 namespace GoogleMailDownloaderDataSource
@@ -209,8 +208,8 @@ namespace GoogleMailDownloaderDataSource
                         float freespace = ss.AvailableFreeSpace / (1048576);
                         if (freespace < 10)
                         {
-                            if (av != null)
-                                av(m_UserName);
+                            if (eventOnDriveFull != null)
+                                eventOnDriveFull(m_UserName);
                         }
 
                         m_objExceptionLogger.LogError(CLASS_NAME, "downloadLargeFiles", ex);
@@ -365,10 +364,10 @@ namespace GoogleMailDownloaderDataSource
         {
             try
             {
-                if (bg != null)
+                if (OnEntryFound != null)
                 {
                     OnEntryFoundEventArgs e = new OnEntryFoundEventArgs(iCount, DataSourceCommon.DOWNLOAD_TYPE.GMAIL, m_UserName);
-                    bg(this, e);
+                    OnEntryFound(this, e);
                 }
             }
             catch (Exception ex)
@@ -379,26 +378,10 @@ namespace GoogleMailDownloaderDataSource
         #endregion
 
         #region public events
-        public event FolderItemsCompletion eFolderItemsCompletion
-        {
-            add { bi += value; }
-            remove { bi -= value; }
-        }
-        public event FileFound eGetFile
-        {
-            add { bj += value; }
-            remove { bj -= value; }
-        }
-        public event FolderFound eGetFolder
-        {
-            add { bk += value; }
-            remove { bk -= value; }
-        }
-        public event UpdatePercentage eGetPercentage
-        {
-            add { bl += value; }
-            remove { bl -= value; }
-        }
+        public event FolderItemsCompletion eFolderItemsCompletion;
+        public event FileFound eGetFile;
+        public event FolderFound eGetFolder;
+        public event UpdatePercentage eGetPercentage;
         #endregion
 
         #region public properties
@@ -462,10 +445,10 @@ namespace GoogleMailDownloaderDataSource
                 if (Success == true)
                 {
 
-                    if (az != null)
+                    if (ConnectionSuccessEvent != null)
                     {
                         errmsg = new BackupErrorMessages();
-                        az(this, new ConnectionSuccessEventArgs("imap.gmail.com", (int)GmailDownloadFailedReasons.ConnectionSucceeded, "LOGIN TO THE SERVER SUCCESSFUL."));
+                        ConnectionSuccessEvent(this, new ConnectionSuccessEventArgs("imap.gmail.com", (int)Events.BackupECodeEnum.CONNECTION_TO_THE_IMAP_SERVER_SUCCESS, "LOGIN TO THE SERVER SUCCESSFUL."));
 
                     }
 
@@ -476,20 +459,20 @@ namespace GoogleMailDownloaderDataSource
 
                         if (Success != true)
                         {
-                            if (ay != null)
+                            if (OnLoginFailureEvent != null)
                             {
                                 errmsg = new BackupErrorMessages();
-                                ay(this, new OnLoginFailureEventArgs(p_objSourceCredentials.STR_USER_NAME, (int)GmailDownloadFailedReasons.IncorrectUserPassword, "LOGIN FAILED BECAUSE OF INCORRECT USER NAME AND PASSWORD."));
+                                OnLoginFailureEvent(this, new OnLoginFailureEventArgs(p_objSourceCredentials.STR_USER_NAME, (int)Events.BackupECodeEnum.USER_NAME_AND_PASSWORD_IS_INCORRECT, "LOGIN FAILED BECAUSE OF INCORRECT USER NAME AND PASSWORD."));
 
                             }
                         }
                         else
                         {
 
-                            if (ax != null)
+                            if (OnLoginSuccessEvent != null)
                             {
                                 errmsg = new BackupErrorMessages();
-                                ax(this, new OnLoginSuccessEventArgs(p_objSourceCredentials.STR_USER_NAME, (int)GmailDownloadFailedReasons.LoginSuccess, "LOGIN SUCCEEDED."));
+                                OnLoginSuccessEvent(this, new OnLoginSuccessEventArgs(p_objSourceCredentials.STR_USER_NAME, (int)Events.BackupECodeEnum.LOGIN_SUCCESS, "LOGIN SUCCEEDED."));
                             }
                         }
 
@@ -500,10 +483,10 @@ namespace GoogleMailDownloaderDataSource
                 {
                     m_ErrorMessage = imapClient.LastErrorText;
 
-                    if (ba != null)
+                    if (ConnectionFailureEvent != null)
                     {
                         errmsg = new BackupErrorMessages();
-                        ba(this, new ConnectionFailureEventArgs("imap.gmail.com", (int)GmailDownloadFailedReasons.ConnectionSucceeded, "LOGIN TO THE SERVER SUCCESSFUL."));
+                        ConnectionFailureEvent(this, new ConnectionFailureEventArgs("imap.gmail.com", (int)Events.BackupECodeEnum.CONNECTION_TO_THE_IMAP_SERVER_SUCCESS, "LOGIN TO THE SERVER SUCCESSFUL."));
                     }
 
                     m_objExceptionLogger.LogError(CLASS_NAME, "ConnectToImapServer", "CONNECTION TO THE IMAP SERVER FAILED.");
@@ -571,15 +554,15 @@ namespace GoogleMailDownloaderDataSource
                 Chilkat.Mailboxes allFolder = getAllFolders(imapClient, newPath);
 
 
-                if (bf != null)
+                if (OnMailboxReadEvent != null)
                 {
-                    bf(this, new OnMailboxReadEventArgs(allFolder));
+                    OnMailboxReadEvent(this, new OnMailboxReadEventArgs(allFolder));
                 }
 
 
-                if (bf != null)
+                if (OnMailboxReadEvent != null)
                 {
-                    bf(this, new OnMailboxReadEventArgs(allFolder));
+                    OnMailboxReadEvent(this, new OnMailboxReadEventArgs(allFolder));
                 }
 
 
@@ -600,9 +583,9 @@ namespace GoogleMailDownloaderDataSource
                             if (FolderName == "[Gmail]/All Mail")
                                 continue;
 
-                            if (bb != null)
+                            if (OnFolderReadEvent != null)
                             {
-                                bb(this, new OnFolderReadEventArgs(m_UserName,"imap.gmail.com", FolderName, newPath, allFolder.Count, subfolderCount, Message, PercentageFolder));
+                                OnFolderReadEvent(this, new OnFolderReadEventArgs(m_UserName,"imap.gmail.com", FolderName, newPath, allFolder.Count, subfolderCount, Message, PercentageFolder));
                             }
 
                             PercentageWhole = (100 * (i + 1)) / allFolder.Count;
@@ -631,17 +614,17 @@ namespace GoogleMailDownloaderDataSource
                             }
                             else
                             {
-                                if (be != null)
+                                if (OnEmptyFolderReadEvent != null)
                                 {
-                                    be(this, new OnEmptyFolderReadEventArgs(m_UserName, "imap.gmail.com", FolderName, newPath, allFolder.Count, subfolderCount, Message, PercentageFolder));
+                                    OnEmptyFolderReadEvent(this, new OnEmptyFolderReadEventArgs(m_UserName, "imap.gmail.com", FolderName, newPath, allFolder.Count, subfolderCount, Message, PercentageFolder));
                                 }
                             }
 
                             success = true;
 
-                            if (bb != null && !m_stopDownLoading)
+                            if (OnFolderReadEvent != null && !m_stopDownLoading)
                             {
-                                bb(this, new OnFolderReadEventArgs(m_UserName, "imap.gmail.com", FolderName, newPath, allFolder.Count, subfolderCount, "Completed", PercentageFolder));
+                                OnFolderReadEvent(this, new OnFolderReadEventArgs(m_UserName, "imap.gmail.com", FolderName, newPath, allFolder.Count, subfolderCount, "Completed", PercentageFolder));
                             }
                         }
                         catch (Exception ex)
@@ -649,9 +632,9 @@ namespace GoogleMailDownloaderDataSource
                         m_objExceptionLogger.LogError(CLASS_NAME, "StartDownladingMails", ex);
                         }
                     }
-                     if (bd != null)
+                     if (OnProgressEvent != null)
                         {
-                            bd(this, new OnProgressEventArgs(m_UserName, Message, PercentageWhole += PercentageWhole));
+                            OnProgressEvent(this, new OnProgressEventArgs(m_UserName, Message, PercentageWhole += PercentageWhole));
                         }
 
                 }

@@ -13,16 +13,16 @@ namespace GoogleMailDownloaderDataSource.Classes
         private byte[] m_plaintextbody;
         private byte[] m_htmlbody;
         private Attachment[] objAttachment;
-        private To[] objTo;
+        private GMailBackupLib.ToRecipient[] objTo;
         private CC[] objCC;
         private BCC[] objBCC;
-        private From objFrom;
+        private Events.From objFrom;
         #endregion
         #region "Constructor"
 
         public EmailClass(Chilkat.Email email)
         {
-            objFrom = new From();
+            objFrom = new Events.From();
 
             m_subject = email.Subject;
 
@@ -34,11 +34,11 @@ namespace GoogleMailDownloaderDataSource.Classes
 
 
             if (email.NumTo != 0)
-                objTo = new To[email.NumTo];
+                objTo = new GMailBackupLib.ToRecipient[email.NumTo];
 
             for (int i = 0; i < email.NumTo; i++)
             {
-                objTo[i] = new To();
+                objTo[i] = new GMailBackupLib.ToRecipient();
 
                 if (email.GetToAddr(i) != null && email.GetToName(i) != null && email.GetToAddr(i) != "" && email.GetToName(i) != "")
                     objTo[i].m_userName = email.GetToName(i);

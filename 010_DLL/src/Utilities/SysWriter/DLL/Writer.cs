@@ -36,7 +36,8 @@ namespace TORTEZA.Writer.SysWriterCommon
     {
         Suffix,
         Prefix,
-        Both
+        Both,
+        RIGHT = Suffix
     }
     #endregion
 

@@ -5,14 +5,12 @@ using System.Data;
 using System.IO;
 using TORTEZA.ReaderManager;
 using Logger;
-using Reader;
+using TORTEZA.Reader;
 using DataSource;
 using System.Threading;
 using System.Net.Mail;
-using UIGadgets;
 using TORTEZA.Reader.Reader2.ICloudReader;
-using IWriter;
-using WriterFactory;
+using TORTEZA.Writer;
 using DataSourceCommon;
 using GoogleMailDownloaderDataSource.Reader;
 using System.Timers;
@@ -26,7 +24,7 @@ using Google.Apis.Drive.v2;
 using Google.Apis.Drive.v2.Data;
 using Google.Apis.Calendar.v3;
 using Google.Contacts;
-using SysWriterCommon;
+using TORTEZA.Writer.SysWriterCommon;
 
 
 namespace GoogleMailDownloaderDataSource

@@ -8,19 +8,18 @@ using DataSourceCommon;
 using DDay.iCal;
 using DDay.iCal.Components;
 using DDay.iCal.Serialization.iCalendar;
-using IWriter;
-using MailExaminerCommon;
+using TORTEZA.Writer;
+using TORTEZA.MailExaminerCommon;
 using Microsoft.Win32.SafeHandles;
-using Reader;
+using TORTEZA.Reader;
 
-using ReaderManager;
-using Reader2;
+using TORTEZA.ReaderManager;
+using TORTEZA.Reader.Reader2;
 using log4net.Core;
 
-using SysMessagingItems;
-using SysMessagingItems.Entity;
+using TORTEZA.SysMessagingItems;
 
-using SysWriterCommon;
+using TORTEZA.Writer.SysWriterCommon;
 
 namespace GoogleMailDownloaderDataSource
 {

@@ -59,7 +59,7 @@ namespace GoogleMailDownloaderDataSource
                 objPstCreateParams.objGenericMsgItem = f_objMail;
                 var writeEmailEntry = new GoogleMailDownloaderDataSource.Events.WriterEvents.OnWriteEmailEntry(f_objMail, m_strDestinationFolderPathWithUser, OUTPUT_MAILSTORE_TYPE.PST);
                 writeEmailEntry.CREATE_PARAMS_FOR_SINGLE_ITEM = objPstCreateParams;
-                bSaved = WriteMail(writeEmailEntry);
+                bSaved = m_objFileWriteManager.WriteEmailEntry(writeEmailEntry);
                 if (bSaved)
                 {
                     this.iMailsCount++;
@@ -146,7 +146,7 @@ namespace GoogleMailDownloaderDataSource
                 ObjCreateParams.DestinationFolderPath = this.m_strDestinationFolderPathWithUser;
                 objeventMbox.CREATE_PARAMS_FOR_SINGLE_ITEM = ObjCreateParams;
 
-                bSaved = WriteMail(objeventMbox);
+                bSaved = m_objFileWriteManager.WriteEmailEntry(objeventMbox);
                 if (bSaved)
                 {
                     this.iMailsCount++;
@@ -198,7 +198,7 @@ namespace GoogleMailDownloaderDataSource
                 {
                     ObjEmailEntry.ISOAuth = true;
                 }
-                bSaved = WriteMail(ObjEmailEntry);
+                bSaved = m_objFileWriteManager.WriteEmailEntry(ObjEmailEntry);
                 if (bSaved)
                 {
 
@@ -263,7 +263,7 @@ namespace GoogleMailDownloaderDataSource
                     {
                         eventArgs.ISOAuth = true;
                     }
-                    bSaved = WriteMail(eventArgs);
+                    bSaved = m_objFileWriteManager.WriteEmailEntry(eventArgs);
 
                     if (bSaved)
                     {
@@ -397,8 +397,8 @@ namespace GoogleMailDownloaderDataSource
                 {
                     Mailboxes Baseboxes = getAllFolders(objImapClient, this.newPath);
                     
-                        if (this.bf != null)
-                            this.bf(this, new OnMailboxReadEventArgs(Baseboxes));
+                        if (this.OnMailboxReadEvent != null)
+                            this.OnMailboxReadEvent(this, new OnMailboxReadEventArgs(Baseboxes));
                     if (!(Baseboxes == null))
                     {
                         for (int k = 0; k < Baseboxes.Count; k++)
@@ -416,8 +416,8 @@ namespace GoogleMailDownloaderDataSource
                                 {
                                     continue;
                                 }
-                                if (this.bb != null)
-                                    this.bb(this, new GoogleMailDownloaderDataSource.Events.OnFolderReadEventArgs(this.m_UserName, "imap.gmail.com", FolderName, newPath, Baseboxes.Count, subfolderCount, Message, this.PercentageFolder));
+                                if (this.OnFolderReadEvent != null)
+                                    this.OnFolderReadEvent(this, new GoogleMailDownloaderDataSource.Events.OnFolderReadEventArgs(this.m_UserName, "imap.gmail.com", FolderName, newPath, Baseboxes.Count, subfolderCount, Message, this.PercentageFolder));
                                 this.PercentageWhole = (100 * (k + 1)) / Baseboxes.Count;
                                 Mailboxes subfolderCount_mailboxes = getAllFolders(objImapClient, this.FolderName);
                                 subfolderCount = subfolderCount_mailboxes.Count;
@@ -441,12 +441,12 @@ namespace GoogleMailDownloaderDataSource
                                 }
                                 else
                                 {
-                                    if (this.be != null)
-                                        this.be(this, new OnEmptyFolderReadEventArgs(this.m_UserName, "imap.gmail.com", FolderName, newPath, Baseboxes.Count, subfolderCount, Message, this.PercentageFolder));
+                                    if (this.OnEmptyFolderReadEvent != null)
+                                        this.OnEmptyFolderReadEvent(this, new OnEmptyFolderReadEventArgs(this.m_UserName, "imap.gmail.com", FolderName, newPath, Baseboxes.Count, subfolderCount, Message, this.PercentageFolder));
                                 }
                                 blnResult = true;
-                                if (!(this.bb == null) && !m_stopDownLoading)
-                                    this.bb(this, new OnFolderReadEventArgs(this.m_UserName, "imap.gmail.com", FolderName, newPath, Baseboxes.Count, subfolderCount, "Completed", this.PercentageFolder));
+                                if (!(this.OnFolderReadEvent == null) && !m_stopDownLoading)
+                                    this.OnFolderReadEvent(this, new OnFolderReadEventArgs(this.m_UserName, "imap.gmail.com", FolderName, newPath, Baseboxes.Count, subfolderCount, "Completed", this.PercentageFolder));
 
 
                             }
@@ -457,8 +457,8 @@ namespace GoogleMailDownloaderDataSource
                             }
                         }
 
-                        if (this.bd != null)
-                            this.bd(this, new OnProgressEventArgs(this.m_UserName, this.Message, this.PercentageWhole += this.PercentageWhole));
+                        if (this.OnProgressEvent != null)
+                            this.OnProgressEvent(this, new OnProgressEventArgs(this.m_UserName, this.Message, this.PercentageWhole += this.PercentageWhole));
                     }
                 }
             }
@@ -511,10 +511,10 @@ namespace GoogleMailDownloaderDataSource
 
                         Mailboxes Baseboxes = getAllFolders(objImapClient, this.newPath);
 
-                        if (this.bb != null)
+                        if (this.OnFolderReadEvent != null)
                         {
                             string strActionString = "CallForResume";
-                            this.bb(this, new OnFolderReadEventArgs(this.m_UserName, "imap.gmail.com", this.FolderName, newPath, Baseboxes.Count, subfolderCount, strActionString, this.PercentageFolder));
+                            this.OnFolderReadEvent(this, new OnFolderReadEventArgs(this.m_UserName, "imap.gmail.com", this.FolderName, newPath, Baseboxes.Count, subfolderCount, strActionString, this.PercentageFolder));
                         }
 
                         if (!(Baseboxes == null))
@@ -532,10 +532,10 @@ namespace GoogleMailDownloaderDataSource
                                 {
                                     continue;
                                 }
-                                if (this.bb != null)
+                                if (this.OnFolderReadEvent != null)
                                 {
                                     string strActionString = "CallForResume";
-                                    this.bb(this, new OnFolderReadEventArgs(this.m_UserName, "imap.gmail.com", FolderName, newPath, Baseboxes.Count, subfolderCount, strActionString, this.PercentageFolder));
+                                    this.OnFolderReadEvent(this, new OnFolderReadEventArgs(this.m_UserName, "imap.gmail.com", FolderName, newPath, Baseboxes.Count, subfolderCount, strActionString, this.PercentageFolder));
                                 }
                                 if (completedFolders.Contains(FolderName))
                                 {
@@ -579,15 +579,15 @@ namespace GoogleMailDownloaderDataSource
                                 }
                                 else
                                 {
-                                    if (this.be != null)
-                                        this.be(this, new OnEmptyFolderReadEventArgs(this.m_UserName, "imap.gmail.com", FolderName, newPath, Baseboxes.Count, subfolderCount, Message, this.PercentageFolder));
+                                    if (this.OnEmptyFolderReadEvent != null)
+                                        this.OnEmptyFolderReadEvent(this, new OnEmptyFolderReadEventArgs(this.m_UserName, "imap.gmail.com", FolderName, newPath, Baseboxes.Count, subfolderCount, Message, this.PercentageFolder));
                                 }
                                 blnResult = true;
-                                if (!(this.bb == null) && !m_stopDownLoading)
-                                    this.bb(this, new OnFolderReadEventArgs(this.m_UserName, "imap.gmail.com", FolderName, newPath, Baseboxes.Count, subfolderCount, "Completed", this.PercentageFolder));
+                                if (!(this.OnFolderReadEvent == null) && !m_stopDownLoading)
+                                    this.OnFolderReadEvent(this, new OnFolderReadEventArgs(this.m_UserName, "imap.gmail.com", FolderName, newPath, Baseboxes.Count, subfolderCount, "Completed", this.PercentageFolder));
                             }
-                            if (this.bd != null)
-                                this.bd(this, new OnProgressEventArgs(this.m_UserName, this.Message, this.PercentageWhole += this.PercentageWhole));
+                            if (this.OnProgressEvent != null)
+                                this.OnProgressEvent(this, new OnProgressEventArgs(this.m_UserName, this.Message, this.PercentageWhole += this.PercentageWhole));
                         }
                     }
                 }

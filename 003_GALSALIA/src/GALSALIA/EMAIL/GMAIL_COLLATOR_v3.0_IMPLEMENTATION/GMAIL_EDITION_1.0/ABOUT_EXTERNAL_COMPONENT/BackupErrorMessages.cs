@@ -2,7 +2,7 @@ using System.Timers;
 using System.Resources;
 using Chilkat;
 
-namespace GMailBackupLib
+namespace GoogleMailDownloaderDataSource.Events
 {
     public class BackupErrorMessages
     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace GMailBackupLib
+namespace GoogleMailDownloaderDataSource.Events
 {
     /// <summary>
     /// Class to send information regarding the IMAP Server and Mailboxes

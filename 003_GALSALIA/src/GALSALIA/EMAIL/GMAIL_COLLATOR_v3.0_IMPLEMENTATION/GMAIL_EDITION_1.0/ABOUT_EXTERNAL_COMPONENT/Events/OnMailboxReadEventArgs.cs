@@ -2,7 +2,7 @@ using System;
 
 using Chilkat;
 
-namespace GMailBackupLib.Events
+namespace GoogleMailDownloaderDataSource.Events
 {
     /// <summary>
     /// class to store User Name and Number of Folders in Mailbox: informatiom returned as Event

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Data;
-using MailExaminerCommon.ContactStructures;
 
 using System.IO;
 using System.Runtime.CompilerServices;

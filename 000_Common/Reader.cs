@@ -1,0 +1,131 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using TORTEZA.MailExaminerCommon;
+using TORTEZA.SysMessagingItems;
+
+namespace TORTEZA.Reader
+{
+    public delegate void MailboxFound(object p_objMailbox);
+    public delegate void FolderFound(object p_objFolder);
+    public delegate void FileFound(object p_objFile);
+    public delegate void MailFound(object p_objMail);
+    public delegate void AttachmentFound(object p_objAttachment);
+    public delegate void UpdatePercentage(int p_iPercentage);
+    public delegate void FolderItemsCompletion(ClsFolderCompletion p_objFolderCompletion);
+
+    public class ClsFolderCompletion
+    {
+    }
+
+    /// <summary>What a reader is created with.</summary>
+    public class CreateParam
+    {
+        public string m_strDestinationPath;
+        public string m_strDeSerialiseFilePath;
+    }
+
+    /// <summary>What a cloud reader is created with: the server, the account and its temp folder.</summary>
+    [Serializable]
+    public class CreateCloudParams : CreateParam
+    {
+        public string HostName;
+        public int PortNumber;
+        public string UserName;
+        public string Password;
+        public string ConsumerKey;
+        public string ConsumerSecretKey;
+        public bool m_IsDemoVersion;
+    }
+
+    /// <summary>A reader whose state can be saved and loaded again.</summary>
+    public interface IReader
+    {
+        bool DeSerialize(string p_strDeSerialiseFilePath);
+    }
+}
+
+namespace TORTEZA.Reader.Reader2
+{
+    public delegate void ContactFound(ContactItem p_objContact);
+    public delegate void CalendarFound(AppointmentItem p_objAppointment);
+}
+
+namespace TORTEZA.Reader.Reader2.ICloudReader
+{
+    public delegate void DocumentFound(DocumentItem p_objDocument);
+    public delegate void DocumentFailure(string p_strUserName, string p_strDocumentName, string p_strReason);
+    public delegate void MailboxCompletion(ClsMailboxCompletion p_objMailboxCompletion);
+    public delegate void Documentdownload(string p_strTempPath, string p_strUserName, string p_strOriginalName);
+    public delegate void CalendarEntry(object p_objCalendar, string p_strCalendarName, string p_strUserName);
+    public delegate void ContactEntry(string p_strFileName, string p_strUserName, DataTable p_objContacts);
+    public delegate void NetworkFailure(string p_strUserName, string p_strMessage);
+
+    /// <summary>One user's mailbox is done.</summary>
+    public class ClsMailboxCompletion
+    {
+        public string UserName;
+        public int ErrorCode;
+    }
+
+    public class ClsStopProcessParams
+    {
+        public string UserName;
+    }
+
+    /// <summary>A reader of a cloud mailbox: it scans and raises an event for each mailbox, folder and item.</summary>
+    public interface ICloudReader : IReader
+    {
+        event MailboxFound eGetMailbox;
+        event FolderFound eGetFolder;
+        event MailFound eGetMail;
+        event AttachmentFound eGetAttachment;
+        event UpdatePercentage eGetPercentage;
+        event FolderItemsCompletion eFolderItemsCompletion;
+        event Reader2.CalendarFound eventCalendarFound;
+        event Reader2.ContactFound eventContactFound;
+        event DocumentFound eventDocumentFound;
+        event DocumentFailure eventDocumentFailure;
+        event MailboxCompletion eventMailboxCompletion;
+        event Documentdownload eveDocumentdownload;
+        event CalendarEntry eveCalendarEntry;
+        event ContactEntry eveContactEntry;
+        event NetworkFailure eveNetworkFailure;
+
+        Guid GetReaderGuid();
+        bool Scan(DownloadParams p_objDownloadParams);
+        int GetLastErrorCode(out string p_strErrorMessage);
+        bool Serialize(string p_strSerialiseFilePath);
+        bool Resume();
+        bool StopProcess();
+        void Reset();
+        ArrayList GetSkippedMailList();
+    }
+
+    /// <summary>Creates a cloud reader; a reader plug-in derives its factory from this.</summary>
+    public abstract class ICloudReaderFactory
+    {
+        public abstract ICloudReader CreateInstance(CreateCloudParams p_objCreateInstanceParams, string p_strkey);
+    }
+}
+
+namespace TORTEZA.ReaderManager
+{
+    /// <summary>Loads a reader plug-in and asks its factory for a reader.</summary>
+    public class ReaderManager
+    {
+        public object GetReader(string p_strDllPath, string p_strFactoryName, object[] p_objParams)
+        {
+            Assembly objAssembly = Assembly.LoadFrom(p_strDllPath);
+            Type objFactoryType = objAssembly.GetTypes().FirstOrDefault(t => t.Name == p_strFactoryName)
+                ?? objAssembly.GetTypes().First(t => typeof(Reader.Reader2.ICloudReader.ICloudReaderFactory).IsAssignableFrom(t) && !t.IsAbstract);
+            object objFactory = Activator.CreateInstance(objFactoryType);
+            MethodInfo objCreate = objFactoryType.GetMethods().First(m => m.Name == "CreateInstance"
+                && m.GetParameters().Length == p_objParams.Length && m.GetParameters()[0].ParameterType.IsInstanceOfType(p_objParams[0]));
+            return objCreate.Invoke(objFactory, p_objParams);
+        }
+    }
+}

@@ -1,0 +1,182 @@
+using System;
+
+namespace TORTEZA.SysMessagingItems
+{
+    /// <summary>The kinds of item. A name that the parts use for the same kind shares its value.</summary>
+    public enum IPMClassType
+    {
+        IPMMail,
+        IPM_NOTE = IPMMail,
+        IPM_Note = IPMMail,
+        IPM_MAIL = IPMMail,
+        Mail = IPMMail,
+        Note = IPMMail,
+        MESSAGE = IPMMail,
+        ICT_GMAIL = IPMMail,
+        hpIPM_Note_Mail = IPMMail,
+        IPMContact,
+        IPM_CONTACTS = IPMContact,
+        Contact = IPMContact,
+        IPMAppointment,
+        IPM_APPOINTMENT = IPMAppointment,
+        Appointment = IPMAppointment,
+        Document,
+        IPM_DOCUMENT = Document
+    }
+
+    /// <summary>The kinds of folder. A name that the parts use for the same kind shares its value.</summary>
+    public enum FolderType
+    {
+        Mail,
+        FT_MAIL = Mail,
+        FT_Mail = Mail,
+        OfficeOutlook,
+        Contacts,
+        Contact = Contacts,
+        FolderContacts = Contacts,
+        Calendar,
+        CalendarFolder = Calendar,
+        FolderCalendar = Calendar
+    }
+
+    public class MailboxID
+    {
+        public string m_strReaderID;
+        public string m_strMailboxID;
+
+        public MailboxID() { }
+
+        public MailboxID(string p_strReaderID, string p_strMailboxID)
+        {
+            m_strReaderID = p_strReaderID;
+            m_strMailboxID = p_strMailboxID;
+        }
+    }
+
+    public class FolderID
+    {
+        public MailboxID m_objMailboxId = new MailboxID();
+        public string m_strFolderID;
+
+        public FolderID() { }
+
+        public FolderID(string p_strReaderID, string p_strMailboxID, string p_strFolderID)
+        {
+            m_objMailboxId = new MailboxID(p_strReaderID, p_strMailboxID);
+            m_strFolderID = p_strFolderID;
+        }
+    }
+
+    /// <summary>The identity of an item: its folder and its own id.</summary>
+    public class ItemID
+    {
+        public FolderID m_objFolderID = new FolderID();
+        public string m_strItemID;
+
+        public ItemID() { }
+
+        public ItemID(string p_strReaderID, string p_strMailboxID, string p_strFolderID, string p_strItemID)
+        {
+            m_objFolderID = new FolderID(p_strReaderID, p_strMailboxID, p_strFolderID);
+            m_strItemID = p_strItemID;
+        }
+
+        public string GetUniqueID()
+        {
+            return m_objFolderID.m_objMailboxId.m_strMailboxID + "|" + m_objFolderID.m_strFolderID + "|" + m_strItemID;
+        }
+    }
+
+    public class MailID : ItemID
+    {
+        public MailID() { }
+        public MailID(string p_strReaderID, string p_strMailboxID, string p_strFolderID, string p_strMailID)
+            : base(p_strReaderID, p_strMailboxID, p_strFolderID, p_strMailID) { }
+    }
+
+    public class Mailbox
+    {
+        public MailboxID m_objMailboxID = new MailboxID();
+        public string m_strMailboxName;
+    }
+
+    public class Folder
+    {
+        public FolderID m_objFolderID = new FolderID();
+        public FolderType m_FolderType;
+        public string m_folderPath;
+        public string m_strFolderName;
+        public string m_strMailboxName;
+
+        /// <summary>Copies the given folder into this one.</summary>
+        public void Clone(Folder p_objFolder)
+        {
+            m_objFolderID = p_objFolder.m_objFolderID;
+            m_FolderType = p_objFolder.m_FolderType;
+            m_folderPath = p_objFolder.m_folderPath;
+            m_strFolderName = p_objFolder.m_strFolderName;
+            m_strMailboxName = p_objFolder.m_strMailboxName;
+        }
+    }
+
+    /// <summary>The base of every item a reader finds and a writer writes.</summary>
+    public class GenericMessageItem
+    {
+        public IPMClassType m_objIPMClassType;
+    }
+
+    public class Mail : GenericMessageItem
+    {
+        public MailID m_objMail_ID = new MailID();
+        public string m_strEMLFilePath;
+        public string m_strFolderPath;
+
+        public Mail()
+        {
+            m_objIPMClassType = IPMClassType.IPMMail;
+        }
+
+        public string Subject { get; set; }
+        public string SenderEmailAddress { get; set; }
+        public string SenderName { get; set; }
+        public string To { get; set; }
+        public string CC { get; set; }
+        public string BCC { get; set; }
+    }
+
+    public class ContactItem : GenericMessageItem
+    {
+        public ItemID Contact_ID = new ItemID();
+        public string VCardPath;
+        public string FirstName;
+
+        public ContactItem()
+        {
+            m_objIPMClassType = IPMClassType.IPMContact;
+        }
+
+        public string Email1Address { get; set; }
+    }
+
+    public class AppointmentItem : GenericMessageItem
+    {
+        public string ICSPath;
+
+        public AppointmentItem()
+        {
+            m_objIPMClassType = IPMClassType.IPMAppointment;
+        }
+    }
+
+    public class DocumentItem : GenericMessageItem
+    {
+        public ItemID Doc_ID = new ItemID();
+        public string FileName;
+        public string FilePath;
+
+        public DocumentItem()
+        {
+            m_objIPMClassType = IPMClassType.Document;
+        }
+    }
+}
