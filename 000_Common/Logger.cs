@@ -16,6 +16,11 @@ namespace Logger
             m_strClassName = p_strClassName;
         }
 
+        public void LogError(string p_strMessage)
+        {
+            m_objLog.Error(m_strClassName + ": " + p_strMessage);
+        }
+
         public void LogError(string p_strClass, string p_strMethod, Exception p_objException)
         {
             m_objLog.Error(p_strClass + "." + p_strMethod, p_objException);

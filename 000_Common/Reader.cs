@@ -41,9 +41,25 @@ namespace TORTEZA.Reader
         public bool m_IsDemoVersion;
     }
 
-    /// <summary>A reader whose state can be saved and loaded again.</summary>
+    /// <summary>Asks a reader to stop one user's download.</summary>
+    public class ClsStopProcessParams
+    {
+        public string UserName;
+    }
+
+    /// <summary>The reader error codes the program tests by name.</summary>
+    public enum INFO_STATUS
+    {
+        LOGIN_FAILED = 4,
+        MAILER_DAEMON = 8
+    }
+
+    /// <summary>A reader that can be stopped, and whose state can be saved and loaded again.</summary>
     public interface IReader
     {
+        bool StopProcess();
+        void Reset();
+        bool Serialize(string p_strSerialiseFilePath);
         bool DeSerialize(string p_strDeSerialiseFilePath);
     }
 }
@@ -71,11 +87,6 @@ namespace TORTEZA.Reader.Reader2.ICloudReader
         public int ErrorCode;
     }
 
-    public class ClsStopProcessParams
-    {
-        public string UserName;
-    }
-
     /// <summary>A reader of a cloud mailbox: it scans and raises an event for each mailbox, folder and item.</summary>
     public interface ICloudReader : IReader
     {
@@ -98,10 +109,9 @@ namespace TORTEZA.Reader.Reader2.ICloudReader
         Guid GetReaderGuid();
         bool Scan(DownloadParams p_objDownloadParams);
         int GetLastErrorCode(out string p_strErrorMessage);
-        bool Serialize(string p_strSerialiseFilePath);
         bool Resume();
-        bool StopProcess();
-        void Reset();
+        bool StopProcess(ClsStopProcessParams p_objStopProcessParams);
+        void Reset(ClsStopProcessParams p_objStopProcessParams);
         ArrayList GetSkippedMailList();
     }
 

@@ -446,9 +446,7 @@ namespace GMailBackup
             // 
             // imageListObj
             // 
-            this.imageListObj.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageListObj.ImageStream")));
             this.imageListObj.TransparentColor = System.Drawing.Color.Transparent;
-            this.imageListObj.Images.SetKeyName(0, "User.ico");
             // 
             // backgroundWorker
             // 

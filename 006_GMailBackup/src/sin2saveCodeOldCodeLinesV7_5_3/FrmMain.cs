@@ -431,7 +431,7 @@ namespace GMailBackup
                     try
                     {
                         string anyfilename = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                        string strTORTEZADir = anyfilename + "\\" + "TORTEZATemp";
+                        string strTORTEZADir = Path.Combine(anyfilename, "TORTEZATemp");
                         if (Directory.Exists(strTORTEZADir))
                             Directory.Delete(strTORTEZADir, true);
                     }
@@ -1050,10 +1050,10 @@ namespace GMailBackup
         {
 
             string anyfilename = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            string strTempDir = anyfilename + "\\" + "TempFolder";
-            string strTORTEZADir = anyfilename + "\\" + "TORTEZATemp";
-            string strCDTPLDAT = anyfilename + "\\" + "CDTPLDAT";
-            string strTemp = anyfilename + "\\" + "Temp";
+            string strTempDir = Path.Combine(anyfilename, "TempFolder");
+            string strTORTEZADir = Path.Combine(anyfilename, "TORTEZATemp");
+            string strCDTPLDAT = Path.Combine(anyfilename, "CDTPLDAT");
+            string strTemp = Path.Combine(anyfilename, "Temp");
             if (GalneVan.Tools.SysUtil.ShowAlert(Common.ConfigurationManager.PRODUCTNAME,
                                                "Are you sure you want to close this application?",
                                                GalneVan.Tools.Choice.YesNo, GalneVan.Tools.IconType.Question) ==
@@ -1232,12 +1232,12 @@ namespace GMailBackup
         }
         private void supportToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            Process.Start("IExplore.exe", "http://messenger.providesupport.com/messenger/support-desk.html");
+            Process.Start("xdg-open", "http://messenger.providesupport.com/messenger/support-desk.html");
         }
 
         private void toolStripBtn_Support_Click(object sender, EventArgs e)
         {
-            Process.Start("IExplore.exe", "http://messenger.providesupport.com/messenger/support-desk.html");
+            Process.Start("xdg-open", "http://messenger.providesupport.com/messenger/support-desk.html");
         }
 
 
@@ -1527,17 +1527,17 @@ namespace GMailBackup
             Common.BACKUP_TYPE m_objSelected = Common.ObjectHolder.m_objBackUpTypeHolder;
             if (m_objSelected == Common.BACKUP_TYPE.MULTI_USER)
             {
-                Process.Start("IExplore.exe", Common.ConfigurationManager.BUYLINK);
+                Process.Start("xdg-open", Common.ConfigurationManager.BUYLINK);
             }
             else
-                Process.Start("IExplore.exe", Common.ConfigurationManager.BUYLINK_FOR_SINGLEUSER);
+                Process.Start("xdg-open", Common.ConfigurationManager.BUYLINK_FOR_SINGLEUSER);
         }
 
         private void helpContentsToolStripMenuItem_Click(object sender, EventArgs e)
         {
             try
             {
-                Process.Start("IExplore.exe", @"http://docs.vendor.example/google-apps-backup/");
+                Process.Start("xdg-open", @"http://docs.vendor.example/google-apps-backup/");
             }
             catch (Exception ex)
             {

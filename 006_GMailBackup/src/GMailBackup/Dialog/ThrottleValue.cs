@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Data.OleDb;
-using GMailDownloaderDataSource;
 using Logger;
 using GalneVan.Tools;
 using COMMON = GMailBackup.Common;
