@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 
 namespace TORTEZA.SysMessagingItems
 {
@@ -39,7 +40,8 @@ namespace TORTEZA.SysMessagingItems
         FolderCalendar = Calendar
     }
 
-    public class MailboxID
+    [Serializable]
+    public partial class MailboxID
     {
         public string m_strReaderID;
         public string m_strMailboxID;
@@ -53,7 +55,8 @@ namespace TORTEZA.SysMessagingItems
         }
     }
 
-    public class FolderID
+    [Serializable]
+    public partial class FolderID
     {
         public MailboxID m_objMailboxId = new MailboxID();
         public string m_strFolderID;
@@ -68,7 +71,8 @@ namespace TORTEZA.SysMessagingItems
     }
 
     /// <summary>The identity of an item: its folder and its own id.</summary>
-    public class ItemID
+    [Serializable]
+    public partial class ItemID
     {
         public FolderID m_objFolderID = new FolderID();
         public string m_strItemID;
@@ -87,20 +91,23 @@ namespace TORTEZA.SysMessagingItems
         }
     }
 
-    public class MailID : ItemID
+    [Serializable]
+    public partial class MailID : ItemID
     {
         public MailID() { }
         public MailID(string p_strReaderID, string p_strMailboxID, string p_strFolderID, string p_strMailID)
             : base(p_strReaderID, p_strMailboxID, p_strFolderID, p_strMailID) { }
     }
 
-    public class Mailbox
+    [Serializable]
+    public partial class Mailbox
     {
         public MailboxID m_objMailboxID = new MailboxID();
         public string m_strMailboxName;
     }
 
-    public class Folder
+    [Serializable]
+    public partial class Folder
     {
         public FolderID m_objFolderID = new FolderID();
         public FolderType m_FolderType;
@@ -119,24 +126,61 @@ namespace TORTEZA.SysMessagingItems
         }
     }
 
-    /// <summary>The base of every item a reader finds and a writer writes.</summary>
-    public class GenericMessageItem
+    /// <summary>An item's attachment: its name, content and how it is shown.</summary>
+    [Serializable]
+    public partial class Attachment
     {
-        public IPMClassType m_objIPMClassType;
+        public string FileName;
+        public string DisplayName;
+        public string ContentID;
+        public byte[] AsArray;
+        public bool Hidden;
+        public bool IsEmbeded;
+        public bool IsOLEObject;
+        public object EmbeddedMessage;
+        public int Position;
     }
 
-    public class Mail : GenericMessageItem
+    /// <summary>The base of every item a reader finds and a writer writes.</summary>
+    [Serializable]
+    public partial class GenericMessageItem
+    {
+        public IPMClassType m_objIPMClassType;
+        public ArrayList Attachments = new ArrayList();
+        public Hashtable m_objCustomPropertiesHash = new Hashtable();
+        public string IPMClass;
+        public int Importance;
+        public string RTFBody;
+        public bool UnRead;
+
+        public string Subject { get; set; }
+    }
+
+    /// <summary>A mail: its .eml, its folder and the properties the writers map.</summary>
+    [Serializable]
+    public partial class Mail : GenericMessageItem
     {
         public MailID m_objMail_ID = new MailID();
         public string m_strEMLFilePath;
         public string m_strFolderPath;
+        public string HTMLBody, Body, BodyPrefix, FlagRequest, Categories, ReceivedByName, SentOnBehalfOfName, BillingInformation, Companies,
+                      ConversationTopic, MessageClass, Mileage, ReceivedOnBehalfOfName, ReminderSoundFile, SenderEmailType, SenderEntryID,
+                      SentOnBehalfOfEmailAddress, SentOnBehalfOfEmailType, SentOnBehalfOfEntryID, VotingOptions, VotingResponse, Contacts,
+                      InetAcctID, InetAcctName, RemoteEID, XMailer, NextSendAcct, PrimarySentAcct, TransportMessageHeader, InternetMessageID,
+                      ListUnsubscribe;
+        public DateTime ReceivedDateTime, SentOn, FlagDueBy, ReminderTime, DeferredDeliveryTime;
+        public long Size;
+        public bool ReminderSet, IsDeleted, ReadReceiptRequested, OriginatorDeliveryReportRequested, AlternateRecipientAllowed, AutoForwarded,
+                    DeleteAfterSubmit, DownloadPictures, HidePaperClip, NoAging, RecipientReassignmentProhibited, ReminderOverrideDefault,
+                    ReminderPlaySound;
+        public int FlagStatus, BodyFormat, _Reserved4, FlagIcon, InternetCodepage, RTFCompression, Sensitivity;
+        public byte[] ByteArrHtmlBody;
 
         public Mail()
         {
             m_objIPMClassType = IPMClassType.IPMMail;
         }
 
-        public string Subject { get; set; }
         public string SenderEmailAddress { get; set; }
         public string SenderName { get; set; }
         public string To { get; set; }
@@ -144,7 +188,8 @@ namespace TORTEZA.SysMessagingItems
         public string BCC { get; set; }
     }
 
-    public class ContactItem : GenericMessageItem
+    [Serializable]
+    public partial class ContactItem : GenericMessageItem
     {
         public ItemID Contact_ID = new ItemID();
         public string VCardPath;
@@ -158,7 +203,8 @@ namespace TORTEZA.SysMessagingItems
         public string Email1Address { get; set; }
     }
 
-    public class AppointmentItem : GenericMessageItem
+    [Serializable]
+    public partial class AppointmentItem : GenericMessageItem
     {
         public string ICSPath;
 
@@ -168,7 +214,8 @@ namespace TORTEZA.SysMessagingItems
         }
     }
 
-    public class DocumentItem : GenericMessageItem
+    [Serializable]
+    public partial class DocumentItem : GenericMessageItem
     {
         public ItemID Doc_ID = new ItemID();
         public string FileName;

@@ -1716,7 +1716,7 @@ namespace GoogleMailDownloaderDataSource
                             return false;
                         }
                         p_strDllFullPathToLoad = m_objWriterDLLList[catalogName].ToString();
-                        p_strDllFullPathToLoad = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\" + p_strDllFullPathToLoad;
+                        p_strDllFullPathToLoad = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), p_strDllFullPathToLoad);
                         m_objExceptionLogger.LogError(CLASS_NAME, "CreateBackupFile", "DLL To LOAD = " + p_strDllFullPathToLoad);
 
                         fileWriter = (IWriter)this.CreateWriterObject(ee, p_strDllFullPathToLoad);
@@ -1733,6 +1733,7 @@ namespace GoogleMailDownloaderDataSource
                         {
                             lock (lockobj)
                             {
+                                fileWriter.DiskFullContinue = true;
                                 fileWriter.OnExportDriveFull += new ExportDriveFull(f_objPSTWriter_eOnDriveFull);
                                 m_objFileWriterMgr = fileWriter;
                                 m_UserNWriterObj.Add(m_strFileName, m_objFileWriterMgr);
@@ -1748,7 +1749,7 @@ namespace GoogleMailDownloaderDataSource
                             return false;
                         }
                         p_strDllFullPathToLoad = m_objWriterDLLList[catalogName].ToString();
-                        p_strDllFullPathToLoad = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\" + p_strDllFullPathToLoad;
+                        p_strDllFullPathToLoad = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), p_strDllFullPathToLoad);
                         fileWriter = (IWriter)this.CreateWriterObject(ee, p_strDllFullPathToLoad);
                         if (fileWriter != null)
                         {
@@ -1769,7 +1770,7 @@ namespace GoogleMailDownloaderDataSource
                             return false;
                         }
                         p_strDllFullPathToLoad = m_objWriterDLLList[catalogName].ToString();
-                        p_strDllFullPathToLoad = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\" + p_strDllFullPathToLoad;
+                        p_strDllFullPathToLoad = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), p_strDllFullPathToLoad);
                         fileWriter = (IWriter)this.CreateWriterObject(ee, p_strDllFullPathToLoad);
 
 

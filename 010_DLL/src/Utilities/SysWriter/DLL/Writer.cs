@@ -27,7 +27,9 @@ namespace TORTEZA.Writer.SysWriterCommon
     public enum Mode
     {
         CREATE = 0,
-        APPEND = 1
+        create = CREATE,
+        APPEND = 1,
+        append = APPEND
     }
     #endregion
 
