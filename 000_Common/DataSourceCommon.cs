@@ -5,18 +5,18 @@ using System.Threading;
 
 namespace DataSourceCommon
 {
-    /// <summary>The output formats of a backup. A name that the parts use for the same format shares its value.</summary>
+    /// <summary>The output formats of a backup and its stores.</summary>
     public enum OUTPUT_MAILSTORE_TYPE
     {
         NONE,
-        UNKNOWN = NONE,
+        UNKNOWN,
         EML,
-        MAILSTORE_EML = EML,
+        MAILSTORE_EML,
         MBOX,
         MSG,
-        Msg = MSG,
+        Msg,
         PST,
-        MICROSFT_OUTLOOK = PST,
+        MICROSFT_OUTLOOK,
         PST_FILE,
         MAILBOX,
         VCF

@@ -40,5 +40,10 @@ namespace Logger
         {
             m_objLog.Info(m_strClassName + ": " + p_strMessage);
         }
+
+        public void LogDebug(string p_strMessage)
+        {
+            m_objLog.Debug(m_strClassName + ": " + p_strMessage);
+        }
     }
 }

@@ -10,11 +10,14 @@ namespace TORTEZA.MailExaminerCommon
         CLOUD = Download
     }
 
+    /// <summary>What a scan does: the readers download on All; the data source's names for a download share its value.</summary>
     public enum ScanType
     {
         FULLSCAN,
-        Selected,
-        DOWNLOAD = Selected
+        All,
+        Selected = All,
+        DOWNLOAD = All,
+        Incremental
     }
 
     /// <summary>The export formats of Google documents, from the application's settings.</summary>
@@ -54,6 +57,19 @@ namespace TORTEZA.MailExaminerCommon
     public class GetParams
     {
         public FilterOption ObjectFilter;
+        public AttachFilterOptions AttachFilter;
+    }
+
+    /// <summary>What a cloud reader reads of one folder on request.</summary>
+    [Serializable]
+    public class CloudGetParams : GetParams
+    {
+        public string FromFilterDate;
+        public string ToFilterDate;
+        public bool IsUseTimeSloatThrottleList;
+        public ThrottleOptions[] ThrottleValueList;
+        public bool DownloadOnlyHeaders;
+        public bool IsDeleteTheServerMails;
     }
 
     /// <summary>The service account that reads a domain's mail.</summary>
@@ -85,23 +101,39 @@ namespace TORTEZA.MailExaminerCommon
         public float ThrottlingPercentage;
     }
 
-    /// <summary>What a reader's scan reads, and how.</summary>
+    /// <summary>Which attachments a reader keeps.</summary>
     [Serializable]
-    public class DownloadParams
+    public class AttachFilterOptions
     {
-        public DownloadParams() { }
+    }
 
-        /// <summary>A scan throttled to one bandwidth and share all day.</summary>
-        public DownloadParams(long p_lThrottlingkbps, float p_fThrottlingPercentage, bool p_bIsUseTimeSloatThrottleList)
-        {
-            ThrottleValueList = new ThrottleOptions[] { new ThrottleOptions { StartTime = DateTime.MinValue, EndTime = DateTime.MaxValue, Throttlingkbps = p_lThrottlingkbps, ThrottlingPercentage = p_fThrottlingPercentage } };
-            IsUseTimeSloatThrottleList = p_bIsUseTimeSloatThrottleList;
-        }
-
+    /// <summary>What a reader's scan reads.</summary>
+    [Serializable]
+    public class ScanParams
+    {
         public Mode m_objMode;
         public ScanType m_objScanType;
         public int m_iNumOfThreadsInPool;
         public CheckItemType m_ObjScanObjectList;
+    }
+
+    /// <summary>What a reader's scan reads, and how.</summary>
+    [Serializable]
+    public class DownloadParams : ScanParams
+    {
+        public DownloadParams() { }
+
+        /// <summary>A scan throttled to a bandwidth and a share of it.</summary>
+        public DownloadParams(long p_lThrottlingkbps, float p_fThrottlingPercentage, bool p_bIsUseTimeSloatThrottleList)
+        {
+            Throttlingkbps = p_lThrottlingkbps;
+            ThrottlingPercentage = p_fThrottlingPercentage;
+            IsUseTimeSloatThrottleList = p_bIsUseTimeSloatThrottleList;
+        }
+
+        public long Throttlingkbps;
+        public float ThrottlingPercentage;
+
         public ArrayList UserList;
         public DocumentFormat DocumentFormat;
         public string Domain;

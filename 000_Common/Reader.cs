@@ -17,15 +17,21 @@ namespace TORTEZA.Reader
     public delegate void UpdatePercentage(int p_iPercentage);
     public delegate void FolderItemsCompletion(ClsFolderCompletion p_objFolderCompletion);
 
+    /// <summary>A folder whose items a reader has all given.</summary>
     public class ClsFolderCompletion
     {
+        public FolderID m_objFolderID;
+        public uint m_uiFolderItemsCnt;
     }
 
     /// <summary>What a reader is created with.</summary>
+    [Serializable]
     public class CreateParam
     {
         public string m_strDestinationPath;
         public string m_strDeSerialiseFilePath;
+        public string UserName;
+        public bool m_IsDemoVersion;
     }
 
     /// <summary>What a cloud reader is created with: the server, the account and its temp folder.</summary>
@@ -34,11 +40,9 @@ namespace TORTEZA.Reader
     {
         public string HostName;
         public int PortNumber;
-        public string UserName;
         public string Password;
         public string ConsumerKey;
         public string ConsumerSecretKey;
-        public bool m_IsDemoVersion;
     }
 
     /// <summary>Asks a reader to stop one user's download.</summary>
@@ -68,6 +72,15 @@ namespace TORTEZA.Reader.Reader2
 {
     public delegate void ContactFound(ContactItem p_objContact);
     public delegate void CalendarFound(AppointmentItem p_objAppointment);
+    public delegate void DistributionListFound(DistListItem p_objDistList);
+    public delegate void JournalFound(JournalItem p_objJournal);
+    public delegate void NoteFound(NoteItem p_objNote);
+    public delegate void TaskFound(TaskItem p_objTask);
+
+    /// <summary>A reader that reads items on request; a reader's factory creates one from saved state.</summary>
+    public interface IReader2
+    {
+    }
 }
 
 namespace TORTEZA.Reader.Reader2.ICloudReader
@@ -79,6 +92,47 @@ namespace TORTEZA.Reader.Reader2.ICloudReader
     public delegate void CalendarEntry(object p_objCalendar, string p_strCalendarName, string p_strUserName);
     public delegate void ContactEntry(string p_strFileName, string p_strUserName, DataTable p_objContacts);
     public delegate void NetworkFailure(string p_strUserName, string p_strMessage);
+    public delegate void ItemDownloadError(POCParam p_objPOCParam, string p_strMessage);
+    public delegate void SetLastErrorCode(int p_iErrorCode);
+
+    /// <summary>A reader's last error. A name that the readers use for the same error shares its value, the number the data source tests.</summary>
+    public enum ErrorCode_Messages
+    {
+        Undefined = 0,
+        Unknown_Error = Undefined,
+        Other = Undefined,
+        GeneralError = Undefined,
+        None = Undefined,
+        NoError = Undefined,
+        NetworkNotAvaliable = 1,
+        NetworkNorAvaliable = NetworkNotAvaliable,
+        InternetNotAvailable = NetworkNotAvaliable,
+        Network_Interuption = NetworkNotAvaliable,
+        No_Internet = NetworkNotAvaliable,
+        DownloadCompleted = 2,
+        Exports_Complete = DownloadCompleted,
+        UserNotCompleted = DownloadCompleted,
+        ServerConnectionDissconnected = 3,
+        NetConnectionDisconnected = ServerConnectionDissconnected,
+        ConnectionLoss = ServerConnectionDissconnected,
+        Connection_Lost = ServerConnectionDissconnected,
+        ServerNotResponding = ServerConnectionDissconnected,
+        IncorrectUserNamePwd = 4,
+        LoginFailed = IncorrectUserNamePwd,
+        AuthenticationFailed = IncorrectUserNamePwd,
+        InvalidUserNameOrPassword = IncorrectUserNamePwd,
+        Login_Failure = IncorrectUserNamePwd,
+        DownloadingStopExplicitly = 5,
+        ProcessStopped = DownloadingStopExplicitly,
+        OperationCancelled = DownloadingStopExplicitly,
+        DownloadStopped = DownloadingStopExplicitly,
+        Export_Stop = DownloadingStopExplicitly,
+        DemoReach = 6,
+        SoftwareDemoExpired = DemoReach,
+        LicenseExpired = DemoReach,
+        IMAPNotEnabled = 7,
+        Gmail_IMAPUploadLimitReached = 8
+    }
 
     /// <summary>One user's mailbox is done.</summary>
     public class ClsMailboxCompletion
@@ -107,7 +161,8 @@ namespace TORTEZA.Reader.Reader2.ICloudReader
         event NetworkFailure eveNetworkFailure;
 
         Guid GetReaderGuid();
-        bool Scan(DownloadParams p_objDownloadParams);
+        bool Scan(ScanParams p_objScanParams);
+        void SetDemoDownloadCount(int p_iCount);
         int GetLastErrorCode(out string p_strErrorMessage);
         bool Resume();
         bool StopProcess(ClsStopProcessParams p_objStopProcessParams);
@@ -119,6 +174,7 @@ namespace TORTEZA.Reader.Reader2.ICloudReader
     public abstract class ICloudReaderFactory
     {
         public abstract ICloudReader CreateInstance(CreateCloudParams p_objCreateInstanceParams, string p_strkey);
+        public abstract Reader2.IReader2 CreateInstance(CreateParam p_objCreateInstanceParams, string p_strkey);
     }
 }
 

@@ -31,13 +31,20 @@ namespace TORTEZA.SysMessagingItems
         Mail,
         FT_MAIL = Mail,
         FT_Mail = Mail,
+        FolderInbox = Mail,
         OfficeOutlook,
         Contacts,
         Contact = Contacts,
         FolderContacts = Contacts,
         Calendar,
         CalendarFolder = Calendar,
-        FolderCalendar = Calendar
+        FolderCalendar = Calendar,
+        FolderDistList,
+        FolderJournal,
+        FolderNotes,
+        FolderTasks,
+        FolderSendItems,
+        FolderOutbox
     }
 
     [Serializable]
@@ -63,10 +70,18 @@ namespace TORTEZA.SysMessagingItems
 
         public FolderID() { }
 
+        public FolderType m_FolderType;
+
         public FolderID(string p_strReaderID, string p_strMailboxID, string p_strFolderID)
         {
             m_objMailboxId = new MailboxID(p_strReaderID, p_strMailboxID);
             m_strFolderID = p_strFolderID;
+        }
+
+        public FolderID(string p_strReaderID, string p_strMailboxID, string p_strFolderID, FolderType p_FolderType)
+            : this(p_strReaderID, p_strMailboxID, p_strFolderID)
+        {
+            m_FolderType = p_FolderType;
         }
     }
 
@@ -97,6 +112,15 @@ namespace TORTEZA.SysMessagingItems
         public MailID() { }
         public MailID(string p_strReaderID, string p_strMailboxID, string p_strFolderID, string p_strMailID)
             : base(p_strReaderID, p_strMailboxID, p_strFolderID, p_strMailID) { }
+
+        public string m_strMailID { get { return m_strItemID; } set { m_strItemID = value; } }
+
+        /// <summary>The mail id whose unique id is given (the reader's id is not part of it).</summary>
+        public static MailID GetMailIDObject(string p_strUniqueID)
+        {
+            string[] strParts = p_strUniqueID.Split('|');
+            return new MailID(null, strParts[0], strParts[1], strParts[2]);
+        }
     }
 
     [Serializable]
@@ -104,6 +128,14 @@ namespace TORTEZA.SysMessagingItems
     {
         public MailboxID m_objMailboxID = new MailboxID();
         public string m_strMailboxName;
+
+        public Mailbox() { }
+
+        public Mailbox(MailboxID p_objMailboxID, string p_strMailboxName)
+        {
+            m_objMailboxID = p_objMailboxID;
+            m_strMailboxName = p_strMailboxName;
+        }
     }
 
     [Serializable]
@@ -114,6 +146,18 @@ namespace TORTEZA.SysMessagingItems
         public string m_folderPath;
         public string m_strFolderName;
         public string m_strMailboxName;
+        public string m_parentFolderID;
+
+        public Folder() { }
+
+        public Folder(FolderID p_objFolderID, string p_strMailboxName, string p_strParentFolderID, string p_strFolderName)
+        {
+            m_objFolderID = p_objFolderID;
+            m_FolderType = p_objFolderID.m_FolderType;
+            m_strMailboxName = p_strMailboxName;
+            m_parentFolderID = p_strParentFolderID;
+            m_strFolderName = p_strFolderName;
+        }
 
         /// <summary>Copies the given folder into this one.</summary>
         public void Clone(Folder p_objFolder)
@@ -123,6 +167,7 @@ namespace TORTEZA.SysMessagingItems
             m_folderPath = p_objFolder.m_folderPath;
             m_strFolderName = p_objFolder.m_strFolderName;
             m_strMailboxName = p_objFolder.m_strMailboxName;
+            m_parentFolderID = p_objFolder.m_parentFolderID;
         }
     }
 
@@ -175,6 +220,10 @@ namespace TORTEZA.SysMessagingItems
                     ReminderPlaySound;
         public int FlagStatus, BodyFormat, _Reserved4, FlagIcon, InternetCodepage, RTFCompression, Sensitivity;
         public byte[] ByteArrHtmlBody;
+        public string MD5;
+
+        /// <summary>The mail's id; the readers set it under this name, the data source reads m_objMail_ID.</summary>
+        public MailID m_objMailID { get { return m_objMail_ID; } set { m_objMail_ID = value; } }
 
         public Mail()
         {
@@ -191,7 +240,7 @@ namespace TORTEZA.SysMessagingItems
     [Serializable]
     public partial class ContactItem : GenericMessageItem
     {
-        public ItemID Contact_ID = new ItemID();
+        public ContactID Contact_ID = new ContactID();
         public string VCardPath;
         public string FirstName;
 
@@ -217,7 +266,7 @@ namespace TORTEZA.SysMessagingItems
     [Serializable]
     public partial class DocumentItem : GenericMessageItem
     {
-        public ItemID Doc_ID = new ItemID();
+        public DocumentID Doc_ID = new DocumentID();
         public string FileName;
         public string FilePath;
 

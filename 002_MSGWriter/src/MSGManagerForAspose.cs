@@ -5,6 +5,7 @@ using TORTEZA.SysMessagingItems;
 using TORTEZA.Writer;
 using TORTEZA.Writer.SysWriterCommon;
 using System.Windows.Forms;
+using CreateParams = TORTEZA.Writer.CreateParams;
 
 namespace MSGWriter
 {
@@ -82,7 +83,7 @@ namespace MSGWriter
             bool lic_state = false;
             try
             {
-                lic_path = Application.StartupPath + "\\" + "unis000.dat";
+                lic_path = System.IO.Path.Combine(Application.StartupPath, "unis000.dat");
                 lic_state = fp.IsValidAsposeLicense(lic_path);
             }
             catch (Exception ex) 
@@ -374,7 +375,7 @@ namespace MSGWriter
                 {
 
                     ExportFileInfo m_objEptFileInfo = new ExportFileInfo();
-                    m_objEptFileInfo.OriginalFileName = p_objParams.DestinationFolderPath.TrimEnd('\\') + "\\" + p_objParams.DestinationFileNameWithoutExtension + MessageClass.FileExtension;
+                    m_objEptFileInfo.OriginalFileName = System.IO.Path.Combine(p_objParams.DestinationFolderPath, p_objParams.DestinationFileNameWithoutExtension + MessageClass.FileExtension);
                     m_objEptFileInfo.ChangedFileName = objItemInfo.SavedFilePath;
                     if (this.eOnLongPathToExport != null)
                         eOnLongPathToExport(m_objEptFileInfo);
@@ -402,6 +403,18 @@ namespace MSGWriter
         public override Guid GetWriterID()
         {
             return m_guid;
+        }
+
+        public override void Release()
+        {
+        }
+
+        /// <summary>
+        /// This function comes with the respective inheritance, it wont do any job
+        /// </summary>
+        public override bool AddFolderItems(Folder p_objFolder, GenericMessageItem[] p_objItems)
+        {
+            return false;
         }
 
         #endregion

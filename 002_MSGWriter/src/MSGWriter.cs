@@ -431,7 +431,7 @@ namespace MSGWriter
                     {
                         if (!string.IsNullOrEmpty(p_Params.DestinationFolderPath) && !string.IsNullOrEmpty(p_Params.DestinationFileNameWithoutExtension))
                         {
-                            strOriginalFilePath = p_Params.DestinationFolderPath.TrimEnd('\\') + "\\" + p_Params.DestinationFileNameWithoutExtension + MessageClass.FileExtension;
+                            strOriginalFilePath = System.IO.Path.Combine(p_Params.DestinationFolderPath, p_Params.DestinationFileNameWithoutExtension + MessageClass.FileExtension);
                         }
                     }
                     itemCreated = m_objMailToMSGConverter.SaveMail(p_Params, out strSavedFilePath,out blFileNameChanged, blDiskFullContinue);

@@ -242,7 +242,7 @@ namespace TORTEZA.MboxWriter
                 if (p_objFolder != null)
                 {
                     // Define the path we need to write at
-                    string strDataFilePath = m_DestinationFolder + "\\" + RemoveInvalidChar(p_objFolder.m_folderPath).TrimStart('\\');
+                    string strDataFilePath = Path.Combine(m_DestinationFolder, RemoveInvalidChar(p_objFolder.m_folderPath).TrimStart('\\'));
                     //Remove Invalid File Name Chars  
                     if (!string.IsNullOrEmpty(p_objFolder.m_strFolderName))
                     {
@@ -259,11 +259,11 @@ namespace TORTEZA.MboxWriter
                         if (!string.IsNullOrEmpty(p_objFolder.m_strFolderName))
                         {
                             p_objFolder.m_strFolderName = p_objFolder.m_strFolderName.Substring(0, 20);
-                            strDataFilePath = m_DestinationFolder + "\\CDTPL\\" + p_objFolder.m_strFolderName;
+                            strDataFilePath = Path.Combine(m_DestinationFolder, "CDTPL", p_objFolder.m_strFolderName);
                         }
                         else
                         {
-                            strDataFilePath = m_DestinationFolder + "\\CDTPL\\" + "LongPathMailStore";
+                            strDataFilePath = Path.Combine(m_DestinationFolder, "CDTPL", "LongPathMailStore");
                         }
                     }
 
@@ -356,7 +356,7 @@ namespace TORTEZA.MboxWriter
                         {
                             strArraySplit[cnt] = strArraySplit[cnt].Replace(oItem, '_');
                         }
-                        strTempString = strTempString + "\\" + strArraySplit[cnt];
+                        strTempString = Path.Combine(strTempString, strArraySplit[cnt]);
                     }
                 }
             }

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Collections;
 using System.IO;
 using TORTEZA;
-using TORTEZA.Methods;
 using TORTEZA.SysMessagingItems;
-using TORTEZA.GenericItems;
-using TORTEZA.SysMessagingItemsHelper;
 using TORTEZA.Writer;
 using System.Text;
 
@@ -34,7 +31,7 @@ namespace MSGWriter
                 objMethods = new Methods();
                 objMethods.eDriveFullInfo += new Methods.ExportDriveFullInfo(objMethods_eDriveFullInfo);
                 m_dictPropertyDetails = new Dictionary<string, PropertyDetails>();
-                m_dictPropertyDetails = objMethods.GetPropertyDetailsFromXMLFile(objMethods.getApplicationPath() + "\\XML\\" + MessageClass.CalendarPropertiesXmlFileName);
+                m_dictPropertyDetails = objMethods.GetPropertyDetailsFromXMLFile(Path.Combine(objMethods.getApplicationPath(), "XML", MessageClass.CalendarPropertiesXmlFileName));
             }
             catch (Exception ex)
             {
@@ -154,11 +151,11 @@ namespace MSGWriter
                     }
                     ObjParams.DestinationFileNameWithoutExtension = objMethods.RemoveInvalidCharsFromFileName(ObjParams.DestinationFileNameWithoutExtension);
                     Boolean blnIsShortPath = false;
-                    strSavedFilePath = objMethods.GetShortFilePathIfExceedsLongPath(ObjParams.ShortFolderPath, ObjParams.DestinationFolderPath.TrimEnd('\\') + "\\" + ObjParams.DestinationFileNameWithoutExtension + MessageClass.FileExtension, false, out blnIsShortPath);
+                    strSavedFilePath = objMethods.GetShortFilePathIfExceedsLongPath(ObjParams.ShortFolderPath, Path.Combine(ObjParams.DestinationFolderPath, ObjParams.DestinationFileNameWithoutExtension + MessageClass.FileExtension), false, out blnIsShortPath);
                     retValue = objMethods.ConvertEmlToMSG(strEmlFilePath, ref strSavedFilePath, m_DiskFullInfo);
                     SavedFilePath = strSavedFilePath;
                     FileNameChanged = blnIsShortPath;
-                    OriginalFilePath = ObjParams.DestinationFolderPath.TrimEnd('\\') + "\\" + ObjParams.DestinationFileNameWithoutExtension + MessageClass.FileExtension;
+                    OriginalFilePath = Path.Combine(ObjParams.DestinationFolderPath, ObjParams.DestinationFileNameWithoutExtension + MessageClass.FileExtension);
                 }
                 objMethods.DeleteFile(strEmlFilePath);
             }

@@ -106,7 +106,7 @@ namespace GoogleMailDownloaderDataSource
             try
             {
                 using (var client = new WebClient())
-                using (client.OpenRead("http://www.google.com"))
+                using (client.OpenRead(System.Configuration.ConfigurationManager.AppSettings["InternetCheckUri"] ?? "http://www.google.com"))
                 {
                     isAvailable = true;
                     return isAvailable;

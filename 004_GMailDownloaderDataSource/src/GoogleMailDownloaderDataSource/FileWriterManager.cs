@@ -707,6 +707,7 @@ namespace GoogleMailDownloaderDataSource
                         m_bRetVal = WriteEntryAsMBOX(ee);
                         break;
                     case OUTPUT_MAILSTORE_TYPE.PST:
+                    case OUTPUT_MAILSTORE_TYPE.PST_FILE:
                         m_bRetVal = WriteEntryAsPST(ee);
                         break;
                     case OUTPUT_MAILSTORE_TYPE.MSG:
@@ -1343,7 +1344,7 @@ namespace GoogleMailDownloaderDataSource
                         DestFileName = RemoveInvalidCharsFromFileName(DestFileName);
                     }
                 }
-                string newPath = ee.EML_WRITE_DESTINATION_PATH + DestFileName;
+                string newPath = Path.Combine(ee.EML_WRITE_DESTINATION_PATH, DestFileName.Trim('\\').Replace('\\', Path.DirectorySeparatorChar));
 
                 try
                 {

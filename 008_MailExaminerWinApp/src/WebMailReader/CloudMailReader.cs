@@ -245,7 +245,7 @@ namespace TORTEZA.WebMailReader
         /// <summary>
         /// Default KBPS
         /// </summary>
-        private const long DEFAULT_KBPS = 5120;
+        private long DEFAULT_KBPS = 5120;
 
         /// <summary>
         /// Default Percentage

@@ -69,7 +69,7 @@ namespace PSTWriter
                                 {
                                     if (sMessageItem == oDupProp.Value.ToString())
                                     {
-                                        Marshal.ReleaseComObject(oDupProp);
+                                        if (Marshal.IsComObject(oDupProp)) Marshal.ReleaseComObject(oDupProp);
                                         _bNoteExist = true;
                                         break;
                                     }
@@ -77,13 +77,13 @@ namespace PSTWriter
                                     {
                                         if (oDupProp != null)
                                         {
-                                            Marshal.ReleaseComObject(oDupProp);
+                                            if (Marshal.IsComObject(oDupProp)) Marshal.ReleaseComObject(oDupProp);
                                             oDupProp = null;
                                         }
                                     }
                                 }
                              }
-                            Marshal.ReleaseComObject(oDupItems);
+                            if (Marshal.IsComObject(oDupItems)) Marshal.ReleaseComObject(oDupItems);
                         }
                         //Email Existense Check 
 
@@ -239,9 +239,9 @@ namespace PSTWriter
 
                                                                         if (!String.IsNullOrEmpty(objAttachment.FileName))
                                                                         {
-                                                                            sTempAttachFile = @"Attach\" + objAttachment.FileName;
+                                                                            sTempAttachFile = Path.Combine("Attach", objAttachment.FileName);
                                                                         }
-                                                                        else { sTempAttachFile = @"Attach\no subject.eml"; }
+                                                                        else { sTempAttachFile = Path.Combine("Attach", "no subject.eml"); }
 
                                                                         if (!System.IO.Directory.Exists("Attach"))
                                                                         {
@@ -253,7 +253,7 @@ namespace PSTWriter
                                                                             File.WriteAllBytes(sTempAttachFile, objAttachment.AsArray);
                                                                         }
 
-                                                                        sSavePath = @"Attach\" + sSubject + ".msg";
+                                                                        sSavePath = Path.Combine("Attach", sSubject + ".msg");
 
                                                                         RDOMail oMailPST = null;
                                                                         oMailPST = (RDOMail)oNewFolder.Items.Add(rdoDefaultFolders.olFolderInbox);
@@ -311,7 +311,7 @@ namespace PSTWriter
 
                             }
 
-                            if (p_sysEmail.SenderName != "" && p_sysEmail.SenderEmailAddress != "")
+                            if (!String.IsNullOrEmpty(p_sysEmail.SenderName) && !String.IsNullOrEmpty(p_sysEmail.SenderEmailAddress))
                             {
                                 string sEntryID = "";
                                 if (!p_sysEmail.SenderName.Contains("@"))
@@ -383,22 +383,22 @@ namespace PSTWriter
             {
                 if (oDupItem != null)
                 {
-                    Marshal.ReleaseComObject(oDupItem);
+                    if (Marshal.IsComObject(oDupItem)) Marshal.ReleaseComObject(oDupItem);
                     oDupItem = null;
                 }
                 if (oDupItems != null)
                 {
-                    Marshal.ReleaseComObject(oDupItems);
+                    if (Marshal.IsComObject(oDupItems)) Marshal.ReleaseComObject(oDupItems);
                     oDupItems = null;
                 }
                 if (oDupMsgItem != null)
                 {
-                    Marshal.ReleaseComObject(oDupMsgItem);
+                    if (Marshal.IsComObject(oDupMsgItem)) Marshal.ReleaseComObject(oDupMsgItem);
                     oDupMsgItem = null;
                 }
                 if (oNewMsgItem != null)
                 {
-                    Marshal.ReleaseComObject(oNewMsgItem);
+                    if (Marshal.IsComObject(oNewMsgItem)) Marshal.ReleaseComObject(oNewMsgItem);
                     oNewMsgItem=null;
                 }
             }
@@ -792,8 +792,8 @@ namespace PSTWriter
 
                 m_RDOPstStoreDest.Save();
                 m_RDOSessionForDest.Logoff();
-                Marshal.ReleaseComObject(m_RDOPstStoreDest);
-                Marshal.ReleaseComObject(m_RDOSessionForDest);
+                if (Marshal.IsComObject(m_RDOPstStoreDest)) Marshal.ReleaseComObject(m_RDOPstStoreDest);
+                if (Marshal.IsComObject(m_RDOSessionForDest)) Marshal.ReleaseComObject(m_RDOSessionForDest);
                 if (m_RDOPstStoreDest != null)
                 {
                     m_RDOPstStoreDest = null;

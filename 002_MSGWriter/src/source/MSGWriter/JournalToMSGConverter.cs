@@ -8,14 +8,10 @@ using TORTEZA.SysMessagingItems;
 using MailBee.Outlook;
 using System.IO;
 using System.Xml.Serialization;
-using Message;
 using MailBee.Mime;
 using Aspose.Email;
 using System.Collections.Generic;
-using TORTEZA.MSGWriter;
 using Aspose.Email.Mime;
-using MessagingHelper;
-using XmlManager;
 
 namespace MSGWriter
 {
@@ -38,7 +34,7 @@ namespace MSGWriter
                 objMethods = new Methods();
                 objMethods.eDriveFullInfo += new Methods.ExportDriveFullInfo(objMethods_eDriveFullInfo);
                 m_dictPropertyDetails = new Dictionary<string, PropertyDetails>();
-                m_dictPropertyDetails = objMethods.GetPropertyDetailsFromXMLFile(objMethods.getApplicationPath() + @"\" + @"XML\" + MessageClass.JournalPropertiesXmlFileName);
+                m_dictPropertyDetails = objMethods.GetPropertyDetailsFromXMLFile(Path.Combine(objMethods.getApplicationPath(), "XML", MessageClass.JournalPropertiesXmlFileName));
             }
             catch (Exception er)
             {

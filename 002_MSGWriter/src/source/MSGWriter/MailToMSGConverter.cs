@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 
-using Message;
 using TORTEZA.Writer;
 using log4net;
 using MailBee.Outlook;
@@ -9,13 +8,9 @@ using MailBee.Mime;
 using System.IO;
 using TORTEZA.SysMessagingItems;
 using Aspose.Email;
-using MessagingHelper;
-using XmlManager;
-using ExceptionHelper;
 using Aspose.Email.Mime;
 using Itenso.Rtf.Converter.Html;
 using Itenso.Rtf.Interpreter;
-using TORTEZA.MSGWriter;
 
 namespace MSGWriter
 {
@@ -112,7 +107,7 @@ namespace MSGWriter
                     MessageClass.DEMO_HTML_TEXT = ObjParams.demoLimitationDetails.HTMLDEMOTEXT;
                     MessageClass.IsDemoVersion = ObjParams.demoLimitationDetails.IS_DEMO_VERSION;
                 }
-                strFilePath = ObjParams.DestinationFolderPath.TrimEnd('\\') + @"\" + ObjParams.DestinationFileNameWithoutExtension + MessageClass.FileExtension;
+                strFilePath = Path.Combine(ObjParams.DestinationFolderPath, ObjParams.DestinationFileNameWithoutExtension + MessageClass.FileExtension);
 
                 OriginalPath = strFilePath;
 
@@ -344,7 +339,7 @@ namespace MSGWriter
                     MessageClass.DEMO_HTML_TEXT = ObjParams.demoLimitationDetails.HTMLDEMOTEXT;
                     MessageClass.IsDemoVersion = ObjParams.demoLimitationDetails.IS_DEMO_VERSION;
                 }
-                strFilePath = ObjParams.DestinationFolderPath.TrimEnd('\\') + @"\" + ObjParams.DestinationFileNameWithoutExtension + MessageClass.FileExtension;
+                strFilePath = Path.Combine(ObjParams.DestinationFolderPath, ObjParams.DestinationFileNameWithoutExtension + MessageClass.FileExtension);
 
                 strFilePath = objMethods.GetShortFilePathIfExceedsLongPath(ObjParams.ShortFolderPath, strFilePath, false, out blnFileNameChanged);
 

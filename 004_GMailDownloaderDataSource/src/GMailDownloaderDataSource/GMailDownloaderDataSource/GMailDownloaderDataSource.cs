@@ -140,13 +140,13 @@ namespace GoogleMailDownloaderDataSource
                 }
                 f_objCreateCloudParams.m_strDestinationPath = f_TempFolderPath;
 
-                string f_StrSerializeFolderPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\CDTPLDAT";
+                string f_StrSerializeFolderPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "CDTPLDAT");
 
                 if (!Directory.Exists(f_StrSerializeFolderPath))
                 {
                     Directory.CreateDirectory(f_StrSerializeFolderPath);
                 }
-                m_StrSerializePath = f_StrSerializeFolderPath + "\\" + Guid.NewGuid().ToString() + ".dat";
+                m_StrSerializePath = Path.Combine(f_StrSerializeFolderPath, Guid.NewGuid().ToString() + ".dat");
                 f_objCreateCloudParams.m_strDeSerialiseFilePath = m_StrSerializePath;
 
                 string m_IPCguid = "{01B5D572-D8B6-4ae0-95A2-01AA812F54B4}";
@@ -633,15 +633,15 @@ namespace GoogleMailDownloaderDataSource
             CreateParam f_objCreateParams = new CreateParam();
             CreateCloudParams f_objCreateCloudParams = new CreateCloudParams();
 
-            string strTempFolderPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\TORTEZATemp";
+            string strTempFolderPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "TORTEZATemp");
             if (!Directory.Exists(strTempFolderPath))
             {
                 Directory.CreateDirectory(strTempFolderPath);
             }
             TORTEZA.MailExaminerCommon.ThrottleOptions[] objThrottleInfoArray = null;
 
-            f_objCreateCloudParams.HostName = "imap.gmail.com";
-            f_objCreateCloudParams.PortNumber = 993;
+            f_objCreateCloudParams.HostName = System.Configuration.ConfigurationManager.AppSettings["GoogleImapHost"] ?? "imap.gmail.com";
+            f_objCreateCloudParams.PortNumber = Convert.ToInt32(System.Configuration.ConfigurationManager.AppSettings["GoogleImapPort"] ?? "993");
             f_objCreateCloudParams.m_strDestinationPath = strTempFolderPath;
             f_objCreateCloudParams.UserName = m_objClassSourceCredentials.STR_USER_NAME;
             f_objCreateCloudParams.Password = m_objClassSourceCredentials.STR_USER_PASSWORD;
@@ -716,14 +716,14 @@ namespace GoogleMailDownloaderDataSource
                 try
                 {
                     string DLLPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\WebMailReader.dll";
-                    string f_StrSerializeFolderPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\CDTPLDAT";
+                    string f_StrSerializeFolderPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "CDTPLDAT");
 
                     if (!Directory.Exists(f_StrSerializeFolderPath))
                     {
                         Directory.CreateDirectory(f_StrSerializeFolderPath);
                     }
 
-                    m_StrSerializePath = f_StrSerializeFolderPath + "\\" + Guid.NewGuid().ToString() + ".dat";
+                    m_StrSerializePath = Path.Combine(f_StrSerializeFolderPath, Guid.NewGuid().ToString() + ".dat");
 
                     m_Reader2Obj = CreateReaderObject(f_objArrayCreateParams);
 

@@ -529,16 +529,16 @@ namespace GoogleMailDownloaderDataSource
                 m_UserName = p_strUserName;
                 m_DestiPath = m_DestiPath.TrimEnd('\\');
 
-                m_strDestinationFolderPathWithUser = m_DestiPath + "\\" + m_UserName;
+                m_strDestinationFolderPathWithUser = Path.Combine(m_DestiPath, m_UserName);
                 if (m_objClassDownLoadOptions.IsOauthCredential)
-                    m_strDestinationFolderPathWithUser = m_DestiPath + "\\" + m_UserName;
+                    m_strDestinationFolderPathWithUser = Path.Combine(m_DestiPath, m_UserName);
                 if (!Directory.Exists(m_strDestinationFolderPathWithUser))
                 {
                     Directory.CreateDirectory(m_strDestinationFolderPathWithUser);
                 }
 
                 string sTempDir;
-                sTempDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Temp\\";
+                sTempDir = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Temp");
                 if (!Directory.Exists(sTempDir))
                     Directory.CreateDirectory(sTempDir);
 
@@ -554,24 +554,24 @@ namespace GoogleMailDownloaderDataSource
                             Directory.CreateDirectory(m_strDestinationFolderPathWithUser);
                         if (p_OUTPUT_MAILSTORE_TYPE.Equals(OUTPUT_MAILSTORE_TYPE.PST))
                         {
-                            strFileNameWithPath = m_strDestinationFolderPathWithUser + "\\" + p_strUserName + "." + p_OUTPUT_MAILSTORE_TYPE.ToString().ToLower();
+                            strFileNameWithPath = Path.Combine(m_strDestinationFolderPathWithUser, p_strUserName + "." + p_OUTPUT_MAILSTORE_TYPE.ToString().ToLower());
                         }
                     }
                     if (p_OUTPUT_MAILSTORE_TYPE.Equals(OUTPUT_MAILSTORE_TYPE.PST) && m_objClassDownLoadOptions.IsOauthCredential)
                     {
-                        strFileNameWithPath = m_strDestinationFolderPathWithUser + "\\" + m_strDomain + "\\" + p_strUserName + "." + p_OUTPUT_MAILSTORE_TYPE.ToString().ToLower();
+                        strFileNameWithPath = Path.Combine(m_strDestinationFolderPathWithUser, m_strDomain, p_strUserName + "." + p_OUTPUT_MAILSTORE_TYPE.ToString().ToLower());
                     }
                     if (p_OUTPUT_MAILSTORE_TYPE.Equals(OUTPUT_MAILSTORE_TYPE.MAILBOX) && m_objClassDownLoadOptions.IsOauthCredential)
                     {
-                        strFileNameWithPath = m_DestiPath + "\\" + m_strDomain + "\\" + p_strUserName + "." + p_OUTPUT_MAILSTORE_TYPE.ToString().ToLower();
+                        strFileNameWithPath = Path.Combine(m_DestiPath, m_strDomain, p_strUserName + "." + p_OUTPUT_MAILSTORE_TYPE.ToString().ToLower());
                     }
                     if (p_OUTPUT_MAILSTORE_TYPE.Equals(OUTPUT_MAILSTORE_TYPE.MAILBOX) && !m_objClassDownLoadOptions.IsOauthCredential)
                     {
-                        strFileNameWithPath = m_DestiPath + "\\" + p_strUserName + "\\" + p_strUserName + "." + p_OUTPUT_MAILSTORE_TYPE.ToString().ToLower();
+                        strFileNameWithPath = Path.Combine(m_DestiPath, p_strUserName, p_strUserName + "." + p_OUTPUT_MAILSTORE_TYPE.ToString().ToLower());
                     }
 
                     if (p_OUTPUT_MAILSTORE_TYPE.Equals(OUTPUT_MAILSTORE_TYPE.MBOX))
-                        strFileNameWithPath = m_DestiPath + "\\" + p_strUserName;
+                        strFileNameWithPath = Path.Combine(m_strDestinationFolderPathWithUser, p_strUserName + "." + p_OUTPUT_MAILSTORE_TYPE.ToString().ToLower());
 
 
                     strFileNameWithPath = getFileName(strFileNameWithPath);
@@ -613,7 +613,7 @@ namespace GoogleMailDownloaderDataSource
             try
             {
                 string strEMLExt = "." + m_objClassDownLoadOptions.EMLFORMAT.ToString();
-                m_strDestinationFolderPathWithUser = m_DestiPath + "\\" + m_UserName;
+                m_strDestinationFolderPathWithUser = Path.Combine(m_DestiPath, m_UserName);
                 if (!Directory.Exists(m_strDestinationFolderPathWithUser))
                 {
                     Directory.CreateDirectory(m_strDestinationFolderPathWithUser);

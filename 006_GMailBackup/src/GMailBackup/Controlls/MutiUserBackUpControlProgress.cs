@@ -445,7 +445,7 @@ namespace GMailBackup.Controlls
                     m_HTReaderIdNObj.Add(m_strUserName, l_objDataSourceReader);
 
                     m_objFileParam.m_objSourceCredentials = m_objSorceCredentials;
-                    m_objDownLoadOptionHolder.DESTINATION_FOLDER_WITH_USER = m_DestinationFolder + "\\" + m_strUserName;
+                    m_objDownLoadOptionHolder.DESTINATION_FOLDER_WITH_USER = Path.Combine(m_DestinationFolder, m_strUserName);
                     m_objFileParam.m_objGMailDownLoadOptions = m_objDownLoadOptionHolder;
 
                     m_objFileParam.m_getOnlyFirstLevel = true;
@@ -484,7 +484,7 @@ namespace GMailBackup.Controlls
                 System.IO.TextWriter tw = null;
                 String DestinationFolderPath = null;
 
-                DestinationFolderPath = m_DestinationFolderPath + "\\MailSkipError.csv";
+                DestinationFolderPath = Path.Combine(m_DestinationFolderPath, "MailSkipError.csv");
 
                 if (File.Exists(DestinationFolderPath) == false)
                 {

@@ -8,12 +8,9 @@ using System.IO;
 using TORTEZA.Reader.Reader2.ICloudReader;
 using TORTEZA.SysMessagingItems;
 using TORTEZA.MessagingHelper;
-using TORTEZA.Reader.Reader2.CloudMoving;
-using TORTEZA.Reader.ProgrammableOptions;
 using TORTEZA.MailExaminerCommon;
 using TORTEZA.Reader;
 using Logger;
-using TORTEZA.MessagingMimeHelper;
 using Chilkat;
 
 namespace TORTEZA.WebMailReader
@@ -389,7 +386,7 @@ namespace TORTEZA.WebMailReader
 
 
 
-                                if (v != null && success == true && currentmail != null && objResParams.isMailProper && objResParams.result == true)
+                                if (mailFound != null && success == true && currentmail != null && objResParams.isMailProper && objResParams.result == true)
                                 {
                                     MailEntry entry = new MailEntry();
                                     entry.Mail_Uid = responderID;
@@ -405,7 +402,7 @@ namespace TORTEZA.WebMailReader
                                             break;
                                         }
 
-                                    if (v != null)
+                                    if (mailFound != null)
                                     {
                                         m_DemoMailCount++;
                                         if (m_IsDemo)
@@ -415,7 +412,7 @@ namespace TORTEZA.WebMailReader
                                                 break;
                                             }
 
-                                        v(currentmail);
+                                        mailFound(currentmail);
 
                                     }
 

@@ -21,12 +21,12 @@ namespace TORTEZA.WebMailReader
       [MethodImpl(MethodImplOptions.NoInlining)]
       add
       {
-        this.r += value;
+        this.folderItemsCompletion += value;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       remove
       {
-        this.r -= value;
+        this.folderItemsCompletion -= value;
       }
     }
 
@@ -35,12 +35,12 @@ namespace TORTEZA.WebMailReader
       [MethodImpl(MethodImplOptions.NoInlining)]
       add
       {
-        this.t += value;
+        this.attachmentFound += value;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       remove
       {
-        this.t -= value;
+        this.attachmentFound -= value;
       }
     }
 
@@ -49,12 +49,12 @@ namespace TORTEZA.WebMailReader
       [MethodImpl(MethodImplOptions.NoInlining)]
       add
       {
-        this.u += value;
+        this.folderFound += value;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       remove
       {
-        this.u -= value;
+        this.folderFound -= value;
       }
     }
 
@@ -63,12 +63,12 @@ namespace TORTEZA.WebMailReader
       [MethodImpl(MethodImplOptions.NoInlining)]
       add
       {
-        this.v += value;
+        this.mailFound += value;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       remove
       {
-        this.v -= value;
+        this.mailFound -= value;
       }
     }
 
@@ -77,12 +77,12 @@ namespace TORTEZA.WebMailReader
       [MethodImpl(MethodImplOptions.NoInlining)]
       add
       {
-        this.w += value;
+        this.mailboxFound += value;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       remove
       {
-        this.w -= value;
+        this.mailboxFound -= value;
       }
     }
 
@@ -91,12 +91,12 @@ namespace TORTEZA.WebMailReader
       [MethodImpl(MethodImplOptions.NoInlining)]
       add
       {
-        this.x += value;
+        this.updatePercentage += value;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       remove
       {
-        this.x -= value;
+        this.updatePercentage -= value;
       }
     }
 
@@ -147,12 +147,12 @@ namespace TORTEZA.WebMailReader
       [MethodImpl(MethodImplOptions.NoInlining)]
       add
       {
-        this.y += value;
+        this.documentFound += value;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       remove
       {
-        this.y -= value;
+        this.documentFound -= value;
       }
     }
 
@@ -161,12 +161,12 @@ namespace TORTEZA.WebMailReader
       [MethodImpl(MethodImplOptions.NoInlining)]
       add
       {
-        this.z += value;
+        this.contactEntry += value;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       remove
       {
-        this.z -= value;
+        this.contactEntry -= value;
       }
     }
 
@@ -175,12 +175,12 @@ namespace TORTEZA.WebMailReader
       [MethodImpl(MethodImplOptions.NoInlining)]
       add
       {
-        this.aa += value;
+        this.calendarEntry += value;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       remove
       {
-        this.aa -= value;
+        this.calendarEntry -= value;
       }
     }
 
@@ -189,12 +189,12 @@ namespace TORTEZA.WebMailReader
       [MethodImpl(MethodImplOptions.NoInlining)]
       add
       {
-        this.ab += value;
+        this.documentDownload += value;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       remove
       {
-        this.ab -= value;
+        this.documentDownload -= value;
       }
     }
 
@@ -203,12 +203,12 @@ namespace TORTEZA.WebMailReader
       [MethodImpl(MethodImplOptions.NoInlining)]
       add
       {
-        this.ac += value;
+        this.documentFailure += value;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       remove
       {
-        this.ac -= value;
+        this.documentFailure -= value;
       }
     }
 
@@ -217,12 +217,12 @@ namespace TORTEZA.WebMailReader
       [MethodImpl(MethodImplOptions.NoInlining)]
       add
       {
-        this.ad += value;
+        this.networkFailure += value;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       remove
       {
-        this.ad -= value;
+        this.networkFailure -= value;
       }
     }
 
@@ -231,12 +231,12 @@ namespace TORTEZA.WebMailReader
       [MethodImpl(MethodImplOptions.NoInlining)]
       add
       {
-        this.ae += value;
+        this.mailboxCompletion += value;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       remove
       {
-        this.ae -= value;
+        this.mailboxCompletion -= value;
       }
     }
 
@@ -245,12 +245,12 @@ namespace TORTEZA.WebMailReader
       [MethodImpl(MethodImplOptions.NoInlining)]
       add
       {
-        this.af += value;
+        this.itemDownloadError += value;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       remove
       {
-        this.af -= value;
+        this.itemDownloadError -= value;
       }
     }
 
@@ -259,12 +259,12 @@ namespace TORTEZA.WebMailReader
       [MethodImpl(MethodImplOptions.NoInlining)]
       add
       {
-        this.ag += value;
+        this.setLastErrorCode += value;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       remove
       {
-        this.ag -= value;
+        this.setLastErrorCode -= value;
       }
     }
 
@@ -279,12 +279,12 @@ namespace TORTEZA.WebMailReader
       [MethodImpl(MethodImplOptions.NoInlining)]
       add
       {
-        this.ah += value;
+        this.networkFailureAlert += value;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
       remove
       {
-        this.ah -= value;
+        this.networkFailureAlert -= value;
       }
     }
 

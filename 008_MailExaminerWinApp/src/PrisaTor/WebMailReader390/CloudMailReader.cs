@@ -20,38 +20,38 @@ namespace TORTEZA.WebMailReader
     {
         public event CalendarFound eventCalendarFound
         {
-            add { k += value; }
-            remove { k -= value; }
+            add { calendarFound += value; }
+            remove { calendarFound -= value; }
         }
 
         public event ContactFound eventContactFound
         {
-            add { l += value; }
-            remove { l -= value; }
+            add { contactFound += value; }
+            remove { contactFound -= value; }
         }
 
         public event DistributionListFound eventDistListFound
         {
-            add { m += value; }
-            remove { m -= value; }
+            add { distributionListFound += value; }
+            remove { distributionListFound -= value; }
         }
 
         public event JournalFound eventJournalFound
         {
-            add { n += value; }
-            remove { n -= value; }
+            add { journalFound += value; }
+            remove { journalFound -= value; }
         }
 
         public event NoteFound eventNoteFound
         {
-            add { p += value; }
-            remove { p -= value; }
+            add { noteFound += value; }
+            remove { noteFound -= value; }
         }
 
         public event TaskFound eventTaskFound
         {
-            add { q += value; }
-            remove { q -= value; }
+            add { taskFound += value; }
+            remove { taskFound -= value; }
         }
 
        [OnDeserialized]
@@ -147,8 +147,8 @@ namespace TORTEZA.WebMailReader
             foreach (string f_strKey in m_folderList.Keys)
             {
                 f_uiCounter++;
-                if (m_folderList[f_strKey] != null && u != null)
-                    u(m_folderList[f_strKey].foder);
+                if (m_folderList[f_strKey] != null && folderFound != null)
+                    folderFound(m_folderList[f_strKey].foder);
             }
 
             return f_uiCounter;
@@ -159,8 +159,8 @@ namespace TORTEZA.WebMailReader
             uint f_uiCounter = 0;
 
             f_uiCounter++;
-            if (w != null)
-                w(m_objMailbox);
+            if (mailboxFound != null)
+                mailboxFound(m_objMailbox);
             return f_uiCounter;
 
 
@@ -215,9 +215,9 @@ namespace TORTEZA.WebMailReader
 
                 f_objAttachment = GetAttachment(f_objAttachmentID);
 
-                if (t != null && f_objAttachment != null)
+                if (attachmentFound != null && f_objAttachment != null)
                 {
-                    t(f_objAttachment);
+                    attachmentFound(f_objAttachment);
                     f_uiCounter++;
                 }
             }
@@ -252,10 +252,10 @@ namespace TORTEZA.WebMailReader
 
                 ProcessMAIL(null, f_objMailID);
 
-                if (v != null && mail != null && !m_bStopProcess)
+                if (mailFound != null && mail != null && !m_bStopProcess)
                 {
                     f_uiCounter++;
-                    v(mail);
+                    mailFound(mail);
                 }
             }
             if (m_bPauseProcess)
@@ -406,7 +406,7 @@ namespace TORTEZA.WebMailReader
         {
             try
             {
-                System.Net.IPHostEntry hostEntry = System.Net.Dns.GetHostEntry(@"www.google.com");
+                System.Net.IPHostEntry hostEntry = System.Net.Dns.GetHostEntry(new Uri(System.Configuration.ConfigurationManager.AppSettings["InternetCheckUri"] ?? "http://www.google.com").Host);
                 m_bInternetConnection = true;
                 return true;
             }

@@ -24,8 +24,8 @@ namespace TORTEZA.WebMailReader
             {
                 if (p_ErrorCode == 0) this.LastErrorCode = ErrorCode_Messages.Gmail_IMAPUploadLimitReached;
 
-                if (this.eve_CheckForConnection != null)
-                    this.eve_CheckForConnection(p_ErrorCode);
+                if (this.setLastErrorCode != null)
+                    this.setLastErrorCode(p_ErrorCode);
             }
             catch (Exception ex)
             {
@@ -90,7 +90,7 @@ namespace TORTEZA.WebMailReader
                         return true;
                     }
 
-                if (this.eveFindMail != null) this.eveFindMail(p_objMail);
+                if (this.mailFound != null) this.mailFound(p_objMail);
 
                 m_DemoMailCount++;
 
@@ -418,12 +418,12 @@ namespace TORTEZA.WebMailReader
                         Mail l_objMail = this.ProcessMail(EmlFileName, p_strFolderPath, p_objMailID, true, null, m_downLoadParams.DownloadOnlyHeaders,
                              l_objMailExaminer, out _ProcessSuccess, _Params.isMailProper, uid);
 
-                        if (eveFindMail != null && _ProcessSuccess != false && null != l_objMail && !m_bStopProcess && _Params.isMailProper && _Params.result)
+                        if (mailFound != null && _ProcessSuccess != false && null != l_objMail && !m_bStopProcess && _Params.isMailProper && _Params.result)
                         {
                             m_objLogFile.LogInformation(CLASS_NAME + " ProcessMail Raise mail event.");
-                            lock (this.eveFindMail = eveFindMail)
+                            lock (this.mailFound = mailFound)
                             {
-                                this.eveFindMail(l_objMail);
+                                this.mailFound(l_objMail);
                             }
                             m_objLogFile.LogInformation(CLASS_NAME + " ProcessMail Out of mail event.");
 

@@ -6,7 +6,6 @@ namespace PSTWriter
     using TORTEZA.SysMessagingItems;
     using Redemption;
     using System.Diagnostics;
-    using IWriter;
     using Logger;
     using System.Runtime.CompilerServices;
     using System.Windows.Forms;

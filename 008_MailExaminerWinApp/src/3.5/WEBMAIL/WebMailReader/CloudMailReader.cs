@@ -10,12 +10,11 @@ using System.Runtime.CompilerServices;
 using System.Security.Cryptography.X509Certificates;
 
 using TORTEZA.MailExaminerCommon;
-using TORTEZA.Logger;
+using Logger;
 using TORTEZA.SysMessagingItems;
 using TORTEZA.MessagingHelper;
 using TORTEZA.Reader;
 using TORTEZA.Reader.Reader2.ICloudReader;
-using TORTEZA.SysMessagingItems.EAS;
 
 namespace TORTEZA.WebMailReader
 {
@@ -486,9 +485,9 @@ namespace TORTEZA.WebMailReader
                             _objMailId = null;
                             _objMailId = MailID.GetMailIDObject(uid);
                             _objMail = ProcessMAIL(p_objGetParams, _objMailId);
-                            if (_objMail != null && v != null)
+                            if (_objMail != null && mailFound != null)
                             {
-                                v(_objMail);
+                                mailFound(_objMail);
                                 itemCount++;
                             }
                         }
@@ -517,8 +516,8 @@ namespace TORTEZA.WebMailReader
             {
                 if (LastErrorCode == ErrorCode_Messages.DownloadCompleted)
                 {
-                    if (r != null)
-                        r(objFolderCompletion);
+                    if (folderItemsCompletion != null)
+                        folderItemsCompletion(objFolderCompletion);
                     if (!m_downLoadParams.IsDeleteTheServerMails)
                         if (m_folderList[p_objFolderIds.m_strFolderID].MailList != null)
                             m_folderList[p_objFolderIds.m_strFolderID].MailList.Clear();
@@ -529,8 +528,8 @@ namespace TORTEZA.WebMailReader
             {
                 if (LastErrorCode == ErrorCode_Messages.DownloadCompleted)
                 {
-                    if (r != null)
-                        r(objFolderCompletion);
+                    if (folderItemsCompletion != null)
+                        folderItemsCompletion(objFolderCompletion);
                 }
             }
             return itemCount;
@@ -773,10 +772,10 @@ namespace TORTEZA.WebMailReader
                     break;
                 }
                 _objMail = ProcessMAIL(p_objGetParams, mailId);
-                if (v != null && _objMail != null)
+                if (mailFound != null && _objMail != null)
                 {
                     itemCount++;
-                    v(_objMail);
+                    mailFound(_objMail);
                 }
             }
             if (m_bPauseProcess)

@@ -374,7 +374,7 @@ namespace TORTEZA.WebMailReader
             {
                 LastErrorCode = ErrorCode_Messages.ProcessStopped;
             }
-            else if (t != null) t(p_obj);
+            else if (attachmentFound != null) attachmentFound(p_obj);
             
         }
         #endregion
@@ -525,9 +525,9 @@ namespace TORTEZA.WebMailReader
                 else
                     m_folderList.Add(currntFolderId.m_strFolderID, fdrContainEntry);
 
-                if (u != null && !m_bStopProcess)
+                if (folderFound != null && !m_bStopProcess)
                 {
-                    u(folderObj);
+                    folderFound(folderObj);
                 }
 
             }
@@ -709,9 +709,9 @@ namespace TORTEZA.WebMailReader
             //Custom callback to handle certificate specific errors like "authentication failure"
             try
             {
-                if (ai == null)
-                    ai = aj;
-                ServicePointManager.ServerCertificateValidationCallback = (RemoteCertificateValidationCallback)ai;
+                if (Callback == null)
+                    Callback = ValidateServerCertificate;
+                ServicePointManager.ServerCertificateValidationCallback = (RemoteCertificateValidationCallback)Callback;
                 //Identify the server for secure connection......
                 m_objLogFile.LogInformation(CLASS_NAME + "  --AuthenticateASClient-- In AuthenticateASClient method.");
                 if (m_bStopProcess)
@@ -809,8 +809,8 @@ namespace TORTEZA.WebMailReader
                             if (value == 1)
                                 LastErrorCode = ErrorCode_Messages.InternetNotAvailable;
 
-                            if (ag != null)
-                                ag(value);
+                            if (setLastErrorCode != null)
+                                setLastErrorCode(value);
 
                             Thread.Sleep(10000);//sleep for 10 sec
 
@@ -822,8 +822,8 @@ namespace TORTEZA.WebMailReader
                                 if (value == 0)
                                     LastErrorCode = ErrorCode_Messages.NoError;
 
-                                if (ag != null)
-                                    ag(value);
+                                if (setLastErrorCode != null)
+                                    setLastErrorCode(value);
 
                                 break;
                             }

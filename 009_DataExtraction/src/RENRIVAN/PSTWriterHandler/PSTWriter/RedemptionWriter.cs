@@ -42,7 +42,7 @@ namespace PSTWriter
                 Directory.CreateDirectory("Attachments");
             }
 
-            strEmbddedMsgPath = "Attachments" + "\\" + strEmbddedMsgPath + ".msg";
+            strEmbddedMsgPath = Path.Combine("Attachments", strEmbddedMsgPath + ".msg");
             Redemption.RDOMail rdoMail = null;
             Redemption.RDOContactItem rdoCont = null;
             Redemption.RDOAppointmentItem rdoAppt = null;
@@ -376,25 +376,25 @@ namespace PSTWriter
                     File.Delete(strEmbddedMsgPath);
                 }
                 if (rdoMessage != null)
-                    Marshal.ReleaseComObject(rdoMessage);
+                    if (Marshal.IsComObject(rdoMessage)) Marshal.ReleaseComObject(rdoMessage);
                 rdoMessage = null;
                 if (rdoContMessage != null)
-                    Marshal.ReleaseComObject(rdoContMessage);
+                    if (Marshal.IsComObject(rdoContMessage)) Marshal.ReleaseComObject(rdoContMessage);
                 rdoContMessage = null;
                 if (rdoApptMessage != null)
-                    Marshal.ReleaseComObject(rdoApptMessage);
+                    if (Marshal.IsComObject(rdoApptMessage)) Marshal.ReleaseComObject(rdoApptMessage);
                 rdoApptMessage = null;
                 if (rdoNoteMessage != null)
-                    Marshal.ReleaseComObject(rdoNoteMessage);
+                    if (Marshal.IsComObject(rdoNoteMessage)) Marshal.ReleaseComObject(rdoNoteMessage);
                 rdoNoteMessage = null;
                 if (rdoTaskMessage != null)
-                    Marshal.ReleaseComObject(rdoTaskMessage);
+                    if (Marshal.IsComObject(rdoTaskMessage)) Marshal.ReleaseComObject(rdoTaskMessage);
                 rdoTaskMessage = null;
                 if (rdoJrnlMessage != null)
-                    Marshal.ReleaseComObject(rdoJrnlMessage);
+                    if (Marshal.IsComObject(rdoJrnlMessage)) Marshal.ReleaseComObject(rdoJrnlMessage);
                 rdoJrnlMessage = null;
                 if (rdoDistLstMessage != null)
-                    Marshal.ReleaseComObject(rdoDistLstMessage);
+                    if (Marshal.IsComObject(rdoDistLstMessage)) Marshal.ReleaseComObject(rdoDistLstMessage);
                 rdoDistLstMessage = null;
              // * START CODE SNIPPET -- INV-04-11-09-Release5.8 -- 24/10/12
             rdoFolder = null;

@@ -52,7 +52,9 @@ namespace TORTEZA.Writer.SysWriterCommon
         PST_ASPOSE_WRITER,
         PST_REDEMPTION_WRITER,
         MSG_ASPOSE_WRITER,
-        MSG_MAILB_WRITER
+        MSG_MAILB_WRITER,
+        Aspose = MSG_ASPOSE_WRITER,
+        None = PST_ASPOSE_WRITER // the value of a CreateWriterParams whose caller chose no sub type
     }
     #endregion
 

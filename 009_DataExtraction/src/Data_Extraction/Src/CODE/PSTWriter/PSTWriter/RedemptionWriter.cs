@@ -10,7 +10,6 @@ using System.Runtime.CompilerServices;
 
 using TORTEZA.SysMessagingItems;
 using Logger;
-using SysWriterCommon;
 
 using System.Windows.Forms;
 using System.Diagnostics;
@@ -490,7 +489,7 @@ namespace PSTWriter
                         {
                             if (RdoAttachment != null)
                             {
-                                Marshal.ReleaseComObject(RdoAttachment);
+                                if (Marshal.IsComObject(RdoAttachment)) Marshal.ReleaseComObject(RdoAttachment);
                             }
                             RdoAttachment = null;
 
@@ -687,7 +686,7 @@ namespace PSTWriter
                 }
                 if (!String.IsNullOrEmpty(p_EmailItemObj.RTFBody))
                 {
-                    if (p_EmailItemObj.RTFBody.Length > 3)
+                    if (p_EmailItemObj.RTFBody.Length > 4)
                     {
                         if (!(p_EmailItemObj.RTFBody[0] == '{' && p_EmailItemObj.RTFBody[1] == '\\' && p_EmailItemObj.RTFBody[2] == 'r' && p_EmailItemObj.RTFBody[3] == 't' && p_EmailItemObj.RTFBody[4] == 'f'))
                         {
