@@ -52,11 +52,17 @@ namespace Redemption.Storage
             }
         }
 
+        /// <summary>The first address of an Outlook address list ("a@b.com;" or "a@b.com;c@d.com").</summary>
+        private static string FirstAddress(string addresses)
+        {
+            return (addresses ?? string.Empty).Split(';')[0].Trim();
+        }
+
         /// <summary>The item as an Outlook .msg.</summary>
         internal static byte[] Build(RDOMail item)
         {
-            Sender sender = new Sender(item.SenderEmailAddress ?? string.Empty, item.SenderName ?? string.Empty);
-            string representingAddress = string.IsNullOrEmpty(item.SentOnBehalfOfEmailAddress) ? item.SenderEmailAddress : item.SentOnBehalfOfEmailAddress;
+            Sender sender = new Sender(FirstAddress(item.SenderEmailAddress), item.SenderName ?? string.Empty);
+            string representingAddress = FirstAddress(string.IsNullOrEmpty(item.SentOnBehalfOfEmailAddress) ? item.SenderEmailAddress : item.SentOnBehalfOfEmailAddress);
             string representingName = string.IsNullOrEmpty(item.SentOnBehalfOfName) ? item.SenderName : item.SentOnBehalfOfName;
             Representing representing = new Representing(representingAddress ?? string.Empty, representingName ?? string.Empty);
 

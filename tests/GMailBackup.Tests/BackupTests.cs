@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Specialized;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using DataSourceCommon;
+using GMailBackup.Controlls;
+using MimeKit;
+using Xunit;
+
+namespace GMailBackup.Tests
+{
+    /// <summary>Password backups as the progress grid runs them, against the stand-in server.</summary>
+    [Collection("Stand-in server")]
+    public class BackupTests : IDisposable
+    {
+        private readonly StandInServer m_objServer;
+        private readonly string m_strDestination = Path.Combine(Path.GetTempPath(), "backup-" + Guid.NewGuid().ToString("N"));
+
+        public BackupTests(StandInServer p_objServer)
+        {
+            m_objServer = p_objServer;
+            Directory.CreateDirectory(m_strDestination);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(m_strDestination, true);
+        }
+
+        /// <summary>Runs the progress grid as FrmMain.LoadMultiUserProgressDetails starts it (the demo) and returns the grid's rows.</summary>
+        internal static DataGridViewRow[] RunBackup(ListDictionary p_objUsers, OUTPUT_MAILSTORE_TYPE p_enumFormat, string p_strDestination, bool p_bDeleteAfterDownload = false,
+                                                     DateTime? p_dtFrom = null, DateTime? p_dtTo = null, System.Collections.ArrayList p_objIncludeFolders = null)
+        {
+            ClsGMailDownLoadOptions objOptions = new ClsGMailDownLoadOptions(true, false, false, false, false, p_enumFormat, p_strDestination,
+                p_dtFrom ?? DateTime.MinValue, p_dtTo ?? DateTime.MinValue, p_bDeleteAfterDownload, "1", Path.Combine(p_strDestination, "TempFolder"), null,
+                p_objIncludeFolders != null, p_objIncludeFolders);
+            MutiUserBackUpControlProgress objProgress = new MutiUserBackUpControlProgress(objOptions, p_objUsers, true) { Dock = DockStyle.Fill };
+            bool bCompleted = false;
+            objProgress.OnAllUsersCompleted += (count, table) => bCompleted = true;
+            using (Form objForm = new Form())
+            {
+                objForm.Controls.Add(objProgress);
+                objForm.Show();
+                objProgress.StartMultiUserBackUpBackUp();
+                DateTime dtEnd = DateTime.Now.AddSeconds(90);
+                while (!bCompleted && DateTime.Now < dtEnd)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
+                Application.DoEvents();
+                Assert.True(bCompleted, "the backup did not complete");
+                DataGridView objGrid = (DataGridView)objProgress.Controls.Find("sysUserNameGridView", true).Single();
+                return objGrid.Rows.Cast<DataGridViewRow>().ToArray();
+            }
+        }
+
+        [Fact]
+        public void OneAccountIsBackedUpAsEmlInItsLabelFolders()
+        {
+            DataGridViewRow[] objRows = RunBackup(new ListDictionary { { "ann@example.com", "annpass" } }, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination);
+
+            string strUser = Path.Combine(m_strDestination, "ann@example.com");
+            Assert.Equal("4", objRows.Single().Cells[1].Value.ToString());
+            Assert.True(File.Exists(Path.Combine(strUser, "INBOX", "Hello AnnPrinoVex.eml")));
+            Assert.True(File.Exists(Path.Combine(strUser, "[Gmail]", "Sent Mail", "Re_ LunchPrinoVex.eml")) || File.Exists(Path.Combine(strUser, "[Gmail]", "Sent Mail", "Re: LunchPrinoVex.eml")));
+            Assert.True(File.Exists(Path.Combine(strUser, "Work", "Project planPrinoVex.eml")));
+            MimeMessage objReport = MimeMessage.Load(Path.Combine(strUser, "INBOX", "Report attachedPrinoVex.eml"));
+            Assert.Equal("report.txt", objReport.Attachments.OfType<MimePart>().Single().FileName);
+            Assert.Equal("carol@PrinoVex.com", objReport.From.Mailboxes.Single().Address);
+        }
+
+        [Fact]
+        public void CsvOfTwoAccountsIsBackedUpAsMbox()
+        {
+            string strCsv = Path.Combine(m_strDestination, "users.csv");
+            File.WriteAllText(strCsv, "ann@example.com,annpass\nbob@example.com,bobpass\n");
+            ListDictionary objUsers = null;
+            CreateMultiUserProfie objProfile = new CreateMultiUserProfie("", "@", "", false, null, null);
+            objProfile.OnUpdateDictionary += d => objUsers = d;
+            objProfile.GetAllUserFromCSVFile(strCsv);
+            objProfile.Controls.OfType<Panel>().SelectMany(p => p.Controls.OfType<Button>()).Single(b => b.Text == "Next").PerformClick();
+
+            DataGridViewRow[] objRows = RunBackup(objUsers, OUTPUT_MAILSTORE_TYPE.MBOX, m_strDestination);
+
+            Assert.Equal(new[] { "4", "1" }, objRows.Select(r => r.Cells[1].Value.ToString()).ToArray());
+            string[] strAnnInbox = File.ReadAllLines(Path.Combine(m_strDestination, "ann@example.com", "INBOX", "INBOX.mbox"));
+            Assert.Equal(2, strAnnInbox.Count(l => l.StartsWith("From ")));
+            Assert.Contains("Subject: Hello AnnPrinoVex", strAnnInbox);
+            Assert.Contains("Subject: Hi BobPrinoVex", File.ReadAllLines(Path.Combine(m_strDestination, "bob@example.com", "INBOX", "INBOX.mbox")));
+        }
+
+        private static MimeMessage ReadMsg(string p_strMsgPath)
+        {
+            string strEml = p_strMsgPath + ".eml";
+            MsgKit.Converter.ConvertMsgToEml(p_strMsgPath, strEml);
+            return MimeMessage.Load(strEml);
+        }
+
+        [Fact]
+        public void OneAccountIsBackedUpAsMsgFiles()
+        {
+            DataGridViewRow[] objRows = RunBackup(new ListDictionary { { "ann@example.com", "annpass" } }, OUTPUT_MAILSTORE_TYPE.MSG, m_strDestination);
+
+            Assert.Equal("4", objRows.Single().Cells[1].Value.ToString());
+            MimeMessage objMail = ReadMsg(Path.Combine(m_strDestination, "ann@example.com", "INBOX", "Hello AnnPrinoVex.msg"));
+            Assert.Equal("Hello AnnPrinoVex", objMail.Subject);
+            Assert.Equal("bob@PrinoVex.com", objMail.From.Mailboxes.Single().Address);
+            Assert.Contains("Body of Hello Ann.", objMail.TextBody);
+            Assert.True(File.Exists(Path.Combine(m_strDestination, "ann@example.com", "Work", "Project planPrinoVex.msg")));
+        }
+
+        [Fact]
+        public void OneAccountIsBackedUpIntoThePstStore()
+        {
+            DataGridViewRow[] objRows = RunBackup(new ListDictionary { { "ann@example.com", "annpass" } }, OUTPUT_MAILSTORE_TYPE.PST, m_strDestination);
+
+            Assert.Equal("4", objRows.Single().Cells[1].Value.ToString());
+            string strStore = Path.Combine(m_strDestination, "ann@example.com", "ann@example.com.pst");
+            Assert.True(File.Exists(strStore));
+            MimeMessage objMail = ReadMsg(Path.Combine(strStore + ".d", "ann@example.com", "Work", "Project planPrinoVex.msg"));
+            Assert.Equal("Project planPrinoVex", objMail.Subject);
+            Assert.Contains("Body of Project plan.", objMail.TextBody);
+        }
+
+        [Fact]
+        public void WrongPasswordIsReportedAsWrongCredentials()
+        {
+            DataGridViewRow[] objRows = RunBackup(new ListDictionary { { "ann@example.com", "not-the-password" } }, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination);
+
+            Assert.Equal("Wrong Credentials", objRows.Single().Cells[5].Value.ToString());
+            Assert.Equal("0", objRows.Single().Cells[1].Value.ToString());
+        }
+    }
+}
