@@ -80,6 +80,7 @@ namespace TORTEZA.MailExaminerCommon
         public string ServiceAccountEmail;
         public string ServiceAccountP12Pass;
         public byte[] ServiceAccountP12Key;
+        public string DocID, DocVersionID, MessageID, UserEmailAddress, ReaderId, FolderId;
     }
 
     /// <summary>The demo's limits per user.</summary>
@@ -105,6 +106,29 @@ namespace TORTEZA.MailExaminerCommon
     [Serializable]
     public class AttachFilterOptions
     {
+    }
+
+    /// <summary>What a reader is created with.</summary>
+    [Serializable]
+    public class CreateParam
+    {
+        public string m_strDestinationPath;
+        public string m_strDeSerialiseFilePath;
+        public string UserName;
+        public bool m_IsDemoVersion;
+    }
+
+    /// <summary>What a cloud reader is created with: the server, the account and its temp folder.</summary>
+    [Serializable]
+    public class CreateCloudParams : CreateParam
+    {
+        public string HostName;
+        public int PortNumber;
+        public string Password;
+        public string ConsumerKey;
+        public string ConsumerSecretKey;
+        public bool UseImpersonation;
+        public int PauseReadingCount, ResumeReadingCount, UserThreadCount;
     }
 
     /// <summary>What a reader's scan reads.</summary>

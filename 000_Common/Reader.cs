@@ -24,27 +24,6 @@ namespace TORTEZA.Reader
         public uint m_uiFolderItemsCnt;
     }
 
-    /// <summary>What a reader is created with.</summary>
-    [Serializable]
-    public class CreateParam
-    {
-        public string m_strDestinationPath;
-        public string m_strDeSerialiseFilePath;
-        public string UserName;
-        public bool m_IsDemoVersion;
-    }
-
-    /// <summary>What a cloud reader is created with: the server, the account and its temp folder.</summary>
-    [Serializable]
-    public class CreateCloudParams : CreateParam
-    {
-        public string HostName;
-        public int PortNumber;
-        public string Password;
-        public string ConsumerKey;
-        public string ConsumerSecretKey;
-    }
-
     /// <summary>Asks a reader to stop one user's download.</summary>
     public class ClsStopProcessParams
     {
@@ -131,7 +110,15 @@ namespace TORTEZA.Reader.Reader2.ICloudReader
         SoftwareDemoExpired = DemoReach,
         LicenseExpired = DemoReach,
         IMAPNotEnabled = 7,
-        Gmail_IMAPUploadLimitReached = 8
+        Gmail_IMAPUploadLimitReached = 8,
+        ERR_UNKNOWN_ERROR = Undefined,
+        ERR_NETWORK_NOT_AVAILABLE = NetworkNotAvaliable,
+        NET_CONNECTION_NOT_AVAILABLE = NetworkNotAvaliable,
+        ERR_NO_ERROR = DownloadCompleted,
+        ERR_SERVER_NOT_CONNECTED = ServerConnectionDissconnected,
+        ERR_INVALID_CREDENTIAL = IncorrectUserNamePwd,
+        GRANT_ACCESS_DENIED = IncorrectUserNamePwd,
+        ERR_FORCEFULLY_STOPPED = DownloadingStopExplicitly
     }
 
     /// <summary>One user's mailbox is done.</summary>

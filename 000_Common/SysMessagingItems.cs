@@ -83,6 +83,18 @@ namespace TORTEZA.SysMessagingItems
         {
             m_FolderType = p_FolderType;
         }
+
+        /// <summary>The folder's id with its reader's and mailbox's, one text that GetFolderObject reads back.</summary>
+        public string GetUniqueFolderID()
+        {
+            return m_objMailboxId.m_strReaderID + "|" + m_objMailboxId.m_strMailboxID + "|" + m_strFolderID + "|" + (int)m_FolderType;
+        }
+
+        public static FolderID GetFolderObject(string p_strUniqueFolderID)
+        {
+            string[] strParts = p_strUniqueFolderID.Split('|');
+            return new FolderID(strParts[0], strParts[1], strParts[2], (FolderType)int.Parse(strParts[3]));
+        }
     }
 
     /// <summary>The identity of an item: its folder and its own id.</summary>
@@ -147,6 +159,7 @@ namespace TORTEZA.SysMessagingItems
         public string m_strFolderName;
         public string m_strMailboxName;
         public string m_parentFolderID;
+        public bool m_isSystemFolder;
 
         public Folder() { }
 
@@ -199,6 +212,13 @@ namespace TORTEZA.SysMessagingItems
         public bool UnRead;
 
         public string Subject { get; set; }
+
+        /// <summary>Lets go of the item's attachments and properties once it is written.</summary>
+        public void Dispose()
+        {
+            Attachments.Clear();
+            m_objCustomPropertiesHash.Clear();
+        }
     }
 
     /// <summary>A mail: its .eml, its folder and the properties the writers map.</summary>
@@ -221,6 +241,8 @@ namespace TORTEZA.SysMessagingItems
         public int FlagStatus, BodyFormat, _Reserved4, FlagIcon, InternetCodepage, RTFCompression, Sensitivity;
         public byte[] ByteArrHtmlBody;
         public string MD5;
+        public string EntryID;
+        public object ExtraMailProperties;
 
         /// <summary>The mail's id; the readers set it under this name, the data source reads m_objMail_ID.</summary>
         public MailID m_objMailID { get { return m_objMail_ID; } set { m_objMail_ID = value; } }

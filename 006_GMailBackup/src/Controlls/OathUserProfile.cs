@@ -212,7 +212,7 @@ namespace GMailBackup.Controlls
                     ClientSecret = Constants.ClientSecret
                 };
 
-                string User = Application.StartupPath + @"\GoogleApiAuth\DomainUser\" + p_strAdminID;
+                string User = Path.Combine(Application.StartupPath, "GoogleApiAuth", "DomainUser", p_strAdminID);
                 FileDataStore store = new FileDataStore(User, true);
 
                 credential = GoogleWebAuthorizationBroker.AuthorizeAsync(clientsecret,

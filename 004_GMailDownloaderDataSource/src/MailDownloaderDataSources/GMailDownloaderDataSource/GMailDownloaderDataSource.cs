@@ -559,11 +559,12 @@ namespace GoogleMailDownloaderDataSource
                     }
                     if (p_OUTPUT_MAILSTORE_TYPE.Equals(OUTPUT_MAILSTORE_TYPE.PST) && m_objClassDownLoadOptions.IsOauthCredential)
                     {
-                        strFileNameWithPath = Path.Combine(m_strDestinationFolderPathWithUser, m_strDomain, p_strUserName + "." + p_OUTPUT_MAILSTORE_TYPE.ToString().ToLower());
+                        strFileNameWithPath = Path.Combine(m_strDestinationFolderPathWithUser, m_objClassSourceCredentials.Domain, p_strUserName + "." + p_OUTPUT_MAILSTORE_TYPE.ToString().ToLower());
+                        Directory.CreateDirectory(Path.GetDirectoryName(strFileNameWithPath));
                     }
                     if (p_OUTPUT_MAILSTORE_TYPE.Equals(OUTPUT_MAILSTORE_TYPE.MAILBOX) && m_objClassDownLoadOptions.IsOauthCredential)
                     {
-                        strFileNameWithPath = Path.Combine(m_DestiPath, m_strDomain, p_strUserName + "." + p_OUTPUT_MAILSTORE_TYPE.ToString().ToLower());
+                        strFileNameWithPath = Path.Combine(m_DestiPath, m_objClassSourceCredentials.Domain, p_strUserName + "." + p_OUTPUT_MAILSTORE_TYPE.ToString().ToLower());
                     }
                     if (p_OUTPUT_MAILSTORE_TYPE.Equals(OUTPUT_MAILSTORE_TYPE.MAILBOX) && !m_objClassDownLoadOptions.IsOauthCredential)
                     {

@@ -22,6 +22,7 @@ using TORTEZA.SysMessagingItems;
 using System.Threading;
 using Google.Apis.Services;
 using TORTEZA.Reader.Reader2;
+using ICloudReader = TORTEZA.Reader.Reader2.ICloudReader;
 using System.Net.NetworkInformation;
 using Google.Contacts;
 using Google.GData.Contacts;
@@ -32,7 +33,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 
 namespace PrinoVex.GoogleReader
 {
-    internal class ProcessMails
+    internal partial class ProcessMailBox
     {
         /// <summary>
         /// Callbacks raised while reading
@@ -214,7 +215,7 @@ namespace PrinoVex.GoogleReader
         /// Constructor to initialize CloudSession
         /// </summary>
         /// <param name="p_CloudParmsObj">CloudSessionParams Objec</param>
-        internal ProcessMails(TORTEZA.MailExaminerCommon.CreateCloudParams p_CloudParmsObj)
+        internal ProcessMailBox(TORTEZA.MailExaminerCommon.CreateCloudParams p_CloudParmsObj)
         {
             m_objLogFile.LogDebug("-----In  ProcessMails");
             if (null != p_CloudParmsObj)
@@ -757,7 +758,7 @@ namespace PrinoVex.GoogleReader
                 X509Certificate2 certificate = new X509Certificate2(p_oDownloadParams.POCParamObject.ServiceAccountP12Key, p_oDownloadParams.POCParamObject.ServiceAccountP12Pass, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable);
 
                 ServiceAccountCredential credential = new ServiceAccountCredential(
-                   new ServiceAccountCredential.Initializer(p_oDownloadParams.POCParamObject.ServiceAccountEmail)
+                   new ServiceAccountCredential.Initializer(p_oDownloadParams.POCParamObject.ServiceAccountEmail, MessageClass.TokenServerUrl)
                    {
                        User = p_oDownloadParams.UserList[0].ToString(),
                        Scopes = new[] { "https://mail.google.com/" }
@@ -945,7 +946,7 @@ namespace PrinoVex.GoogleReader
                 try
                 {
                     credential = new ServiceAccountCredential(
-                    new ServiceAccountCredential.Initializer(p12kAccountEmail)
+                    new ServiceAccountCredential.Initializer(p12kAccountEmail, MessageClass.TokenServerUrl)
                     {
                         User = p_user,
                         Scopes = new[] { "https://mail.google.com/" }

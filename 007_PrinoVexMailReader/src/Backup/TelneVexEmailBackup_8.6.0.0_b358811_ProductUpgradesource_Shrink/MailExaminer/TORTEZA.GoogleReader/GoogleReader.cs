@@ -56,7 +56,7 @@ using log4net;
 namespace PrinoVex.GoogleReader
 {
     #region Code
-    public class GoogleReader : ICloudReader, IReader2, IReader
+    public partial class GoogleReader : ICloudReader, IReader2, IReader
     {
         public long m_DownloadSize = 0;
         private static ExceptionLogger m_objLogFile = new ExceptionLogger("");

@@ -1,0 +1,156 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Text;
+using Google.Apis.Auth.OAuth2.Responses;
+using Google.Apis.Util.Store;
+using System.Windows.Forms;
+using DataSourceCommon;
+using GMailBackup.Controlls;
+using MimeKit;
+using Xunit;
+
+namespace GMailBackup.Tests
+{
+    /// <summary>A domain backup with a service account (Import By OAuth), as FrmMain joins it, against the stand-in server.</summary>
+    [Collection("Stand-in server")]
+    public class OAuthBackupTests : IDisposable
+    {
+        private readonly string m_strDestination = Path.Combine(Path.GetTempPath(), "oauth-" + Guid.NewGuid().ToString("N"));
+
+        public OAuthBackupTests(StandInServer p_objServer)
+        {
+            Directory.CreateDirectory(m_strDestination);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(m_strDestination, true);
+        }
+
+        /// <summary>A service account's .p12 key (made with openssl, in the form Mono reads) and its admin data.</summary>
+        private AdminData MakeAdminData(string p_strCsv)
+        {
+            string strKey = Path.Combine(m_strDestination, "key.pem"), strP12 = Path.Combine(m_strDestination, "service.p12");
+            Run("req -x509 -newkey rsa:2048 -nodes -days 2 -subj /CN=backup -keyout \"" + strKey + "\" -out \"" + strKey + ".crt\"");
+            Run("pkcs12 -export -in \"" + strKey + ".crt\" -inkey \"" + strKey + "\" -out \"" + strP12 + "\" -passout pass:notasecret -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1");
+            return new AdminData
+            {
+                csvFilepath = p_strCsv, ProjectName = "backup", serviceEmailID = "backup@backup.iam.gserviceaccount.com", p12key = "notasecret",
+                p12FileBytes = BitConverter.ToString(File.ReadAllBytes(strP12)).Replace("-", "")
+            };
+        }
+
+        private static void Run(string p_strArguments)
+        {
+            using (Process objProcess = Process.Start(new ProcessStartInfo("openssl", p_strArguments) { UseShellExecute = false, RedirectStandardError = true }))
+            {
+                objProcess.StandardError.ReadToEnd();
+                objProcess.WaitForExit();
+                Assert.Equal(0, objProcess.ExitCode);
+            }
+        }
+
+        /// <summary>Runs the progress grid as FrmMain.LoadMultiUserProgressDetails starts it for Import By OAuth (the demo).</summary>
+        private DataGridViewRow[] RunBackup(ArrayList p_objUsers, AdminData p_objAdminData, OUTPUT_MAILSTORE_TYPE p_enumFormat)
+        {
+            ClsGMailDownLoadOptions objOptions = new ClsGMailDownLoadOptions(true, false, false, false, false, p_enumFormat, m_strDestination,
+                DateTime.MinValue, DateTime.MinValue, false, "1", Path.Combine(m_strDestination, "TempFolder"), null, false, null);
+            objOptions.IsOauthCredential = true;
+            MutiUserBackUpControlProgress objProgress = new MutiUserBackUpControlProgress(objOptions, p_objUsers, null, null, "example.com", "ann", null, true) { Dock = DockStyle.Fill };
+            bool bCompleted = false;
+            objProgress.OnAllUsersCompleted += (count, table) => bCompleted = true;
+            using (Form objForm = new Form())
+            {
+                objForm.Controls.Add(objProgress);
+                objForm.Show();
+                objProgress.m_AdminData = p_objAdminData;
+                objProgress.StartMultiUserBackUpBackUp();
+                DateTime dtEnd = DateTime.Now.AddSeconds(90);
+                while (!bCompleted && DateTime.Now < dtEnd)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
+                Application.DoEvents();
+                Assert.True(bCompleted, "the backup did not complete");
+                return ((DataGridView)objProgress.Controls.Find("sysUserNameGridView", true).Single()).Rows.Cast<DataGridViewRow>().ToArray();
+            }
+        }
+
+        [Fact]
+        public void DomainUserIsBackedUpAsEmlThroughTheGmailApi()
+        {
+            DataGridViewRow[] objRows = RunBackup(new ArrayList { "ann@example.com" }, MakeAdminData(null), OUTPUT_MAILSTORE_TYPE.EML);
+
+            string strUser = Path.Combine(m_strDestination, "ann@example.com");
+            Assert.Equal("4", objRows.Single().Cells[1].Value.ToString());
+            Assert.True(File.Exists(Path.Combine(strUser, "INBOX", "Hello AnnPrinoVex.eml")));
+            Assert.True(File.Exists(Path.Combine(strUser, "Work", "Project planPrinoVex.eml")));
+            MimeMessage objReport = MimeMessage.Load(Path.Combine(strUser, "INBOX", "Report attachedPrinoVex.eml"));
+            Assert.Equal("report.txt", objReport.Attachments.OfType<MimePart>().Single().FileName);
+        }
+    
+        /// <summary>
+        /// The admin's sign-in as the browser would leave it: a token of the stand-in server's sign-in, stored where the
+        /// broker's data store (GoogleApiAuth/DomainUser/&lt;admin&gt;) reads it.
+        /// </summary>
+        private static void StoreAdminToken(string p_strAdmin)
+        {
+            using (WebClient objClient = new WebClient())
+            {
+                string strAnswer = Encoding.UTF8.GetString(objClient.UploadValues(System.Configuration.ConfigurationManager.AppSettings["GoogleTokenUri"],
+                    new System.Collections.Specialized.NameValueCollection { { "grant_type", "refresh_token" }, { "refresh_token", "1//stand-in-" + p_strAdmin } }));
+                TokenResponse objToken = Newtonsoft.Json.JsonConvert.DeserializeObject<TokenResponse>(strAnswer);
+                objToken.RefreshToken = "1//stand-in-" + p_strAdmin;
+                objToken.IssuedUtc = DateTime.UtcNow;
+                new FileDataStore(Path.Combine(Application.StartupPath, "GoogleApiAuth", "DomainUser", p_strAdmin), true).StoreAsync(p_strAdmin, objToken).Wait();
+            }
+        }
+
+        [Fact]
+        public void CsvUsersAreCheckedInTheDirectoryAndTheKnownOneIsBackedUpIntoPst()
+        {
+            string strCsv = Path.Combine(m_strDestination, "users.csv");
+            File.WriteAllText(strCsv, "ann@example.com\nnobody@example.com\n");
+            StoreAdminToken("bob@example.com");
+            OathUserProfile objProfile = new OathUserProfile(MakeAdminData(strCsv)) { m_strAdminID = "bob@example.com" };
+            ArrayList objUsers = null;
+            AdminData objAdminData = null;
+            objProfile.OnUpdateList += (users, admin) => { objUsers = users; objAdminData = admin; };
+            List<string> objAlerts = new List<string>();
+            using (Timer objTimer = new Timer { Interval = 200 })
+            {
+                objTimer.Tick += (s, e) =>
+                {
+                    foreach (Form objAlert in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
+                    {
+                        objAlerts.Add((string)objAlert.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(objAlert));
+                        objAlert.Close();
+                    }
+                };
+                objTimer.Start();
+                objProfile.GetFromOath();
+                DateTime dtEnd = DateTime.Now.AddSeconds(30);
+                while (objAlerts.Count == 0 && DateTime.Now < dtEnd)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
+            }
+            objProfile.ProcessOnNextButtonClick();
+
+            Assert.Equal(new[] { "ann@example.com" }, objUsers.Cast<string>().ToArray());
+            Assert.Contains("invalid user ID", objAlerts.Single());
+            DataGridViewRow[] objRows = RunBackup(objUsers, objAdminData, OUTPUT_MAILSTORE_TYPE.PST);
+            Assert.Equal("4", objRows.Single().Cells[1].Value.ToString());
+            string strStore = Path.Combine(m_strDestination, "ann@example.com", "example.com", "ann@example.com.pst");
+            Assert.True(File.Exists(strStore));
+            Assert.True(Directory.GetFiles(strStore + ".d", "Project planPrinoVex.msg", SearchOption.AllDirectories).Any());
+        }
+    }
+}
