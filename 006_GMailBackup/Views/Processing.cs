@@ -28,5 +28,17 @@ namespace GMailBackup
             Controls.Add(new ProgressBar { Style = ProgressBarStyle.Marquee, Location = new Point(15, 42), Size = new Size(295, 18) });
             Controls.Add(btnClose);
         }
+
+        /// <summary>
+        /// OathUserProfile disposes this window from within its own dialog loop; Mono then ends the loop but leaves the
+        /// main window disabled, so while the loop runs the window is closed and left to be disposed later.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (Modal)
+                Close();
+            else
+                base.Dispose(disposing);
+        }
     }
 }

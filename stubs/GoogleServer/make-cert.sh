@@ -3,6 +3,8 @@
 # 127.0.0.1 and localhost, signed by that CA, written as certs/server.pfx (empty password) which the server loads; then
 # puts the CA into Mono's trust store with cert-sync (Mono's SslStream only accepts certificates that chain to it).
 # cert-sync makes the store equal to the list it is given, so it gets the system's CA bundle plus this CA.
+# The CA name holds its time of making: cert-sync keys certificates by their name, so a CA made on another run
+# under the same name would keep this one out.
 # As root it writes the machine store, otherwise the user's. Existing files are kept; run with --new to remake them.
 set -euo pipefail
 dir="$(cd "$(dirname "$0")" && pwd)/certs"
@@ -18,7 +20,7 @@ fi
 
 if [ ! -f ca.key ] || [ ! -f ca.crt ]; then
     openssl req -x509 -newkey rsa:2048 -nodes -sha256 -days 3650 -keyout ca.key -out ca.crt \
-        -subj "/CN=GMailBackup Google stand-in CA" \
+        -subj "/CN=GMailBackup Google stand-in CA $(date +%s)" \
         -addext "basicConstraints=critical,CA:TRUE" -addext "keyUsage=critical,keyCertSign,cRLSign" 2>/dev/null
     rm -f server.crt server.pfx
 fi
