@@ -6,6 +6,10 @@ using System.Linq;
 using System.Windows.Forms;
 using DataSourceCommon;
 using GMailBackup.Controlls;
+using System.Net;
+using System.Text;
+using Google.Apis.Auth.OAuth2.Responses;
+using Google.Apis.Util.Store;
 using MimeKit;
 using Xunit;
 
@@ -31,9 +35,9 @@ namespace GMailBackup.Tests
 
         /// <summary>Runs the progress grid as FrmMain.LoadMultiUserProgressDetails starts it (the demo) and returns the grid's rows.</summary>
         internal static DataGridViewRow[] RunBackup(ListDictionary p_objUsers, OUTPUT_MAILSTORE_TYPE p_enumFormat, string p_strDestination, bool p_bDeleteAfterDownload = false,
-                                                     DateTime? p_dtFrom = null, DateTime? p_dtTo = null, System.Collections.ArrayList p_objIncludeFolders = null)
+                                                     DateTime? p_dtFrom = null, DateTime? p_dtTo = null, System.Collections.ArrayList p_objIncludeFolders = null, bool p_bOthers = false)
         {
-            ClsGMailDownLoadOptions objOptions = new ClsGMailDownLoadOptions(true, false, false, false, false, p_enumFormat, p_strDestination,
+            ClsGMailDownLoadOptions objOptions = new ClsGMailDownLoadOptions(true, p_bOthers, p_bOthers, p_bOthers, false, p_enumFormat, p_strDestination,
                 p_dtFrom ?? DateTime.MinValue, p_dtTo ?? DateTime.MinValue, p_bDeleteAfterDownload, "1", Path.Combine(p_strDestination, "TempFolder"), null,
                 p_objIncludeFolders != null, p_objIncludeFolders);
             MutiUserBackUpControlProgress objProgress = new MutiUserBackUpControlProgress(objOptions, p_objUsers, true) { Dock = DockStyle.Fill };
@@ -132,6 +136,49 @@ namespace GMailBackup.Tests
 
             Assert.Equal("Wrong Credentials", objRows.Single().Cells[5].Value.ToString());
             Assert.Equal("0", objRows.Single().Cells[1].Value.ToString());
+        }
+
+        [Fact]
+        public void ContactsCalendarAndDocumentsGoWithTheMailsIntoThePstStore()
+        {
+            string strUser = Path.Combine(m_objServer.DataFolder, "ann@example.com");
+            Directory.CreateDirectory(Path.Combine(strUser, "contacts"));
+            Directory.CreateDirectory(Path.Combine(strUser, "calendar"));
+            Directory.CreateDirectory(Path.Combine(strUser, "drive"));
+            File.WriteAllText(Path.Combine(strUser, "contacts", "friends.vcf"), "BEGIN:VCARD\r\nVERSION:3.0\r\nFN:Carol Cole\r\nN:Cole;Carol;;;\r\nEMAIL:carol@example.com\r\nEND:VCARD\r\n"
+                + "BEGIN:VCARD\r\nVERSION:3.0\r\nFN:Dave Dunn\r\nN:Dunn;Dave;;;\r\nEMAIL:dave@example.com\r\nEND:VCARD\r\n");
+            File.WriteAllText(Path.Combine(strUser, "calendar", "primary.ics"), "BEGIN:VCALENDAR\r\nVERSION:2.0\r\nPRODID:-//test//EN\r\n"
+                + "BEGIN:VEVENT\r\nUID:e1@example.com\r\nDTSTART:20260310T100000Z\r\nDTEND:20260310T110000Z\r\nSUMMARY:Standup\r\nORGANIZER:mailto:ann@example.com\r\nEND:VEVENT\r\n"
+                + "BEGIN:VEVENT\r\nUID:e2@example.com\r\nDTSTART:20260312T100000Z\r\nDTEND:20260312T120000Z\r\nSUMMARY:Review\r\nORGANIZER:mailto:ann@example.com\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n");
+            File.WriteAllText(Path.Combine(strUser, "drive", "notes.txt"), "some notes");
+            // The user's Google sign-in as the browser would leave it (README, "Signing in").
+            string strAuth = Path.Combine(Application.StartupPath, "GoogleApiAuth");
+            Directory.CreateDirectory(strAuth);
+            File.WriteAllText(Path.Combine(strAuth, "client_secret.json"), "{\"installed\":{\"client_id\":\"stand-in\",\"client_secret\":\"stand-in\"}}");
+            using (WebClient objClient = new WebClient())
+            {
+                TokenResponse objToken = Newtonsoft.Json.JsonConvert.DeserializeObject<TokenResponse>(Encoding.UTF8.GetString(objClient.UploadValues(
+                    System.Configuration.ConfigurationManager.AppSettings["GoogleTokenUri"], new NameValueCollection { { "grant_type", "refresh_token" }, { "refresh_token", "1//stand-in-ann@example.com" } })));
+                objToken.RefreshToken = "1//stand-in-ann@example.com";
+                objToken.IssuedUtc = DateTime.UtcNow;
+                new FileDataStore(Path.Combine(strAuth, "ann"), true).StoreAsync("ann@example.com", objToken).Wait();
+            }
+            try
+            {
+                DataGridViewRow[] objRows = RunBackup(new ListDictionary { { "ann@example.com", "annpass" } }, OUTPUT_MAILSTORE_TYPE.PST, m_strDestination, p_bOthers: true);
+
+                Assert.Equal(new[] { "4", "1", "2" }, objRows.Single().Cells.Cast<DataGridViewCell>().Skip(1).Take(3).Select(c => c.Value.ToString()).ToArray());
+                string strStore = Path.Combine(m_strDestination, "ann@example.com", "ann@example.com.pst.d");
+                Assert.Equal(new[] { "carol@example.com.msg", "dave@example.com.msg" }, Directory.GetFiles(Path.Combine(strStore, "Contacts"), "*.msg").Select(Path.GetFileName).OrderBy(f => f).ToArray());
+                Assert.NotEmpty(Directory.GetFiles(Path.Combine(strStore, "Calendar", "ann@example.com"), "*.msg"));
+                Assert.Equal("some notes", File.ReadAllText(Path.Combine(m_strDestination, "ann@example.com", "Documents", "notes.txt")));
+            }
+            finally
+            {
+                Directory.Delete(Path.Combine(strUser, "contacts"), true);
+                Directory.Delete(Path.Combine(strUser, "calendar"), true);
+                Directory.Delete(Path.Combine(strUser, "drive"), true);
+            }
         }
     }
 }

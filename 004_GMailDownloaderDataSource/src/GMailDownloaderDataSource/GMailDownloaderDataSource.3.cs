@@ -6,6 +6,7 @@ using System.Threading;
 using System.Windows.Forms;
 using DataSourceCommon;
 using Google.Apis.Auth.OAuth2;
+using Google.Apis.Auth.OAuth2.Flows;
 using Google.Apis.Calendar.v3;
 using Google.Apis.Drive.v2;
 using Google.Apis.Services;
@@ -68,10 +69,16 @@ namespace GoogleMailDownloaderDataSource
                 }
                 string strAuthFolder = Path.Combine(Application.StartupPath, "GoogleApiAuth");
                 string strUserFolder = Path.Combine(strAuthFolder, p_strUserName.Substring(0, p_strUserName.LastIndexOf('@')));
+                // The broker's sign-in, with its token address from the GoogleTokenUri setting (else Google's own).
                 using (FileStream oFileStream = new FileStream(Path.Combine(strAuthFolder, "client_secret.json"), FileMode.Open, FileAccess.Read))
                 {
-                    m_UserCredentials = GoogleWebAuthorizationBroker.AuthorizeAsync(GoogleClientSecrets.FromStream(oFileStream).Secrets, _Scopes,
-                                        p_strUserName, CancellationToken.None, new FileDataStore(strUserFolder, true)).Result;
+                    AuthorizationCodeFlow.Initializer objInitializer = new AuthorizationCodeFlow.Initializer(GoogleAuthConsts.OidcAuthorizationUrl,
+                        System.Configuration.ConfigurationManager.AppSettings["GoogleTokenUri"] ?? GoogleAuthConsts.OidcTokenUrl)
+                    {
+                        ClientSecrets = GoogleClientSecrets.FromStream(oFileStream).Secrets, Scopes = _Scopes, DataStore = new FileDataStore(strUserFolder, true)
+                    };
+                    m_UserCredentials = new AuthorizationCodeInstalledApp(new AuthorizationCodeFlow(objInitializer), new LocalServerCodeReceiver())
+                                        .AuthorizeAsync(p_strUserName, CancellationToken.None).Result;
                 }
                 return m_UserCredentials != null && m_UserCredentials.RefreshTokenAsync(CancellationToken.None).Result;
             }

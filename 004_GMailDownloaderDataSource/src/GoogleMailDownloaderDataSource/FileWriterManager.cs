@@ -587,6 +587,7 @@ namespace GoogleMailDownloaderDataSource
                 contactItemFolder.m_FolderType = FolderType.Contacts;
                 contactItemFolder.m_folderPath = "Contacts";
                 contactItemFolder.m_strFolderName = "Contacts";
+                contactItemFolder.m_strMailboxName = m_strFileName;
 
                 foreach (char invalidPath in m_InvalidCharSet)
                 {

@@ -202,7 +202,7 @@ namespace GoogleMailDownloaderDataSource
 
                                                         if (p_IsPST)
                                                         {
-                                                            File.Delete(objWriteCalendarEntry.m_strDestinationPath + "\\" + objWriteCalendarEntry.m_strFileName + ".ics");
+                                                            File.Delete(Path.Combine(objWriteCalendarEntry.m_strDestinationPath, objWriteCalendarEntry.m_strFileName + ".ics"));
                                                             try
                                                             {
                                                                 if (Directory.Exists(objWriteCalendarEntry.m_strDestinationPath)) Directory.Delete(objWriteCalendarEntry.m_strDestinationPath, true);
@@ -587,14 +587,14 @@ namespace GoogleMailDownloaderDataSource
                 string strFilenameWithoutPath = removeInvalidChar(strFilename);
                 p_objWriteCalenderEntry.m_strFileName = strFilenameWithoutPath;
                 strDestPathMsg = strDestinationPath;
-                if (!String.IsNullOrEmpty(strFilenameWithoutPath) && strFilenameWithoutPath.Length < 230) strFilenameWithoutPath = strDestPathMsg + "\\" + strFilenameWithoutPath + ".ics";
+                if (!String.IsNullOrEmpty(strFilenameWithoutPath) && strFilenameWithoutPath.Length < 230) strFilenameWithoutPath = Path.Combine(strDestPathMsg, strFilenameWithoutPath + ".ics");
                 else
                 {
-                    strFilenameWithoutPath = strDestPathMsg + "\\cal_Big_path.ics";
+                    strFilenameWithoutPath = Path.Combine(strDestPathMsg, "cal_Big_path.ics");
                 }
                 if (((strDestPathMsg + "\\" + strFilenameWithoutPath)).Length > 244)
                 {
-                    strFilenameWithoutPath = strDestPathMsg + "\\cal_Big_path.ics";
+                    strFilenameWithoutPath = Path.Combine(strDestPathMsg, "cal_Big_path.ics");
                 }
 
 
@@ -606,15 +606,15 @@ namespace GoogleMailDownloaderDataSource
                     strDestPathMsg = strDestinationPath;
                     if (!String.IsNullOrEmpty(strFilenameWithoutPath) && strFilenameWithoutPath.Length < 230)
                     {
-                        strFilenameWithoutPath = strDestPathMsg + "\\" + strFilenameWithoutPath + ".ics";
+                        strFilenameWithoutPath = Path.Combine(strDestPathMsg, strFilenameWithoutPath + ".ics");
                     }
                     else
                     {
-                        strFilenameWithoutPath = strDestPathMsg + "\\cal_Big_path.ics";
+                        strFilenameWithoutPath = Path.Combine(strDestPathMsg, "cal_Big_path.ics");
                     }
                     if (((strDestPathMsg + "\\" + strFilenameWithoutPath)).Length > 244)
                     {
-                        strFilenameWithoutPath = strDestPathMsg + "\\cal_Big_path.ics";
+                        strFilenameWithoutPath = Path.Combine(strDestPathMsg, "cal_Big_path.ics");
                     }
                 }
 
@@ -638,8 +638,9 @@ namespace GoogleMailDownloaderDataSource
 
                     objFolder.m_folderPath = "Calendar\\" + strFilename;
                     objFolder.m_strFolderName = strFilename;
+                    objFolder.m_strMailboxName = m_UserName;
 
-                    string strProposedDestPathMsg = strDestinationPath + "\\" + strFilename;
+                    string strProposedDestPathMsg = Path.Combine(strDestinationPath, strFilename);
                     int cnt = 1;
                     string strTemp = strProposedDestPathMsg;
                     while (Directory.Exists(strTemp))
@@ -730,7 +731,7 @@ namespace GoogleMailDownloaderDataSource
             string strDestFilePath = string.Empty;
             try
             {
-                strDestFilePath = f_DestPath + "\\" + cnt + ".ics";
+                strDestFilePath = Path.Combine(f_DestPath, cnt + ".ics");
                 objReader = new StreamReader(p_Path);
                 objWriter = new StreamWriter(strDestFilePath);
                 currentString += objReader.ReadLine();
@@ -766,7 +767,7 @@ namespace GoogleMailDownloaderDataSource
                     {
                         fileContent = string.Empty;
                         strDestFilePath = string.Empty;
-                        strDestFilePath = f_DestPath + "\\" + cnt + ".ics";
+                        strDestFilePath = Path.Combine(f_DestPath, cnt + ".ics");
                         objWriter = new StreamWriter(strDestFilePath);
                         currentString = string.Empty;
                         fileContent = fileContent + "BEGIN:VCALENDAR" + Environment.NewLine;

@@ -412,12 +412,12 @@ namespace GoogleMailDownloaderDataSource
                             string strTempFolderPath = objClassSourceCredentials.STR_DESTPATH;
                             if (Directory.Exists(strTempFolderPath))
                             {
-                                strTempFolderPath = objClassSourceCredentials.STR_DESTPATH + "\\" + objClassSourceCredentials.STR_USER_NAME + "\\Calendars";
+                                strTempFolderPath = Path.Combine(objClassSourceCredentials.STR_DESTPATH, objClassSourceCredentials.STR_USER_NAME, "Calendars");
                                 if (Directory.Exists(strTempFolderPath))
                                 {
                                     Directory.Delete(strTempFolderPath, true);
                                 }
-                                strTempFolderPath = objClassSourceCredentials.STR_DESTPATH + "\\" + objClassSourceCredentials.STR_USER_NAME + "\\Contacts";
+                                strTempFolderPath = Path.Combine(objClassSourceCredentials.STR_DESTPATH, objClassSourceCredentials.STR_USER_NAME, "Contacts");
                                 if (Directory.Exists(strTempFolderPath))
                                 {
                                     Directory.Delete(strTempFolderPath, true);
