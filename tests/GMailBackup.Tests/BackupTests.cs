@@ -167,7 +167,7 @@ namespace GMailBackup.Tests
             {
                 DataGridViewRow[] objRows = RunBackup(new ListDictionary { { "ann@example.com", "annpass" } }, OUTPUT_MAILSTORE_TYPE.PST, m_strDestination, p_bOthers: true);
 
-                Assert.Equal(new[] { "4", "1", "2" }, objRows.Single().Cells.Cast<DataGridViewCell>().Skip(1).Take(3).Select(c => c.Value.ToString()).ToArray());
+                Assert.Equal(new[] { "4", "1", "2", "1" }, objRows.Single().Cells.Cast<DataGridViewCell>().Skip(1).Take(4).Select(c => c.Value.ToString()).ToArray());
                 string strStore = Path.Combine(m_strDestination, "ann@example.com", "ann@example.com.pst.d");
                 Assert.Equal(new[] { "carol@example.com.msg", "dave@example.com.msg" }, Directory.GetFiles(Path.Combine(strStore, "Contacts"), "*.msg").Select(Path.GetFileName).OrderBy(f => f).ToArray());
                 Assert.NotEmpty(Directory.GetFiles(Path.Combine(strStore, "Calendar", "ann@example.com"), "*.msg"));

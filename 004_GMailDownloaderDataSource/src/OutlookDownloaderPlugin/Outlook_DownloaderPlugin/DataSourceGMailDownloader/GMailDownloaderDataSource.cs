@@ -366,7 +366,7 @@ namespace GoogleMailDownloaderDataSource
             {
                 if (OnEntryFound != null)
                 {
-                    OnEntryFoundEventArgs e = new OnEntryFoundEventArgs(iCount, DataSourceCommon.DOWNLOAD_TYPE.GMAIL, m_UserName);
+                    OnEntryFoundEventArgs e = new OnEntryFoundEventArgs(iCount, DataSourceCommon.DOWNLOAD_TYPE.DOCUMENT, m_UserName);
                     OnEntryFound(this, e);
                 }
             }
