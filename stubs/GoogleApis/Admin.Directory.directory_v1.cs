@@ -100,14 +100,7 @@ namespace Google.Apis.Admin.Directory.directory_v1
             protected override void InitParameters()
             {
                 base.InitParameters();
-                RequestParameters.Add("userKey", new Parameter
-                {
-                    Name = "userKey",
-                    IsRequired = true,
-                    ParameterType = "path",
-                    DefaultValue = null,
-                    Pattern = null,
-                });
+                RequestParameters.Add("userKey", GoogleApiEndpoint.Param("userKey", "path", true));
             }
         }
     }

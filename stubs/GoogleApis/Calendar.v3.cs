@@ -148,14 +148,7 @@ namespace Google.Apis.Calendar.v3
             protected override void InitParameters()
             {
                 base.InitParameters();
-                RequestParameters.Add("calendarId", new Parameter
-                {
-                    Name = "calendarId",
-                    IsRequired = true,
-                    ParameterType = "path",
-                    DefaultValue = null,
-                    Pattern = null,
-                });
+                RequestParameters.Add("calendarId", GoogleApiEndpoint.Param("calendarId", "path", true));
             }
         }
     }
@@ -219,38 +212,10 @@ namespace Google.Apis.Calendar.v3
             protected override void InitParameters()
             {
                 base.InitParameters();
-                RequestParameters.Add("calendarId", new Parameter
-                {
-                    Name = "calendarId",
-                    IsRequired = true,
-                    ParameterType = "path",
-                    DefaultValue = null,
-                    Pattern = null,
-                });
-                RequestParameters.Add("pageToken", new Parameter
-                {
-                    Name = "pageToken",
-                    IsRequired = false,
-                    ParameterType = "query",
-                    DefaultValue = null,
-                    Pattern = null,
-                });
-                RequestParameters.Add("timeMax", new Parameter
-                {
-                    Name = "timeMax",
-                    IsRequired = false,
-                    ParameterType = "query",
-                    DefaultValue = null,
-                    Pattern = null,
-                });
-                RequestParameters.Add("timeMin", new Parameter
-                {
-                    Name = "timeMin",
-                    IsRequired = false,
-                    ParameterType = "query",
-                    DefaultValue = null,
-                    Pattern = null,
-                });
+                RequestParameters.Add("calendarId", GoogleApiEndpoint.Param("calendarId", "path", true));
+                RequestParameters.Add("pageToken", GoogleApiEndpoint.Param("pageToken", "query", false));
+                RequestParameters.Add("timeMax", GoogleApiEndpoint.Param("timeMax", "query", false));
+                RequestParameters.Add("timeMin", GoogleApiEndpoint.Param("timeMin", "query", false));
             }
         }
     }

@@ -97,7 +97,7 @@ namespace Google.Apis.Drive.v2
             protected override void InitParameters()
             {
                 base.InitParameters();
-                RequestParameters.Add("pageToken", new Parameter { Name = "pageToken", IsRequired = false, ParameterType = "query" });
+                RequestParameters.Add("pageToken", GoogleApiEndpoint.Param("pageToken", "query", false));
             }
         }
 
@@ -128,14 +128,7 @@ namespace Google.Apis.Drive.v2
             protected override void InitParameters()
             {
                 base.InitParameters();
-                RequestParameters.Add("fileId", new Parameter
-                {
-                    Name = "fileId",
-                    IsRequired = true,
-                    ParameterType = "path",
-                    DefaultValue = null,
-                    Pattern = null,
-                });
+                RequestParameters.Add("fileId", GoogleApiEndpoint.Param("fileId", "path", true));
             }
         }
     }

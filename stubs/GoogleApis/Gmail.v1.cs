@@ -124,14 +124,7 @@ namespace Google.Apis.Gmail.v1
                 protected override void InitParameters()
                 {
                     base.InitParameters();
-                    RequestParameters.Add("userId", new Parameter
-                    {
-                        Name = "userId",
-                        IsRequired = true,
-                        ParameterType = "path",
-                        DefaultValue = "me",
-                        Pattern = null,
-                    });
+                    RequestParameters.Add("userId", GoogleApiEndpoint.Param("userId", "path", true, "me"));
                 }
             }
         }
@@ -212,30 +205,9 @@ namespace Google.Apis.Gmail.v1
                     protected override void InitParameters()
                     {
                         base.InitParameters();
-                        RequestParameters.Add("userId", new Parameter
-                        {
-                            Name = "userId",
-                            IsRequired = true,
-                            ParameterType = "path",
-                            DefaultValue = "me",
-                            Pattern = null,
-                        });
-                        RequestParameters.Add("messageId", new Parameter
-                        {
-                            Name = "messageId",
-                            IsRequired = true,
-                            ParameterType = "path",
-                            DefaultValue = null,
-                            Pattern = null,
-                        });
-                        RequestParameters.Add("id", new Parameter
-                        {
-                            Name = "id",
-                            IsRequired = true,
-                            ParameterType = "path",
-                            DefaultValue = null,
-                            Pattern = null,
-                        });
+                        RequestParameters.Add("userId", GoogleApiEndpoint.Param("userId", "path", true, "me"));
+                        RequestParameters.Add("messageId", GoogleApiEndpoint.Param("messageId", "path", true));
+                        RequestParameters.Add("id", GoogleApiEndpoint.Param("id", "path", true));
                     }
                 }
             }
@@ -292,30 +264,9 @@ namespace Google.Apis.Gmail.v1
                 protected override void InitParameters()
                 {
                     base.InitParameters();
-                    RequestParameters.Add("userId", new Parameter
-                    {
-                        Name = "userId",
-                        IsRequired = true,
-                        ParameterType = "path",
-                        DefaultValue = "me",
-                        Pattern = null,
-                    });
-                    RequestParameters.Add("id", new Parameter
-                    {
-                        Name = "id",
-                        IsRequired = true,
-                        ParameterType = "path",
-                        DefaultValue = null,
-                        Pattern = null,
-                    });
-                    RequestParameters.Add("format", new Parameter
-                    {
-                        Name = "format",
-                        IsRequired = false,
-                        ParameterType = "query",
-                        DefaultValue = "full",
-                        Pattern = null,
-                    });
+                    RequestParameters.Add("userId", GoogleApiEndpoint.Param("userId", "path", true, "me"));
+                    RequestParameters.Add("id", GoogleApiEndpoint.Param("id", "path", true));
+                    RequestParameters.Add("format", GoogleApiEndpoint.Param("format", "query", false, "full"));
                 }
             }
 
@@ -361,30 +312,9 @@ namespace Google.Apis.Gmail.v1
                 protected override void InitParameters()
                 {
                     base.InitParameters();
-                    RequestParameters.Add("userId", new Parameter
-                    {
-                        Name = "userId",
-                        IsRequired = true,
-                        ParameterType = "path",
-                        DefaultValue = "me",
-                        Pattern = null,
-                    });
-                    RequestParameters.Add("pageToken", new Parameter
-                    {
-                        Name = "pageToken",
-                        IsRequired = false,
-                        ParameterType = "query",
-                        DefaultValue = null,
-                        Pattern = null,
-                    });
-                    RequestParameters.Add("q", new Parameter
-                    {
-                        Name = "q",
-                        IsRequired = false,
-                        ParameterType = "query",
-                        DefaultValue = null,
-                        Pattern = null,
-                    });
+                    RequestParameters.Add("userId", GoogleApiEndpoint.Param("userId", "path", true, "me"));
+                    RequestParameters.Add("pageToken", GoogleApiEndpoint.Param("pageToken", "query", false));
+                    RequestParameters.Add("q", GoogleApiEndpoint.Param("q", "query", false));
                 }
             }
         }

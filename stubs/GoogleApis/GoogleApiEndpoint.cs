@@ -1,8 +1,9 @@
 // Stand-in helper shared by the Google.Apis.<X> client stand-ins in this folder (those packages are not served here):
-// it builds each service's BaseUri, built on the real Google.Apis core; requests go to the service's BaseUri.
+// it builds each service's BaseUri and the requests' parameters, on the real Google.Apis core; requests go to the service's BaseUri.
 
 using System;
 using System.Configuration;
+using Google.Apis.Discovery;
 
 namespace Google.Apis.Clients
 {
@@ -35,6 +36,12 @@ namespace Google.Apis.Clients
                 root += "/";
             }
             return root + servicePath.TrimStart('/');
+        }
+
+        /// <summary>A request parameter as the requests of the stand-ins register it.</summary>
+        internal static Parameter Param(string name, string type, bool required, string defaultValue = null)
+        {
+            return new Parameter { Name = name, ParameterType = type, IsRequired = required, DefaultValue = defaultValue };
         }
 
         private static string ReadSetting()

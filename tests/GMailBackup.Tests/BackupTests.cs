@@ -6,10 +6,6 @@ using System.Linq;
 using System.Windows.Forms;
 using DataSourceCommon;
 using GMailBackup.Controlls;
-using System.Net;
-using System.Text;
-using Google.Apis.Auth.OAuth2.Responses;
-using Google.Apis.Util.Store;
 using MimeKit;
 using Xunit;
 
@@ -40,7 +36,13 @@ namespace GMailBackup.Tests
             ClsGMailDownLoadOptions objOptions = new ClsGMailDownLoadOptions(true, p_bOthers, p_bOthers, p_bOthers, false, p_enumFormat, p_strDestination,
                 p_dtFrom ?? DateTime.MinValue, p_dtTo ?? DateTime.MinValue, p_bDeleteAfterDownload, "1", Path.Combine(p_strDestination, "TempFolder"), null,
                 p_objIncludeFolders != null, p_objIncludeFolders);
-            MutiUserBackUpControlProgress objProgress = new MutiUserBackUpControlProgress(objOptions, p_objUsers, true) { Dock = DockStyle.Fill };
+            return Run(new MutiUserBackUpControlProgress(objOptions, p_objUsers, true));
+        }
+
+        /// <summary>Shows the progress grid in a window, starts its backup, waits until all users are done and returns the grid's rows.</summary>
+        internal static DataGridViewRow[] Run(MutiUserBackUpControlProgress objProgress)
+        {
+            objProgress.Dock = DockStyle.Fill;
             bool bCompleted = false;
             objProgress.OnAllUsersCompleted += (count, table) => bCompleted = true;
             using (Form objForm = new Form())
@@ -155,14 +157,7 @@ namespace GMailBackup.Tests
             string strAuth = Path.Combine(Application.StartupPath, "GoogleApiAuth");
             Directory.CreateDirectory(strAuth);
             File.WriteAllText(Path.Combine(strAuth, "client_secret.json"), "{\"installed\":{\"client_id\":\"stand-in\",\"client_secret\":\"stand-in\"}}");
-            using (WebClient objClient = new WebClient())
-            {
-                TokenResponse objToken = Newtonsoft.Json.JsonConvert.DeserializeObject<TokenResponse>(Encoding.UTF8.GetString(objClient.UploadValues(
-                    System.Configuration.ConfigurationManager.AppSettings["GoogleTokenUri"], new NameValueCollection { { "grant_type", "refresh_token" }, { "refresh_token", "1//stand-in-ann@example.com" } })));
-                objToken.RefreshToken = "1//stand-in-ann@example.com";
-                objToken.IssuedUtc = DateTime.UtcNow;
-                new FileDataStore(Path.Combine(strAuth, "ann"), true).StoreAsync("ann@example.com", objToken).Wait();
-            }
+            OAuthBackupTests.StoreToken("ann", "ann@example.com");
             try
             {
                 DataGridViewRow[] objRows = RunBackup(new ListDictionary { { "ann@example.com", "annpass" } }, OUTPUT_MAILSTORE_TYPE.PST, m_strDestination, p_bOthers: true);

@@ -61,25 +61,9 @@ namespace GMailBackup.Tests
             ClsGMailDownLoadOptions objOptions = new ClsGMailDownLoadOptions(true, false, false, false, false, p_enumFormat, m_strDestination,
                 DateTime.MinValue, DateTime.MinValue, false, "1", Path.Combine(m_strDestination, "TempFolder"), null, false, null);
             objOptions.IsOauthCredential = true;
-            MutiUserBackUpControlProgress objProgress = new MutiUserBackUpControlProgress(objOptions, p_objUsers, null, null, "example.com", "ann", null, true) { Dock = DockStyle.Fill };
-            bool bCompleted = false;
-            objProgress.OnAllUsersCompleted += (count, table) => bCompleted = true;
-            using (Form objForm = new Form())
-            {
-                objForm.Controls.Add(objProgress);
-                objForm.Show();
-                objProgress.m_AdminData = p_objAdminData;
-                objProgress.StartMultiUserBackUpBackUp();
-                DateTime dtEnd = DateTime.Now.AddSeconds(90);
-                while (!bCompleted && DateTime.Now < dtEnd)
-                {
-                    Application.DoEvents();
-                    System.Threading.Thread.Sleep(20);
-                }
-                Application.DoEvents();
-                Assert.True(bCompleted, "the backup did not complete");
-                return ((DataGridView)objProgress.Controls.Find("sysUserNameGridView", true).Single()).Rows.Cast<DataGridViewRow>().ToArray();
-            }
+            MutiUserBackUpControlProgress objProgress = new MutiUserBackUpControlProgress(objOptions, p_objUsers, null, null, "example.com", "ann", null, true);
+            objProgress.m_AdminData = p_objAdminData;
+            return BackupTests.Run(objProgress);
         }
 
         [Fact]
@@ -96,19 +80,19 @@ namespace GMailBackup.Tests
         }
     
         /// <summary>
-        /// The admin's sign-in as the browser would leave it: a token of the stand-in server's sign-in, stored where the
-        /// broker's data store (GoogleApiAuth/DomainUser/&lt;admin&gt;) reads it.
+        /// A user's Google sign-in as the browser would leave it: a token of the stand-in server's sign-in, stored where the
+        /// broker's data store (&lt;exe dir&gt;/GoogleApiAuth/...) reads it.
         /// </summary>
-        private static void StoreAdminToken(string p_strAdmin)
+        internal static void StoreToken(string p_strStore, string p_strUser)
         {
             using (WebClient objClient = new WebClient())
             {
                 string strAnswer = Encoding.UTF8.GetString(objClient.UploadValues(System.Configuration.ConfigurationManager.AppSettings["GoogleTokenUri"],
-                    new System.Collections.Specialized.NameValueCollection { { "grant_type", "refresh_token" }, { "refresh_token", "1//stand-in-" + p_strAdmin } }));
+                    new System.Collections.Specialized.NameValueCollection { { "grant_type", "refresh_token" }, { "refresh_token", "1//stand-in-" + p_strUser } }));
                 TokenResponse objToken = Newtonsoft.Json.JsonConvert.DeserializeObject<TokenResponse>(strAnswer);
-                objToken.RefreshToken = "1//stand-in-" + p_strAdmin;
+                objToken.RefreshToken = "1//stand-in-" + p_strUser;
                 objToken.IssuedUtc = DateTime.UtcNow;
-                new FileDataStore(Path.Combine(Application.StartupPath, "GoogleApiAuth", "DomainUser", p_strAdmin), true).StoreAsync(p_strAdmin, objToken).Wait();
+                new FileDataStore(Path.Combine(Application.StartupPath, "GoogleApiAuth", p_strStore), true).StoreAsync(p_strUser, objToken).Wait();
             }
         }
 
@@ -117,7 +101,7 @@ namespace GMailBackup.Tests
         {
             string strCsv = Path.Combine(m_strDestination, "users.csv");
             File.WriteAllText(strCsv, "ann@example.com\nnobody@example.com\n");
-            StoreAdminToken("bob@example.com");
+            StoreToken(Path.Combine("DomainUser", "bob@example.com"), "bob@example.com");
             OathUserProfile objProfile = new OathUserProfile(MakeAdminData(strCsv)) { m_strAdminID = "bob@example.com" };
             ArrayList objUsers = null;
             AdminData objAdminData = null;
