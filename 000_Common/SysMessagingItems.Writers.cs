@@ -79,9 +79,83 @@ namespace TORTEZA.SysMessagingItems
     {
         public AppointmentID Appointment_ID = new AppointmentID();
         public int AppoinmentType;
-        public int BusyStatus;
+        public BusyStatus BusyStatus;
         public int RecurrenceType;
-        public object RecurrenceObject;
+        public Recurrence RecurrenceObject;
+    }
+
+    // What the service-account calendar reader (007 CalendarManager) sets on an appointment.
+
+    public enum BusyStatus { Free, Tentative, Busy, OutOfOffice }
+
+    public enum Sensitivity { Normal, Personal, Private, Confidential }
+
+    public enum OlResponseStatus { None, Organized, Tentative, Accepted, Declined, NotResponded }
+
+    public enum RecType { Daily, Weekly, Monthly, Yearly, Custom }
+
+    public enum RecSubType { MonthDayBased, WeekDayBased }
+
+    public enum Months { January = 1, February, March, April, May, June, July, August, September, October, November, Decemeber }
+
+    public partial class AppointmentID
+    {
+        public string strCalendarID { get { return m_strItemID; } set { m_strItemID = value; } }
+    }
+
+    public partial class AppointmentItem
+    {
+        public string Location, Body, RequiredAttendees, StartTimeZone, Organizer, NetShowURL;
+        public DateTime Start, End, CreationTime;
+        public bool AllDayEvent, IsPrivate, IsRecurring, ReminderSet, ReminderOverrideDefault;
+        public int ReminderMinutesBeforeStart, ApptColor;
+        public Sensitivity Sensitivity;
+        public OlResponseStatus ResponseStatus;
+    }
+
+    /// <summary>An appointment's recurrence: its dates and the pattern that is set.</summary>
+    [Serializable]
+    public class Recurrence
+    {
+        public DateTime RecurrenceStartDate, RecurrenceEndDate;
+        public RecType RecurrencePattern;
+        public Daily DailyRecurrence;
+        public Weekly WeeklyRecurrence;
+        public Monthly MonthlyRecurrence;
+        public Yearly YearlyRecurrence;
+        public Custom CustomRecurrence;
+    }
+
+    [Serializable]
+    public class Daily
+    {
+        public bool EndBy, EndAfter;
+        public int Occurrence, Interval;
+    }
+
+    [Serializable]
+    public class Weekly : Daily
+    {
+        public string WeekDays;
+    }
+
+    [Serializable]
+    public class Monthly : Daily
+    {
+        public int Week;
+        public string Week_Day, DayOfMonth;
+        public RecSubType RecSubType;
+    }
+
+    [Serializable]
+    public class Yearly : Monthly
+    {
+        public Months MonthOfYearEnum;
+    }
+
+    [Serializable]
+    public class Custom : Daily
+    {
     }
 
     public partial class TaskItem

@@ -582,9 +582,9 @@ namespace MSGWriter
         }
 
         /// <summary>The appointment's busy status (Outlook's OlBusyStatus).</summary>
-        internal string GetBusyString(int p_iBusyStatus)
+        internal string GetBusyString(BusyStatus p_iBusyStatus)
         {
-            switch (p_iBusyStatus)
+            switch ((int)p_iBusyStatus)
             {
                 case 0: return "Free";
                 case 1: return "Tentative";

@@ -295,7 +295,7 @@ namespace PSTWriter
         {
             try
             {
-                p_objRdoAppointment.set_Fields(PidLidBusyStatus, p_objAppointment.BusyStatus);
+                p_objRdoAppointment.set_Fields(PidLidBusyStatus, (int)p_objAppointment.BusyStatus);
                 p_objRdoAppointment.Subject = FirstNonEmpty(p_objAppointment.Subject, Path.GetFileNameWithoutExtension(p_objAppointment.ICSPath));
                 AttachSourceFile(p_objAppointment.ICSPath, p_objRdoAppointment);
                 SetCommonProperties(p_objAppointment, p_objRdoAppointment);

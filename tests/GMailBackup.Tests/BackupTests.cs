@@ -140,8 +140,13 @@ namespace GMailBackup.Tests
             Assert.Equal("0", objRows.Single().Cells[1].Value.ToString());
         }
 
-        [Fact]
-        public void ContactsCalendarAndDocumentsGoWithTheMailsIntoThePstStore()
+        /// <summary>A calendar of two events as the stand-in server reads it from a user's calendar folder.</summary>
+        internal const string CalendarOfTwoEvents = "BEGIN:VCALENDAR\r\nVERSION:2.0\r\nPRODID:-//test//EN\r\n"
+                + "BEGIN:VEVENT\r\nUID:e1@example.com\r\nDTSTART:20260310T100000Z\r\nDTEND:20260310T110000Z\r\nSUMMARY:Standup\r\nORGANIZER:mailto:ann@example.com\r\nEND:VEVENT\r\n"
+                + "BEGIN:VEVENT\r\nUID:e2@example.com\r\nDTSTART:20260312T100000Z\r\nDTEND:20260312T120000Z\r\nSUMMARY:Review\r\nORGANIZER:mailto:ann@example.com\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n";
+
+        /// <summary>Puts two contacts, a calendar of two events and a document in ann's data and runs the backup with all four categories.</summary>
+        private DataGridViewRow[] RunWithContactsCalendarAndDocuments(ListDictionary p_objUsers, OUTPUT_MAILSTORE_TYPE p_enumFormat)
         {
             string strUser = Path.Combine(m_objServer.DataFolder, "ann@example.com");
             Directory.CreateDirectory(Path.Combine(strUser, "contacts"));
@@ -149,24 +154,19 @@ namespace GMailBackup.Tests
             Directory.CreateDirectory(Path.Combine(strUser, "drive"));
             File.WriteAllText(Path.Combine(strUser, "contacts", "friends.vcf"), "BEGIN:VCARD\r\nVERSION:3.0\r\nFN:Carol Cole\r\nN:Cole;Carol;;;\r\nEMAIL:carol@example.com\r\nEND:VCARD\r\n"
                 + "BEGIN:VCARD\r\nVERSION:3.0\r\nFN:Dave Dunn\r\nN:Dunn;Dave;;;\r\nEMAIL:dave@example.com\r\nEND:VCARD\r\n");
-            File.WriteAllText(Path.Combine(strUser, "calendar", "primary.ics"), "BEGIN:VCALENDAR\r\nVERSION:2.0\r\nPRODID:-//test//EN\r\n"
-                + "BEGIN:VEVENT\r\nUID:e1@example.com\r\nDTSTART:20260310T100000Z\r\nDTEND:20260310T110000Z\r\nSUMMARY:Standup\r\nORGANIZER:mailto:ann@example.com\r\nEND:VEVENT\r\n"
-                + "BEGIN:VEVENT\r\nUID:e2@example.com\r\nDTSTART:20260312T100000Z\r\nDTEND:20260312T120000Z\r\nSUMMARY:Review\r\nORGANIZER:mailto:ann@example.com\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n");
+            File.WriteAllText(Path.Combine(strUser, "calendar", "primary.ics"), CalendarOfTwoEvents);
             File.WriteAllText(Path.Combine(strUser, "drive", "notes.txt"), "some notes");
-            // The user's Google sign-in as the browser would leave it (README, "Signing in").
+            // The users' Google sign-in as the browser would leave it (README, "Signing in").
             string strAuth = Path.Combine(Application.StartupPath, "GoogleApiAuth");
             Directory.CreateDirectory(strAuth);
             File.WriteAllText(Path.Combine(strAuth, "client_secret.json"), "{\"installed\":{\"client_id\":\"stand-in\",\"client_secret\":\"stand-in\"}}");
-            OAuthBackupTests.StoreToken("ann", "ann@example.com");
+            foreach (string strUserName in p_objUsers.Keys)
+            {
+                OAuthBackupTests.StoreToken(strUserName.Split('@')[0], strUserName);
+            }
             try
             {
-                DataGridViewRow[] objRows = RunBackup(new ListDictionary { { "ann@example.com", "annpass" } }, OUTPUT_MAILSTORE_TYPE.PST, m_strDestination, p_bOthers: true);
-
-                Assert.Equal(new[] { "4", "1", "2", "1" }, objRows.Single().Cells.Cast<DataGridViewCell>().Skip(1).Take(4).Select(c => c.Value.ToString()).ToArray());
-                string strStore = Path.Combine(m_strDestination, "ann@example.com", "ann@example.com.pst.d");
-                Assert.Equal(new[] { "carol@example.com.msg", "dave@example.com.msg" }, Directory.GetFiles(Path.Combine(strStore, "Contacts"), "*.msg").Select(Path.GetFileName).OrderBy(f => f).ToArray());
-                Assert.NotEmpty(Directory.GetFiles(Path.Combine(strStore, "Calendar", "ann@example.com"), "*.msg"));
-                Assert.Equal("some notes", File.ReadAllText(Path.Combine(m_strDestination, "ann@example.com", "Documents", "notes.txt")));
+                return RunBackup(p_objUsers, p_enumFormat, m_strDestination, p_bOthers: true);
             }
             finally
             {
@@ -174,6 +174,34 @@ namespace GMailBackup.Tests
                 Directory.Delete(Path.Combine(strUser, "calendar"), true);
                 Directory.Delete(Path.Combine(strUser, "drive"), true);
             }
+        }
+
+        [Fact]
+        public void ContactsCalendarAndDocumentsGoWithTheMailsIntoThePstStore()
+        {
+            DataGridViewRow[] objRows = RunWithContactsCalendarAndDocuments(new ListDictionary { { "ann@example.com", "annpass" } }, OUTPUT_MAILSTORE_TYPE.PST);
+
+            Assert.Equal(new[] { "4", "1", "2", "1" }, objRows.Single().Cells.Cast<DataGridViewCell>().Skip(1).Take(4).Select(c => c.Value.ToString()).ToArray());
+            string strStore = Path.Combine(m_strDestination, "ann@example.com", "ann@example.com.pst.d");
+            Assert.Equal(new[] { "carol@example.com.msg", "dave@example.com.msg" }, Directory.GetFiles(Path.Combine(strStore, "Contacts"), "*.msg").Select(Path.GetFileName).OrderBy(f => f).ToArray());
+            Assert.NotEmpty(Directory.GetFiles(Path.Combine(strStore, "Calendar", "ann@example.com"), "*.msg"));
+            Assert.Equal("some notes", File.ReadAllText(Path.Combine(m_strDestination, "ann@example.com", "Documents", "notes.txt")));
+        }
+
+        [Fact]
+        public void BesideMboxMailsContactsAreVCardsAndTheCalendarAnICalendarFileAndAUserWithNoneGetsNone()
+        {
+            DataGridViewRow[] objRows = RunWithContactsCalendarAndDocuments(new ListDictionary { { "ann@example.com", "annpass" }, { "bob@example.com", "bobpass" } }, OUTPUT_MAILSTORE_TYPE.MBOX);
+
+            Assert.Equal(new[] { "4 1 2 1", "1 0 0 0" }, objRows.Select(r => string.Join(" ", r.Cells.Cast<DataGridViewCell>().Skip(1).Take(4).Select(c => c.Value.ToString()))).ToArray());
+            string strAnn = Path.Combine(m_strDestination, "ann@example.com");
+            Assert.Contains("FN;ENCODING=QUOTED-PRINTABLE;CHARSET=utf-8:Dave Dunn", File.ReadAllText(Path.Combine(strAnn, "Contacts", "dave@example.com.vcf")));
+            Assert.Contains("carol@example.com", File.ReadAllText(Path.Combine(strAnn, "Contacts", "carol@example.com.vcf")));
+            string[] strCalendar = File.ReadAllLines(Path.Combine(strAnn, "Calendars", "ann@example.com.ics"));
+            Assert.Equal(new[] { "SUMMARY:Standup", "SUMMARY:Review" }, strCalendar.Where(l => l.StartsWith("SUMMARY:")).ToArray());
+            Assert.Equal("some notes", File.ReadAllText(Path.Combine(strAnn, "Documents", "notes.txt")));
+            string strBob = Path.Combine(m_strDestination, "bob@example.com");
+            Assert.False(Directory.Exists(Path.Combine(strBob, "Contacts")) && Directory.EnumerateFiles(Path.Combine(strBob, "Contacts")).Any());
         }
     }
 }

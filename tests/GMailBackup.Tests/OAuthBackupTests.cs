@@ -22,8 +22,11 @@ namespace GMailBackup.Tests
     {
         private readonly string m_strDestination = Path.Combine(Path.GetTempPath(), "oauth-" + Guid.NewGuid().ToString("N"));
 
+        private readonly StandInServer m_objServer;
+
         public OAuthBackupTests(StandInServer p_objServer)
         {
+            m_objServer = p_objServer;
             Directory.CreateDirectory(m_strDestination);
         }
 
@@ -56,9 +59,9 @@ namespace GMailBackup.Tests
         }
 
         /// <summary>Runs the progress grid as FrmMain.LoadMultiUserProgressDetails starts it for Import By OAuth (the demo).</summary>
-        private DataGridViewRow[] RunBackup(ArrayList p_objUsers, AdminData p_objAdminData, OUTPUT_MAILSTORE_TYPE p_enumFormat)
+        private DataGridViewRow[] RunBackup(ArrayList p_objUsers, AdminData p_objAdminData, OUTPUT_MAILSTORE_TYPE p_enumFormat, bool p_bOthers = false)
         {
-            ClsGMailDownLoadOptions objOptions = new ClsGMailDownLoadOptions(true, false, false, false, false, p_enumFormat, m_strDestination,
+            ClsGMailDownLoadOptions objOptions = new ClsGMailDownLoadOptions(true, p_bOthers, p_bOthers, p_bOthers, false, p_enumFormat, m_strDestination,
                 DateTime.MinValue, DateTime.MinValue, false, "1", Path.Combine(m_strDestination, "TempFolder"), null, false, null);
             objOptions.IsOauthCredential = true;
             MutiUserBackUpControlProgress objProgress = new MutiUserBackUpControlProgress(objOptions, p_objUsers, null, null, "example.com", "ann", null, true);
@@ -78,7 +81,27 @@ namespace GMailBackup.Tests
             MimeMessage objReport = MimeMessage.Load(Path.Combine(strUser, "INBOX", "Report attachedPrinoVex.eml"));
             Assert.Equal("report.txt", objReport.Attachments.OfType<MimePart>().Single().FileName);
         }
-    
+
+        [Fact]
+        public void DomainUsersCalendarGoesIntoThePstStore()
+        {
+            string strUser = Path.Combine(m_objServer.DataFolder, "ann@example.com");
+            Directory.CreateDirectory(Path.Combine(strUser, "calendar"));
+            File.WriteAllText(Path.Combine(strUser, "calendar", "primary.ics"), BackupTests.CalendarOfTwoEvents);
+            try
+            {
+                DataGridViewRow[] objRows = RunBackup(new ArrayList { "ann@example.com" }, MakeAdminData(null), OUTPUT_MAILSTORE_TYPE.PST, true);
+
+                Assert.Equal(new[] { "4", "2" }, objRows.Single().Cells.Cast<DataGridViewCell>().Skip(1).Take(2).Select(c => c.Value.ToString()).ToArray());
+                string strCalendar = Path.Combine(m_strDestination, "ann@example.com", "example.com", "ann@example.com.pst.d", "Calendar", "ann@example.com");
+                Assert.Equal(new[] { "Review.msg", "Standup.msg" }, Directory.GetFiles(strCalendar, "*.msg").Select(Path.GetFileName).OrderBy(f => f).ToArray());
+            }
+            finally
+            {
+                Directory.Delete(Path.Combine(strUser, "calendar"), true);
+            }
+        }
+
         /// <summary>
         /// A user's Google sign-in as the browser would leave it: a token of the stand-in server's sign-in, stored where the
         /// broker's data store (&lt;exe dir&gt;/GoogleApiAuth/...) reads it.

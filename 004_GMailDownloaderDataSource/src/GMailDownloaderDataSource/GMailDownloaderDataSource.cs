@@ -614,6 +614,7 @@ namespace GoogleMailDownloaderDataSource
                 l_objCalendarFolder.m_strFolderName = "Calendar";
                 l_objCalendarFolder.m_folderPath = "\\\\Calendar\\" + p_strCalendarName;
                 l_objCalendarFolder.m_strFolderName = p_strCalendarName;
+                l_objCalendarFolder.m_strMailboxName = p_Username;
                 string strWritePath = filePathWithName.TrimEnd('\\') + "\\Calendar\\" + p_strCalendarName;
 
                 if (!m_objFileWriteManager.m_objAddedFolderList.ContainsKey(l_objCalendarFolder.m_folderPath))

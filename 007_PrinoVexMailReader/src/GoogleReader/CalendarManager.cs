@@ -231,7 +231,7 @@ namespace PrinoVex.GoogleReader
 
                 try
                 {
-                    m_ServiceCredential = new ServiceAccountCredential(new ServiceAccountCredential.Initializer(m_ServiceEmail)
+                    m_ServiceCredential = new ServiceAccountCredential(new ServiceAccountCredential.Initializer(m_ServiceEmail, MessageClass.TokenServerUrl)
                     {
                         User = m_USerName,
                         Scopes = new[] { CalendarService.Scope.Calendar }
@@ -1636,7 +1636,7 @@ namespace PrinoVex.GoogleReader
 
                     try
                     {
-                        xCreden = new ServiceAccountCredential(new ServiceAccountCredential.Initializer(m_ServiceEmail)
+                        xCreden = new ServiceAccountCredential(new ServiceAccountCredential.Initializer(m_ServiceEmail, MessageClass.TokenServerUrl)
                         {
                             User = m_USerName,
                             Scopes = new[] { DriveService.Scope.Drive }

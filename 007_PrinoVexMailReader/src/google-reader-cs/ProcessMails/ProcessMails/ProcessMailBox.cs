@@ -29,5 +29,17 @@ namespace PrinoVex.GoogleReader
         {
             return ReadMails(p_objDownloadParams);
         }
+
+        /// <summary>Reads what the scan asks for beside the mail of one user: the calendars through CalendarManager.</summary>
+        private void ReadOthersForUser(ThreadUSerData p_objUserData)
+        {
+            CheckItemType objItems = p_objUserData.p_objDownloadParams.m_ObjScanObjectList;
+            if (objItems != null && objItems.bCkhCalendar && !m_StopProcess)
+            {
+                CalendarManager objCalendar = new CalendarManager(p_objUserData, p_objUserData.p_objDownloadParams.demolimit != null);
+                objCalendar.eveCalendarEntryFound += (p_objCalendar, p_strCalendarName, p_strUserName) => { if (eveOnCalendarEntry != null) eveOnCalendarEntry(p_objCalendar, p_strCalendarName, p_strUserName); };
+                objCalendar.readCalendaras();
+            }
+        }
     }
 }

@@ -1412,6 +1412,7 @@ namespace PrinoVex.GoogleReader
                 {
                     m_objLogFile.LogError("ProcessMails", "GetMailsForUser", exp);
                 }
+                ReadOthersForUser(userData);
 
                 if (gmailSerObj != null)
                 {
