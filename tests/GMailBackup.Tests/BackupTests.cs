@@ -145,6 +145,10 @@ namespace GMailBackup.Tests
                 + "BEGIN:VEVENT\r\nUID:e1@example.com\r\nDTSTART:20260310T100000Z\r\nDTEND:20260310T110000Z\r\nSUMMARY:Standup\r\nORGANIZER:mailto:ann@example.com\r\nEND:VEVENT\r\n"
                 + "BEGIN:VEVENT\r\nUID:e2@example.com\r\nDTSTART:20260312T100000Z\r\nDTEND:20260312T120000Z\r\nSUMMARY:Review\r\nORGANIZER:mailto:ann@example.com\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n";
 
+        /// <summary>Two contacts as the stand-in server reads them from a user's contacts folder.</summary>
+        internal const string TwoContacts = "BEGIN:VCARD\r\nVERSION:3.0\r\nFN:Carol Cole\r\nN:Cole;Carol;;;\r\nEMAIL:carol@example.com\r\nEND:VCARD\r\n"
+                + "BEGIN:VCARD\r\nVERSION:3.0\r\nFN:Dave Dunn\r\nN:Dunn;Dave;;;\r\nEMAIL:dave@example.com\r\nEND:VCARD\r\n";
+
         /// <summary>Puts two contacts, a calendar of two events and a document in ann's data and runs the backup with all four categories.</summary>
         private DataGridViewRow[] RunWithContactsCalendarAndDocuments(ListDictionary p_objUsers, OUTPUT_MAILSTORE_TYPE p_enumFormat)
         {
@@ -152,8 +156,7 @@ namespace GMailBackup.Tests
             Directory.CreateDirectory(Path.Combine(strUser, "contacts"));
             Directory.CreateDirectory(Path.Combine(strUser, "calendar"));
             Directory.CreateDirectory(Path.Combine(strUser, "drive"));
-            File.WriteAllText(Path.Combine(strUser, "contacts", "friends.vcf"), "BEGIN:VCARD\r\nVERSION:3.0\r\nFN:Carol Cole\r\nN:Cole;Carol;;;\r\nEMAIL:carol@example.com\r\nEND:VCARD\r\n"
-                + "BEGIN:VCARD\r\nVERSION:3.0\r\nFN:Dave Dunn\r\nN:Dunn;Dave;;;\r\nEMAIL:dave@example.com\r\nEND:VCARD\r\n");
+            File.WriteAllText(Path.Combine(strUser, "contacts", "friends.vcf"), TwoContacts);
             File.WriteAllText(Path.Combine(strUser, "calendar", "primary.ics"), CalendarOfTwoEvents);
             File.WriteAllText(Path.Combine(strUser, "drive", "notes.txt"), "some notes");
             // The users' Google sign-in as the browser would leave it (README, "Signing in").

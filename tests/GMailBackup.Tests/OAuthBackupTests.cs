@@ -83,22 +83,30 @@ namespace GMailBackup.Tests
         }
 
         [Fact]
-        public void DomainUsersCalendarGoesIntoThePstStore()
+        public void DomainUsersContactsCalendarAndDocumentsGoIntoThePstStore()
         {
             string strUser = Path.Combine(m_objServer.DataFolder, "ann@example.com");
             Directory.CreateDirectory(Path.Combine(strUser, "calendar"));
+            Directory.CreateDirectory(Path.Combine(strUser, "contacts"));
+            Directory.CreateDirectory(Path.Combine(strUser, "drive"));
             File.WriteAllText(Path.Combine(strUser, "calendar", "primary.ics"), BackupTests.CalendarOfTwoEvents);
+            File.WriteAllText(Path.Combine(strUser, "contacts", "friends.vcf"), BackupTests.TwoContacts);
+            File.WriteAllText(Path.Combine(strUser, "drive", "notes.txt"), "some notes");
             try
             {
                 DataGridViewRow[] objRows = RunBackup(new ArrayList { "ann@example.com" }, MakeAdminData(null), OUTPUT_MAILSTORE_TYPE.PST, true);
 
-                Assert.Equal(new[] { "4", "2" }, objRows.Single().Cells.Cast<DataGridViewCell>().Skip(1).Take(2).Select(c => c.Value.ToString()).ToArray());
-                string strCalendar = Path.Combine(m_strDestination, "ann@example.com", "example.com", "ann@example.com.pst.d", "Calendar", "ann@example.com");
-                Assert.Equal(new[] { "Review.msg", "Standup.msg" }, Directory.GetFiles(strCalendar, "*.msg").Select(Path.GetFileName).OrderBy(f => f).ToArray());
+                Assert.Equal(new[] { "4", "2", "2", "1" }, objRows.Single().Cells.Cast<DataGridViewCell>().Skip(1).Take(4).Select(c => c.Value.ToString()).ToArray());
+                string strStore = Path.Combine(m_strDestination, "ann@example.com", "example.com", "ann@example.com.pst.d");
+                Assert.Equal(new[] { "Review.msg", "Standup.msg" }, Directory.GetFiles(Path.Combine(strStore, "Calendar", "ann@example.com"), "*.msg").Select(Path.GetFileName).OrderBy(f => f).ToArray());
+                Assert.Equal(new[] { "Carol Cole.msg", "Dave Dunn.msg" }, Directory.GetFiles(Path.Combine(strStore, "Contact", "ann@example.com"), "*.msg").Select(Path.GetFileName).OrderBy(f => f).ToArray());
+                Assert.Equal("some notes", File.ReadAllText(Path.Combine(m_strDestination, "ann@example.com", "Documents", "notes.txt")));
             }
             finally
             {
                 Directory.Delete(Path.Combine(strUser, "calendar"), true);
+                Directory.Delete(Path.Combine(strUser, "contacts"), true);
+                Directory.Delete(Path.Combine(strUser, "drive"), true);
             }
         }
 

@@ -661,7 +661,7 @@ namespace GoogleMailDownloaderDataSource
                 m_UserName = p_UserName;
                 if (File.Exists(p_tmpDocPath))
                 {
-                    string l_strDocumentsFolder = m_strDestinationFolderPathWithUser + @"\" + "Documents";
+                    string l_strDocumentsFolder = Path.Combine(m_strDestinationFolderPathWithUser, "Documents");
                     filePathWithName = l_strDocumentsFolder;
                     fileNamewithoutextension = p_tmpDocPath;
                     l_strFileName = Path.GetFileName(fileNamewithoutextension);
@@ -709,7 +709,7 @@ namespace GoogleMailDownloaderDataSource
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static bool IsPathInsideFolder(string p_strPath, string p_strFolder)
         {
-            string l_strFolder = Path.GetFullPath(p_strFolder).TrimEnd('\\') + "\\";
+            string l_strFolder = Path.GetFullPath(p_strFolder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             return Path.GetFullPath(p_strPath).StartsWith(l_strFolder, StringComparison.OrdinalIgnoreCase);
         }
 

@@ -111,15 +111,16 @@ namespace GoogleMailDownloaderDataSource
             bool returnResult = false;
             try
             {
-                string foldername = p_destpath.Substring(p_destpath.LastIndexOf("\\") + 1);
+                string foldername = Path.GetFileName(p_destpath);
 
                 objFolderAdded = new Folder();
                 objFolderAdded.m_FolderType = FolderType.Contacts;
                 objFolderAdded.m_folderPath = "Contact";
                 objFolderAdded.m_strFolderName = "Contact";
 
-                objFolderAdded.m_folderPath = @"\\Contact\" + objFolderAdded;
+                objFolderAdded.m_folderPath = @"\\Contact\" + foldername;
                 objFolderAdded.m_strFolderName = foldername;
+                objFolderAdded.m_strMailboxName = m_strFileName;
                 strFolderPath = objFolderAdded.m_folderPath;
                 
 
@@ -154,12 +155,12 @@ namespace GoogleMailDownloaderDataSource
                             else
                                 p_Conatct.Email1Address = p_Conatct.FirstName;
                         }
-                    string contactspath = p_destpath + "\\" + mbname + "\\Contacts";
+                    string contactspath = Path.Combine(p_destpath, mbname, "Contacts");
                     if (!Directory.Exists(contactspath))
                     {
                         Directory.CreateDirectory(contactspath);
                     }
-                        string destpath1 =  contactspath + "\\" + p_Conatct.Email1Address + ".vcf";
+                        string destpath1 =  Path.Combine(contactspath, p_Conatct.Email1Address + ".vcf");
                         destpath1 = getNewFileSequence(destpath1);
 
                         if (!string.IsNullOrEmpty(vapath))
