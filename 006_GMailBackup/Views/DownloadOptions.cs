@@ -99,7 +99,7 @@ namespace GMailBackup.Controlls
             objMain.m_dtDownLoadEndDatetime = chkDateFilter.Checked ? dtTo.Value.Date : DateTime.MinValue;
             objMain.m_bDeleteAfterDownLoad = chkDelete.Checked;
             objMain.m_bIncludeFolders = chkIncludeFolders.Checked;
-            objMain.m_IncludeFoldrList = chkIncludeFolders.Checked ? new ArrayList(txtFolders.Text.Split(',').Select(f => f.Trim()).Where(f => f.Length > 0).ToArray()) : null;
+            objMain.m_IncludeFoldrList = chkIncludeFolders.Checked ? new ArrayList(txtFolders.Text.Split(',').Select(f => f.Trim().ToUpper()).Where(f => f.Length > 0).ToArray()) : null;
             objMain.Folder_CSV = chkIncludeFolders.Checked && m_bFolderCSV;
             objMain.LoadMultiUserProgressDetails();
         }

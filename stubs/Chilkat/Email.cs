@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using MailKit;
 using MimeKit;
 using MimeKit.IO;
@@ -48,7 +49,9 @@ namespace Chilkat
         {
             try
             {
-                using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(mimeText ?? string.Empty)))
+                // Lines before the first header field (such as an IMAP "* 1 FETCH (... BODY[HEADER] {n}" line) are passed over.
+                Match firstField = Regex.Match(mimeText ?? string.Empty, @"^[!-9;-~]+:", RegexOptions.Multiline);
+                using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes((mimeText ?? string.Empty).Substring(firstField.Success ? firstField.Index : 0))))
                     m_message = MimeMessage.Load(stream);
                 return true;
             }

@@ -140,6 +140,56 @@ namespace GMailBackup.Tests
             Assert.Equal("0", objRows.Single().Cells[1].Value.ToString());
         }
 
+        private string[] WrittenMails(string p_strUser)
+        {
+            return Directory.GetFiles(Path.Combine(m_strDestination, p_strUser), "*.eml", SearchOption.AllDirectories).Select(Path.GetFileName).OrderBy(f => f).ToArray();
+        }
+
+        [Fact]
+        public void DateRangeKeepsTheMailsOfItsDaysOnly()
+        {
+            DataGridViewRow[] objRows = RunBackup(new ListDictionary { { "ann@example.com", "annpass" } }, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination, false, new DateTime(2026, 3, 5), new DateTime(2026, 3, 11));
+
+            Assert.Equal("2", objRows.Single().Cells[1].Value.ToString());
+            Assert.Equal(new[] { "Re: LunchPrinoVex.eml", "Report attachedPrinoVex.eml" }, WrittenMails("ann@example.com"));
+        }
+
+        [Fact]
+        public void OnlyTheListedLabelsAreRead()
+        {
+            // The download options hand the label names on in capitals, as the reader compares them.
+            DataGridViewRow[] objRows = RunBackup(new ListDictionary { { "ann@example.com", "annpass" } }, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination, p_objIncludeFolders: new System.Collections.ArrayList { "WORK" });
+
+            Assert.Equal("1", objRows.Single().Cells[1].Value.ToString());
+            Assert.Equal(new[] { "Project planPrinoVex.eml" }, WrittenMails("ann@example.com"));
+        }
+
+        [Fact]
+        public void MailsAreDeletedOnTheServerOnceWritten()
+        {
+            m_objServer.WriteMail("cy@example.com", "INBOX", "1.eml", "To delete", "Bob <bob@example.com>", "Mon, 02 Mar 2026 10:00:00 +0000", null);
+            m_objServer.WriteMail("cy@example.com", "INBOX", "2.eml", "Also to delete", "Bob <bob@example.com>", "Mon, 02 Mar 2026 11:00:00 +0000", null);
+            File.AppendAllText(Path.Combine(m_objServer.DataFolder, "accounts.txt"), "cy@example.com cypass\n");
+
+            RunBackup(new ListDictionary { { "cy@example.com", "cypass" } }, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination, true);
+
+            Assert.Equal(new[] { "Also to deletePrinoVex.eml", "To deletePrinoVex.eml" }, WrittenMails("cy@example.com"));
+            Assert.Empty(Directory.GetFiles(m_objServer.MailPath("cy@example.com", "INBOX"), "*.eml"));
+        }
+
+        [Fact]
+        public void TheDemoWritesAHundredMailsOfAUser()
+        {
+            for (int i = 0; i < 101; i++)
+                m_objServer.WriteMail("dan@example.com", "INBOX", i + ".eml", "Mail " + i, "Bob <bob@example.com>", "Mon, 02 Mar 2026 10:00:00 +0000", null);
+            File.AppendAllText(Path.Combine(m_objServer.DataFolder, "accounts.txt"), "dan@example.com danpass\n");
+
+            DataGridViewRow[] objRows = RunBackup(new ListDictionary { { "dan@example.com", "danpass" } }, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination);
+
+            Assert.Equal("100", objRows.Single().Cells[1].Value.ToString());
+            Assert.Equal(100, WrittenMails("dan@example.com").Length);
+        }
+
         /// <summary>A calendar of two events as the stand-in server reads it from a user's calendar folder.</summary>
         internal const string CalendarOfTwoEvents = "BEGIN:VCALENDAR\r\nVERSION:2.0\r\nPRODID:-//test//EN\r\n"
                 + "BEGIN:VEVENT\r\nUID:e1@example.com\r\nDTSTART:20260310T100000Z\r\nDTEND:20260310T110000Z\r\nSUMMARY:Standup\r\nORGANIZER:mailto:ann@example.com\r\nEND:VEVENT\r\n"

@@ -59,10 +59,11 @@ namespace GMailBackup.Tests
         }
 
         /// <summary>Runs the progress grid as FrmMain.LoadMultiUserProgressDetails starts it for Import By OAuth (the demo).</summary>
-        private DataGridViewRow[] RunBackup(ArrayList p_objUsers, AdminData p_objAdminData, OUTPUT_MAILSTORE_TYPE p_enumFormat, bool p_bOthers = false)
+        private DataGridViewRow[] RunBackup(ArrayList p_objUsers, AdminData p_objAdminData, OUTPUT_MAILSTORE_TYPE p_enumFormat, bool p_bOthers = false,
+                                            DateTime? p_dtFrom = null, DateTime? p_dtTo = null)
         {
             ClsGMailDownLoadOptions objOptions = new ClsGMailDownLoadOptions(true, p_bOthers, p_bOthers, p_bOthers, false, p_enumFormat, m_strDestination,
-                DateTime.MinValue, DateTime.MinValue, false, "1", Path.Combine(m_strDestination, "TempFolder"), null, false, null);
+                p_dtFrom ?? DateTime.MinValue, p_dtTo ?? DateTime.MinValue, false, "1", Path.Combine(m_strDestination, "TempFolder"), null, false, null);
             objOptions.IsOauthCredential = true;
             MutiUserBackUpControlProgress objProgress = new MutiUserBackUpControlProgress(objOptions, p_objUsers, null, null, "example.com", "ann", null, true);
             objProgress.m_AdminData = p_objAdminData;
@@ -80,6 +81,16 @@ namespace GMailBackup.Tests
             Assert.True(File.Exists(Path.Combine(strUser, "Work", "Project planPrinoVex.eml")));
             MimeMessage objReport = MimeMessage.Load(Path.Combine(strUser, "INBOX", "Report attachedPrinoVex.eml"));
             Assert.Equal("report.txt", objReport.Attachments.OfType<MimePart>().Single().FileName);
+        }
+
+        [Fact]
+        public void DateRangeIsAskedOfTheGmailApi()
+        {
+            DataGridViewRow[] objRows = RunBackup(new ArrayList { "ann@example.com" }, MakeAdminData(null), OUTPUT_MAILSTORE_TYPE.EML, false, new DateTime(2026, 3, 5), new DateTime(2026, 3, 11));
+
+            Assert.Equal("2", objRows.Single().Cells[1].Value.ToString());
+            Assert.Equal(new[] { "Re: LunchPrinoVex.eml", "Report attachedPrinoVex.eml" },
+                Directory.GetFiles(Path.Combine(m_strDestination, "ann@example.com"), "*.eml", SearchOption.AllDirectories).Select(Path.GetFileName).OrderBy(f => f).ToArray());
         }
 
         [Fact]

@@ -53,7 +53,7 @@ namespace GMailBackup.Tests
             return Path.Combine(DataFolder, p_strUser, "mail", p_strLabel);
         }
 
-        private void WriteMail(string p_strUser, string p_strLabel, string p_strFile, string p_strSubject, string p_strFrom, string p_strDate, string p_strAttachment)
+        internal void WriteMail(string p_strUser, string p_strLabel, string p_strFile, string p_strSubject, string p_strFrom, string p_strDate, string p_strAttachment)
         {
             Directory.CreateDirectory(MailPath(p_strUser, p_strLabel));
             string strBody = "Body of " + p_strSubject + ".";
