@@ -21,6 +21,7 @@ namespace TORTEZA.MailExaminerCommon
     }
 
     /// <summary>The export formats of Google documents, from the application's settings.</summary>
+    [Serializable]
     public class DocumentFormat
     {
         public string SpreadsheetFormat;

@@ -190,6 +190,55 @@ namespace GMailBackup.Tests
             Assert.Equal(100, WrittenMails("dan@example.com").Length);
         }
 
+        [Fact]
+        public void APausedUserResumesWhereItStoppedWithoutWritingAMailTwice()
+        {
+            for (int i = 0; i < 99; i++)
+                m_objServer.WriteMail("eve@example.com", "INBOX", i + ".eml", "Mail " + i, "Bob <bob@example.com>", "Mon, 02 Mar 2026 10:00:00 +0000", null);
+            File.AppendAllText(Path.Combine(m_objServer.DataFolder, "accounts.txt"), "eve@example.com evepass\n");
+            ClsGMailDownLoadOptions objOptions = new ClsGMailDownLoadOptions(true, false, false, false, false, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination,
+                DateTime.MinValue, DateTime.MinValue, false, "1", Path.Combine(m_strDestination, "TempFolder"), null, false, null);
+            MutiUserBackUpControlProgress objProgress = new MutiUserBackUpControlProgress(objOptions, new ListDictionary { { "eve@example.com", "evepass" } }, true) { Dock = DockStyle.Fill };
+            bool bCompleted = false;
+            objProgress.OnAllUsersCompleted += (count, table) => bCompleted = true;
+            using (Form objForm = new Form())
+            {
+                objForm.Controls.Add(objProgress);
+                objForm.Show();
+                DataGridView objGrid = (DataGridView)objProgress.Controls.Find("sysUserNameGridView", true).Single();
+                Func<Func<bool>, int, bool> wait = (p_funcDone, p_iSeconds) =>
+                {
+                    DateTime dtEnd = DateTime.Now.AddSeconds(p_iSeconds);
+                    while (!p_funcDone() && DateTime.Now < dtEnd)
+                    {
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(10);
+                    }
+                    return p_funcDone();
+                };
+                // The Pause / Resume link of the user's row, as a click on it raises it.
+                Action clickLink = () =>
+                {
+                    objGrid.CurrentCell = objGrid.Rows[0].Cells[6];
+                    typeof(DataGridView).GetMethod("OnCellContentClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .Invoke(objGrid, new object[] { new DataGridViewCellEventArgs(6, 0) });
+                };
+                objProgress.StartMultiUserBackUpBackUp();
+                Assert.True(wait(() => objGrid.Rows.Count > 0 && "In Progress".Equals(objGrid.Rows[0].Cells[5].Value), 30));
+                clickLink();
+                Assert.Equal("Resume", objGrid.Rows[0].Cells[6].Value);
+                wait(() => false, 3);
+                int iPaused = WrittenMails("eve@example.com").Length;
+                wait(() => false, 2);
+                Assert.Equal(iPaused, WrittenMails("eve@example.com").Length);
+                Assert.InRange(iPaused, 1, 98);
+
+                clickLink();
+                Assert.True(wait(() => bCompleted, 60), "the resumed backup did not complete");
+            }
+            Assert.Equal(Enumerable.Range(0, 99).Select(i => "Mail " + i + "PrinoVex.eml").OrderBy(f => f).ToArray(), WrittenMails("eve@example.com"));
+        }
+
         /// <summary>A calendar of two events as the stand-in server reads it from a user's calendar folder.</summary>
         internal const string CalendarOfTwoEvents = "BEGIN:VCALENDAR\r\nVERSION:2.0\r\nPRODID:-//test//EN\r\n"
                 + "BEGIN:VEVENT\r\nUID:e1@example.com\r\nDTSTART:20260310T100000Z\r\nDTEND:20260310T110000Z\r\nSUMMARY:Standup\r\nORGANIZER:mailto:ann@example.com\r\nEND:VEVENT\r\n"

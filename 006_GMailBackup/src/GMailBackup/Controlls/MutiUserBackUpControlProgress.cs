@@ -1423,7 +1423,7 @@ namespace GMailBackup.Controlls
                     {
                         m_objExceptionLogger.LogInformation("pauseBackupProcess  1");
                         DataGridViewLinkCell cell = new DataGridViewLinkCell();
-                        cell.UseColumnTextForLinkValue = true;
+                        cell.UseColumnTextForLinkValue = cell.DataGridView != null; // a detached cell shows its own value; Mono fails to read it otherwise
                         m_objExceptionLogger.LogInformation("pauseBackupProcess  2");
                         cell.Value = "Resume";
                         dr.Cells[6].Value = cell.Value.ToString();
@@ -1452,7 +1452,7 @@ namespace GMailBackup.Controlls
 
                             ((DataGridView)sender).ReadOnly = false;
                             DataGridViewLinkCell cell = new DataGridViewLinkCell();
-                            cell.UseColumnTextForLinkValue = true;
+                            cell.UseColumnTextForLinkValue = cell.DataGridView != null; // a detached cell shows its own value; Mono fails to read it otherwise
                             cell.Value = "Resume";
                             string l_strUserName = ((DataGridView)sender).Rows[e.RowIndex].Cells[0].Value.ToString();
 
@@ -1655,7 +1655,7 @@ namespace GMailBackup.Controlls
                                 l_objGmailReader.m_bPause = true;
                             }
 
-                            if (l_iErrorCode != 1 && l_iErrorCode != 3 && l_iErrorCode != 0)
+                            if (l_iErrorCode != 1 && l_iErrorCode != 3 && l_iErrorCode != 0 && l_iErrorCode != 2)
                             {
                                 objIGmailDownloadDs_OnStatus(strErrorMessage);
                                 m_objExceptionLogger.LogInformation("MutiUserBackUpControlProgress=>ResumeThread--->" + l_iErrorCode + "\n");
@@ -1724,7 +1724,7 @@ namespace GMailBackup.Controlls
                                 }
 
                             }
-                            if (l_iErrorCode != 1 && l_iErrorCode != 3 && l_iErrorCode != 0)
+                            if (l_iErrorCode != 1 && l_iErrorCode != 3 && l_iErrorCode != 0 && l_iErrorCode != 2)
                             {
                                 objIGmailDownloadDs_OnStatus(strErrorMessage);
                                 l_objGmailReader.m_bIsCompleteUser = false;

@@ -416,6 +416,7 @@ namespace TORTEZA.WebMailReader
 
                                     }
 
+                                    lock (m_folderList) // the download threads share the folders' mail lists
                                     if (m_folderList.ContainsKey(mailID.m_objFolderID.m_strFolderID))
                                     {
                                         if (m_folderList[mailID.m_objFolderID.m_strFolderID].MailList == null)
