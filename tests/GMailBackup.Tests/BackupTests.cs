@@ -239,6 +239,27 @@ namespace GMailBackup.Tests
             Assert.Equal(Enumerable.Range(0, 99).Select(i => "Mail " + i + "PrinoVex.eml").OrderBy(f => f).ToArray(), WrittenMails("eve@example.com"));
         }
 
+        [Fact]
+        public void AMailWrittenUnderAShorterPathIsInTheEndReport()
+        {
+            string strSubject = "Long " + new string('x', 200);
+            m_objServer.WriteMail("fay@example.com", "INBOX", "1.eml", strSubject, "Bob <bob@example.com>", "Mon, 02 Mar 2026 10:00:00 +0000", null);
+            File.AppendAllText(Path.Combine(m_objServer.DataFolder, "accounts.txt"), "fay@example.com faypass\n");
+            ClsGMailDownLoadOptions objOptions = new ClsGMailDownLoadOptions(true, false, false, false, false, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination,
+                DateTime.MinValue, DateTime.MinValue, false, "1", Path.Combine(m_strDestination, "TempFolder"), null, false, null);
+            MutiUserBackUpControlProgress objProgress = new MutiUserBackUpControlProgress(objOptions, new ListDictionary { { "fay@example.com", "faypass" } }, true);
+            DataTable objReport = null;
+            objProgress.OnAllUsersCompleted += (count, table) => objReport = table;
+
+            Run(objProgress);
+
+            string strWritten = Directory.GetFiles(Path.Combine(m_strDestination, "fay@example.com"), "*.eml", SearchOption.AllDirectories).Single();
+            Assert.Equal(Path.Combine(m_strDestination, "fay@example.com", "CDTPL"), Path.GetDirectoryName(strWritten));
+            DataRow objRow = objReport.Rows.Cast<DataRow>().Single();
+            Assert.Equal(Path.Combine(m_strDestination, "fay@example.com", "INBOX", strSubject + "PrinoVex.eml"), objRow["Original File Path"]);
+            Assert.Equal(strWritten, objRow["Changed File Path"]);
+        }
+
         /// <summary>A calendar of two events as the stand-in server reads it from a user's calendar folder.</summary>
         internal const string CalendarOfTwoEvents = "BEGIN:VCALENDAR\r\nVERSION:2.0\r\nPRODID:-//test//EN\r\n"
                 + "BEGIN:VEVENT\r\nUID:e1@example.com\r\nDTSTART:20260310T100000Z\r\nDTEND:20260310T110000Z\r\nSUMMARY:Standup\r\nORGANIZER:mailto:ann@example.com\r\nEND:VEVENT\r\n"

@@ -118,6 +118,13 @@ namespace GoogleMailDownloaderDataSource
             }
         }
 
+        /// <summary>A file that the writer wrote under another name goes into the end report (eventOnFileNameChanged).</summary>
+        private void m_objFileWriteManager_eFileNameChanged(TORTEZA.Writer.ExportFileInfo p_objExportFileInfo)
+        {
+            lock (m_DataTableObj)
+                m_DataTableObj.Rows.Add(p_objExportFileInfo.OriginalFileName, p_objExportFileInfo.ChangedFileName);
+        }
+
         /// <summary>Renews the user's token, which the services built on the credential then use.</summary>
         private bool RestartServiceObject()
         {

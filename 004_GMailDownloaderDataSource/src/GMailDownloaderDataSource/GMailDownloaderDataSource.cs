@@ -155,6 +155,7 @@ namespace GoogleMailDownloaderDataSource
             }
 
             m_objFileWriteManager = new FileWriterManager();
+            m_objFileWriteManager.eFileNameChanged += new FileWriterManager.FileNameChanged(m_objFileWriteManager_eFileNameChanged);
             m_projname = p_ProjName;
             m_SerEmailID = emaildID;
             m_p12Key = p_p12Key;

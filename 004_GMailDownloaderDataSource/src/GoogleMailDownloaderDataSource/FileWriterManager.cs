@@ -997,7 +997,7 @@ namespace GoogleMailDownloaderDataSource
                 if (!string.IsNullOrEmpty(retpath))
                 {
 
-                    filenamewithoutes = DestinationFilePath.Substring(DestinationFilePath.LastIndexOf('\\') + 1);
+                    filenamewithoutes = DestinationFilePath.Substring(DestinationFilePath.LastIndexOf(Path.DirectorySeparatorChar) + 1);
                     filenamewithoutes = filenamewithoutes.Substring(0, filenamewithoutes.LastIndexOf('.'));
                     filenameExtn = DestinationFilePath.Substring(DestinationFilePath.LastIndexOf('.'));
                     if (DestinationFilePath.Length > 242)
@@ -1010,21 +1010,21 @@ namespace GoogleMailDownloaderDataSource
                         obj_exprt.OriginalFileName = DestinationFilePath;
                         if (string.IsNullOrEmpty(ShortFolderPath))
                         {
-                            ShortFolderPath = DestinationFilePath.Substring(0, DestinationFilePath.LastIndexOf('\\'));
+                            ShortFolderPath = DestinationFilePath.Substring(0, DestinationFilePath.LastIndexOf(Path.DirectorySeparatorChar));
                         }
                         else
                         {
-                            if (!Directory.Exists(ShortFolderPath.TrimEnd('\\') + "\\CDTPL"))
+                            if (!Directory.Exists(ShortFolderPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar + "CDTPL"))
                             {
-                                Directory.CreateDirectory(ShortFolderPath.TrimEnd('\\') + "\\CDTPL");
-                                ShortFolderPath = ShortFolderPath.TrimEnd('\\') + "\\CDTPL";
+                                Directory.CreateDirectory(ShortFolderPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar + "CDTPL");
+                                ShortFolderPath = ShortFolderPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar + "CDTPL";
                             }
                             else
                             {
-                                ShortFolderPath = ShortFolderPath.TrimEnd('\\') + "\\CDTPL";
+                                ShortFolderPath = ShortFolderPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar + "CDTPL";
                             }
                         }
-                        retpath = ShortFolderPath.TrimEnd('\\') + "\\" + filenamewithoutes;
+                        retpath = ShortFolderPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar + filenamewithoutes;
                         int filenamelen = filenamewithoutes.Length;
 
                         if (retpath.Length > 242)
@@ -1034,7 +1034,7 @@ namespace GoogleMailDownloaderDataSource
                                 if (filenamelen == 1)
                                     break;
 
-                                retpath = ShortFolderPath.TrimEnd('\\') + "\\" + filenamewithoutes.Substring(0, (filenamelen - 1));
+                                retpath = ShortFolderPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar + filenamewithoutes.Substring(0, (filenamelen - 1));
                                 filenamelen--;
                             }
                         }

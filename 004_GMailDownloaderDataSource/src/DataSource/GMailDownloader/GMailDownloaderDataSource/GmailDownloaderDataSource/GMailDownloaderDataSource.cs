@@ -206,6 +206,7 @@ namespace GoogleMailDownloaderDataSource
             else
                 m_objExceptionLogger.LogError(CLASS_NAME, METHOD_NAME, "--->Success To Load The DLL\n");
             m_objFileWriteManager = new FileWriterManager();
+            m_objFileWriteManager.eFileNameChanged += new FileWriterManager.FileNameChanged(m_objFileWriteManager_eFileNameChanged);
         }
 
 
