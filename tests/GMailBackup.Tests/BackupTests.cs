@@ -260,6 +260,37 @@ namespace GMailBackup.Tests
             Assert.Equal(strWritten, objRow["Changed File Path"]);
         }
 
+        [Fact]
+        public void TheThrottleSlotOfThePreferencesReachesTheReader()
+        {
+            DataTable objThrottle = null;
+            using (GMailBackup.Dialog.ThrottleValue objPreferences = new GMailBackup.Dialog.ThrottleValue())
+            {
+                objPreferences.OnThrottleInfo += t => objThrottle = t;
+                objPreferences.Show();
+                Func<string, Control> find = p_strName => objPreferences.Controls.Find(p_strName, true).Single();
+                ((DateTimePicker)find("dt_FromTime")).Value = DateTime.Today.AddHours(9);
+                ((DateTimePicker)find("dt_ToTime")).Value = DateTime.Today.AddHours(17);
+                ((NumericUpDown)find("nThrotlevalue")).Value = 50;
+                ((Button)find("btnAdd")).PerformClick();
+                ((NumericUpDown)find("nBandwidthvalue")).Value = 2;
+                ((ComboBox)find("cbUnit")).Text = "mbps";
+                ((Button)find("btnOk")).PerformClick();
+            }
+            ClsGMailDownLoadOptions objOptions = new ClsGMailDownLoadOptions(true, false, false, false, false, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination,
+                DateTime.MinValue, DateTime.MinValue, false, "1", Path.Combine(m_strDestination, "TempFolder"), objThrottle, false, null);
+            MutiUserBackUpControlProgress objProgress = new MutiUserBackUpControlProgress(objOptions, new ListDictionary { { "ann@example.com", "annpass" } }, true);
+
+            Assert.Equal("4", Run(objProgress).Single().Cells[1].Value.ToString());
+            System.Reflection.BindingFlags enumFlags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance;
+            object objSource = ((System.Collections.Hashtable)typeof(MutiUserBackUpControlProgress).GetField("m_HTReaderIdNObj", enumFlags).GetValue(objProgress))["ann@example.com"];
+            object objReader = objSource.GetType().GetField("m_Reader2Obj", enumFlags).GetValue(objSource);
+            TORTEZA.MailExaminerCommon.DownloadParams objParams = (TORTEZA.MailExaminerCommon.DownloadParams)objReader.GetType().GetField("m_downLoadParams", enumFlags).GetValue(objReader);
+            TORTEZA.MailExaminerCommon.ThrottleOptions objSlot = objParams.ThrottleValueList.Single();
+            Assert.Equal(new object[] { DateTime.Today.AddHours(9), DateTime.Today.AddHours(17), 2000L, 50f },
+                         new object[] { objSlot.StartTime, objSlot.EndTime, objSlot.Throttlingkbps, objSlot.ThrottlingPercentage });
+        }
+
         /// <summary>A calendar of two events as the stand-in server reads it from a user's calendar folder.</summary>
         internal const string CalendarOfTwoEvents = "BEGIN:VCALENDAR\r\nVERSION:2.0\r\nPRODID:-//test//EN\r\n"
                 + "BEGIN:VEVENT\r\nUID:e1@example.com\r\nDTSTART:20260310T100000Z\r\nDTEND:20260310T110000Z\r\nSUMMARY:Standup\r\nORGANIZER:mailto:ann@example.com\r\nEND:VEVENT\r\n"
