@@ -45,7 +45,9 @@ namespace GMailBackup.Tests
             objProgress.Dock = DockStyle.Fill;
             bool bCompleted = false;
             objProgress.OnAllUsersCompleted += (count, table) => bCompleted = true;
+            System.Collections.Generic.List<string> lstAlerts = new System.Collections.Generic.List<string>();
             using (Form objForm = new Form())
+            using (Timer objAlertCloser = CloseAlerts(lstAlerts))
             {
                 objForm.Controls.Add(objProgress);
                 objForm.Show();
@@ -57,10 +59,26 @@ namespace GMailBackup.Tests
                     System.Threading.Thread.Sleep(20);
                 }
                 Application.DoEvents();
-                Assert.True(bCompleted, "the backup did not complete");
+                Assert.True(bCompleted, "the backup did not complete; alerts: " + string.Join(" | ", lstAlerts));
                 DataGridView objGrid = (DataGridView)objProgress.Controls.Find("sysUserNameGridView", true).Single();
                 return objGrid.Rows.Cast<DataGridViewRow>().ToArray();
             }
+        }
+
+        /// <summary>Closes the program's alerts (MessageBoxForm, modal) as they come up and keeps their text, so that none holds a test up.</summary>
+        internal static Timer CloseAlerts(System.Collections.Generic.List<string> p_lstAlerts)
+        {
+            Timer objTimer = new Timer { Interval = 200 };
+            objTimer.Tick += (s, e) =>
+            {
+                foreach (Form objAlert in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
+                {
+                    p_lstAlerts.Add((string)objAlert.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(objAlert));
+                    objAlert.Close();
+                }
+            };
+            objTimer.Start();
+            return objTimer;
         }
 
         [Fact]
@@ -202,6 +220,7 @@ namespace GMailBackup.Tests
             bool bCompleted = false;
             objProgress.OnAllUsersCompleted += (count, table) => bCompleted = true;
             using (Form objForm = new Form())
+            using (Timer objAlertCloser = CloseAlerts(new System.Collections.Generic.List<string>()))
             {
                 objForm.Controls.Add(objProgress);
                 objForm.Show();

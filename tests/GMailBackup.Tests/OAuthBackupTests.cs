@@ -149,17 +149,8 @@ namespace GMailBackup.Tests
             AdminData objAdminData = null;
             objProfile.OnUpdateList += (users, admin) => { objUsers = users; objAdminData = admin; };
             List<string> objAlerts = new List<string>();
-            using (Timer objTimer = new Timer { Interval = 200 })
+            using (BackupTests.CloseAlerts(objAlerts))
             {
-                objTimer.Tick += (s, e) =>
-                {
-                    foreach (Form objAlert in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
-                    {
-                        objAlerts.Add((string)objAlert.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(objAlert));
-                        objAlert.Close();
-                    }
-                };
-                objTimer.Start();
                 objProfile.GetFromOath();
                 DateTime dtEnd = DateTime.Now.AddSeconds(30);
                 while (objAlerts.Count == 0 && DateTime.Now < dtEnd)
