@@ -209,6 +209,27 @@ namespace GMailBackup.Tests
         }
 
         [Fact]
+        public void TheDemoWritesTwentyFiveContactsOfAUser()
+        {
+            m_objServer.WriteMail("hal@example.com", "INBOX", "1.eml", "Hi Hal", "Bob <bob@example.com>", "Mon, 02 Mar 2026 10:00:00 +0000", null);
+            File.AppendAllText(Path.Combine(m_objServer.DataFolder, "accounts.txt"), "hal@example.com halpass\n");
+            Directory.CreateDirectory(Path.Combine(m_objServer.DataFolder, "hal@example.com", "contacts"));
+            File.WriteAllText(Path.Combine(m_objServer.DataFolder, "hal@example.com", "contacts", "all.vcf"), string.Concat(Enumerable.Range(0, 26).Select(i =>
+                "BEGIN:VCARD\r\nVERSION:3.0\r\nFN:Friend " + i + "\r\nN:" + i + ";Friend;;;\r\nEMAIL:friend" + i + "@example.com\r\nEND:VCARD\r\n")));
+            string strAuth = Path.Combine(Application.StartupPath, "GoogleApiAuth");
+            Directory.CreateDirectory(strAuth);
+            File.WriteAllText(Path.Combine(strAuth, "client_secret.json"), "{\"installed\":{\"client_id\":\"stand-in\",\"client_secret\":\"stand-in\"}}");
+            OAuthBackupTests.StoreToken("hal", "hal@example.com");
+            ClsGMailDownLoadOptions objOptions = new ClsGMailDownLoadOptions(false, true, false, false, false, OUTPUT_MAILSTORE_TYPE.MBOX, m_strDestination,
+                DateTime.MinValue, DateTime.MinValue, false, "1", Path.Combine(m_strDestination, "TempFolder"), null, false, null);
+
+            DataGridViewRow[] objRows = Run(new MutiUserBackUpControlProgress(objOptions, new ListDictionary { { "hal@example.com", "halpass" } }, true));
+
+            Assert.Equal("25", objRows.Single().Cells[3].Value.ToString());
+            Assert.Equal(25, Directory.GetFiles(Path.Combine(m_strDestination, "hal@example.com", "Contacts"), "*.vcf").Length);
+        }
+
+        [Fact]
         public void APausedUserResumesWhereItStoppedWithoutWritingAMailTwice()
         {
             for (int i = 0; i < 99; i++)
