@@ -88,13 +88,13 @@ namespace TORTEZA.SysMessagingItems
 
     public enum BusyStatus { Free, Tentative, Busy, OutOfOffice }
 
-    public enum Sensitivity { Normal, Personal, Private, Confidential }
+    public enum Sensitivity { Normal, Private = 2 }
 
-    public enum OlResponseStatus { None, Organized, Tentative, Accepted, Declined, NotResponded }
+    public enum OlResponseStatus { None, Accepted = 3 }
 
     public enum RecType { Daily, Weekly, Monthly, Yearly, Custom }
 
-    public enum RecSubType { MonthDayBased, WeekDayBased }
+    public enum RecSubType { MonthDayBased }
 
     public enum Months { January = 1, February, March, April, May, June, July, August, September, October, November, Decemeber }
 

@@ -33,10 +33,30 @@ namespace GMailBackup.Tests
         internal static DataGridViewRow[] RunBackup(ListDictionary p_objUsers, OUTPUT_MAILSTORE_TYPE p_enumFormat, string p_strDestination, bool p_bDeleteAfterDownload = false,
                                                      DateTime? p_dtFrom = null, DateTime? p_dtTo = null, System.Collections.ArrayList p_objIncludeFolders = null, bool p_bOthers = false)
         {
+            return Run(Progress(p_objUsers, p_enumFormat, p_strDestination, p_bDeleteAfterDownload, p_dtFrom, p_dtTo, p_objIncludeFolders, p_bOthers));
+        }
+
+        /// <summary>The progress grid of a password backup with these download options, as FrmMain.LoadMultiUserProgressDetails makes it (the demo).</summary>
+        internal static MutiUserBackUpControlProgress Progress(ListDictionary p_objUsers, OUTPUT_MAILSTORE_TYPE p_enumFormat, string p_strDestination, bool p_bDeleteAfterDownload = false,
+                                                               DateTime? p_dtFrom = null, DateTime? p_dtTo = null, System.Collections.ArrayList p_objIncludeFolders = null,
+                                                               bool p_bOthers = false, DataTable p_objThrottle = null)
+        {
             ClsGMailDownLoadOptions objOptions = new ClsGMailDownLoadOptions(true, p_bOthers, p_bOthers, p_bOthers, false, p_enumFormat, p_strDestination,
-                p_dtFrom ?? DateTime.MinValue, p_dtTo ?? DateTime.MinValue, p_bDeleteAfterDownload, "1", Path.Combine(p_strDestination, "TempFolder"), null,
+                p_dtFrom ?? DateTime.MinValue, p_dtTo ?? DateTime.MinValue, p_bDeleteAfterDownload, "1", Path.Combine(p_strDestination, "TempFolder"), p_objThrottle,
                 p_objIncludeFolders != null, p_objIncludeFolders);
-            return Run(new MutiUserBackUpControlProgress(objOptions, p_objUsers, true));
+            return new MutiUserBackUpControlProgress(objOptions, p_objUsers, true);
+        }
+
+        /// <summary>The users' Google sign-in as the browser would leave it (README, "Signing in"), for the categories beside the mail.</summary>
+        private static void SignIn(System.Collections.ICollection p_objUserNames)
+        {
+            string strAuth = Path.Combine(Application.StartupPath, "GoogleApiAuth");
+            Directory.CreateDirectory(strAuth);
+            File.WriteAllText(Path.Combine(strAuth, "client_secret.json"), "{\"installed\":{\"client_id\":\"stand-in\",\"client_secret\":\"stand-in\"}}");
+            foreach (string strUserName in p_objUserNames)
+            {
+                OAuthBackupTests.StoreToken(strUserName.Split('@')[0], strUserName);
+            }
         }
 
         /// <summary>Shows the progress grid in a window, starts its backup, waits until all users are done and returns the grid's rows.</summary>
@@ -187,7 +207,7 @@ namespace GMailBackup.Tests
         {
             m_objServer.WriteMail("cy@example.com", "INBOX", "1.eml", "To delete", "Bob <bob@example.com>", "Mon, 02 Mar 2026 10:00:00 +0000", null);
             m_objServer.WriteMail("cy@example.com", "INBOX", "2.eml", "Also to delete", "Bob <bob@example.com>", "Mon, 02 Mar 2026 11:00:00 +0000", null);
-            File.AppendAllText(Path.Combine(m_objServer.DataFolder, "accounts.txt"), "cy@example.com cypass\n");
+            m_objServer.AddAccount("cy@example.com", "cypass");
 
             RunBackup(new ListDictionary { { "cy@example.com", "cypass" } }, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination, true);
 
@@ -200,7 +220,7 @@ namespace GMailBackup.Tests
         {
             for (int i = 0; i < 101; i++)
                 m_objServer.WriteMail("dan@example.com", "INBOX", i + ".eml", "Mail " + i, "Bob <bob@example.com>", "Mon, 02 Mar 2026 10:00:00 +0000", null);
-            File.AppendAllText(Path.Combine(m_objServer.DataFolder, "accounts.txt"), "dan@example.com danpass\n");
+            m_objServer.AddAccount("dan@example.com", "danpass");
 
             DataGridViewRow[] objRows = RunBackup(new ListDictionary { { "dan@example.com", "danpass" } }, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination);
 
@@ -212,18 +232,14 @@ namespace GMailBackup.Tests
         public void TheDemoWritesTwentyFiveContactsOfAUser()
         {
             m_objServer.WriteMail("hal@example.com", "INBOX", "1.eml", "Hi Hal", "Bob <bob@example.com>", "Mon, 02 Mar 2026 10:00:00 +0000", null);
-            File.AppendAllText(Path.Combine(m_objServer.DataFolder, "accounts.txt"), "hal@example.com halpass\n");
+            m_objServer.AddAccount("hal@example.com", "halpass");
             Directory.CreateDirectory(Path.Combine(m_objServer.DataFolder, "hal@example.com", "contacts"));
             File.WriteAllText(Path.Combine(m_objServer.DataFolder, "hal@example.com", "contacts", "all.vcf"), string.Concat(Enumerable.Range(0, 26).Select(i =>
                 "BEGIN:VCARD\r\nVERSION:3.0\r\nFN:Friend " + i + "\r\nN:" + i + ";Friend;;;\r\nEMAIL:friend" + i + "@example.com\r\nEND:VCARD\r\n")));
-            string strAuth = Path.Combine(Application.StartupPath, "GoogleApiAuth");
-            Directory.CreateDirectory(strAuth);
-            File.WriteAllText(Path.Combine(strAuth, "client_secret.json"), "{\"installed\":{\"client_id\":\"stand-in\",\"client_secret\":\"stand-in\"}}");
-            OAuthBackupTests.StoreToken("hal", "hal@example.com");
-            ClsGMailDownLoadOptions objOptions = new ClsGMailDownLoadOptions(false, true, false, false, false, OUTPUT_MAILSTORE_TYPE.MBOX, m_strDestination,
-                DateTime.MinValue, DateTime.MinValue, false, "1", Path.Combine(m_strDestination, "TempFolder"), null, false, null);
+            ListDictionary objUsers = new ListDictionary { { "hal@example.com", "halpass" } };
+            SignIn(objUsers.Keys);
 
-            DataGridViewRow[] objRows = Run(new MutiUserBackUpControlProgress(objOptions, new ListDictionary { { "hal@example.com", "halpass" } }, true));
+            DataGridViewRow[] objRows = RunBackup(objUsers, OUTPUT_MAILSTORE_TYPE.MBOX, m_strDestination, p_bOthers: true);
 
             Assert.Equal("25", objRows.Single().Cells[3].Value.ToString());
             Assert.Equal(25, Directory.GetFiles(Path.Combine(m_strDestination, "hal@example.com", "Contacts"), "*.vcf").Length);
@@ -234,10 +250,9 @@ namespace GMailBackup.Tests
         {
             for (int i = 0; i < 99; i++)
                 m_objServer.WriteMail("eve@example.com", "INBOX", i + ".eml", "Mail " + i, "Bob <bob@example.com>", "Mon, 02 Mar 2026 10:00:00 +0000", null);
-            File.AppendAllText(Path.Combine(m_objServer.DataFolder, "accounts.txt"), "eve@example.com evepass\n");
-            ClsGMailDownLoadOptions objOptions = new ClsGMailDownLoadOptions(true, false, false, false, false, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination,
-                DateTime.MinValue, DateTime.MinValue, false, "1", Path.Combine(m_strDestination, "TempFolder"), null, false, null);
-            MutiUserBackUpControlProgress objProgress = new MutiUserBackUpControlProgress(objOptions, new ListDictionary { { "eve@example.com", "evepass" } }, true) { Dock = DockStyle.Fill };
+            m_objServer.AddAccount("eve@example.com", "evepass");
+            MutiUserBackUpControlProgress objProgress = Progress(new ListDictionary { { "eve@example.com", "evepass" } }, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination);
+            objProgress.Dock = DockStyle.Fill;
             bool bCompleted = false;
             objProgress.OnAllUsersCompleted += (count, table) => bCompleted = true;
             using (Form objForm = new Form())
@@ -284,10 +299,8 @@ namespace GMailBackup.Tests
         {
             string strSubject = "Long " + new string('x', 200);
             m_objServer.WriteMail("fay@example.com", "INBOX", "1.eml", strSubject, "Bob <bob@example.com>", "Mon, 02 Mar 2026 10:00:00 +0000", null);
-            File.AppendAllText(Path.Combine(m_objServer.DataFolder, "accounts.txt"), "fay@example.com faypass\n");
-            ClsGMailDownLoadOptions objOptions = new ClsGMailDownLoadOptions(true, false, false, false, false, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination,
-                DateTime.MinValue, DateTime.MinValue, false, "1", Path.Combine(m_strDestination, "TempFolder"), null, false, null);
-            MutiUserBackUpControlProgress objProgress = new MutiUserBackUpControlProgress(objOptions, new ListDictionary { { "fay@example.com", "faypass" } }, true);
+            m_objServer.AddAccount("fay@example.com", "faypass");
+            MutiUserBackUpControlProgress objProgress = Progress(new ListDictionary { { "fay@example.com", "faypass" } }, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination);
             DataTable objReport = null;
             objProgress.OnAllUsersCompleted += (count, table) => objReport = table;
 
@@ -317,9 +330,7 @@ namespace GMailBackup.Tests
                 ((ComboBox)find("cbUnit")).Text = "mbps";
                 ((Button)find("btnOk")).PerformClick();
             }
-            ClsGMailDownLoadOptions objOptions = new ClsGMailDownLoadOptions(true, false, false, false, false, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination,
-                DateTime.MinValue, DateTime.MinValue, false, "1", Path.Combine(m_strDestination, "TempFolder"), objThrottle, false, null);
-            MutiUserBackUpControlProgress objProgress = new MutiUserBackUpControlProgress(objOptions, new ListDictionary { { "ann@example.com", "annpass" } }, true);
+            MutiUserBackUpControlProgress objProgress = Progress(new ListDictionary { { "ann@example.com", "annpass" } }, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination, p_objThrottle: objThrottle);
 
             Assert.Equal("4", Run(objProgress).Single().Cells[1].Value.ToString());
             System.Reflection.BindingFlags enumFlags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance;
@@ -350,14 +361,7 @@ namespace GMailBackup.Tests
             File.WriteAllText(Path.Combine(strUser, "contacts", "friends.vcf"), TwoContacts);
             File.WriteAllText(Path.Combine(strUser, "calendar", "primary.ics"), CalendarOfTwoEvents);
             File.WriteAllText(Path.Combine(strUser, "drive", "notes.txt"), "some notes");
-            // The users' Google sign-in as the browser would leave it (README, "Signing in").
-            string strAuth = Path.Combine(Application.StartupPath, "GoogleApiAuth");
-            Directory.CreateDirectory(strAuth);
-            File.WriteAllText(Path.Combine(strAuth, "client_secret.json"), "{\"installed\":{\"client_id\":\"stand-in\",\"client_secret\":\"stand-in\"}}");
-            foreach (string strUserName in p_objUsers.Keys)
-            {
-                OAuthBackupTests.StoreToken(strUserName.Split('@')[0], strUserName);
-            }
+            SignIn(p_objUsers.Keys);
             try
             {
                 return RunBackup(p_objUsers, p_enumFormat, m_strDestination, p_bOthers: true);

@@ -48,6 +48,12 @@ namespace GMailBackup.Tests
             throw new InvalidOperationException("the stand-in server did not start: " + m_objServer.StandardError.ReadToEnd());
         }
 
+        /// <summary>Adds an account to the server's list (it reads accounts.txt afresh on every sign-in).</summary>
+        internal void AddAccount(string p_strUser, string p_strPassword)
+        {
+            File.AppendAllText(Path.Combine(DataFolder, "accounts.txt"), p_strUser + " " + p_strPassword + "\n");
+        }
+
         public string MailPath(string p_strUser, string p_strLabel)
         {
             return Path.Combine(DataFolder, p_strUser, "mail", p_strLabel);

@@ -47,15 +47,17 @@ namespace PrinoVex.GoogleReader
         private void ReadOthersForUser(ThreadUSerData p_objUserData)
         {
             CheckItemType objItems = p_objUserData.p_objDownloadParams.m_ObjScanObjectList;
-            if (objItems != null && objItems.bCkhCalendar && !m_StopProcess)
+            if (objItems == null)
+                return;
+            if (objItems.bCkhCalendar && !m_StopProcess)
             {
                 CalendarManager objCalendar = new CalendarManager(p_objUserData, p_objUserData.p_objDownloadParams.demolimit != null);
                 objCalendar.eveCalendarEntryFound += (p_objCalendar, p_strCalendarName, p_strUserName) => { if (eveOnCalendarEntry != null) eveOnCalendarEntry(p_objCalendar, p_strCalendarName, p_strUserName); };
                 objCalendar.readCalendaras();
             }
-            if (objItems != null && objItems.bCkhContact && !m_StopProcess)
+            if (objItems.bCkhContact && !m_StopProcess)
                 ReadContacts(p_objUserData);
-            if (objItems != null && objItems.bChkDoc && !m_StopProcess)
+            if (objItems.bChkDoc && !m_StopProcess)
                 ReadDocuments(p_objUserData);
         }
 
