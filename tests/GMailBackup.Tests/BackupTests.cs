@@ -229,11 +229,18 @@ namespace GMailBackup.Tests
         }
 
         [Fact]
-        public void TheDemoWritesTwentyFiveContactsOfAUser()
+        public void TheDemoWritesTwentyFiveContactsCalendarsAndDocumentsOfAUser()
         {
             m_objServer.WriteMail("hal@example.com", "INBOX", "1.eml", "Hi Hal", "Bob <bob@example.com>", "Mon, 02 Mar 2026 10:00:00 +0000", null);
             m_objServer.AddAccount("hal@example.com", "halpass");
             Directory.CreateDirectory(Path.Combine(m_objServer.DataFolder, "hal@example.com", "contacts"));
+            Directory.CreateDirectory(Path.Combine(m_objServer.DataFolder, "hal@example.com", "calendar"));
+            Directory.CreateDirectory(Path.Combine(m_objServer.DataFolder, "hal@example.com", "drive"));
+            for (int i = 0; i < 26; i++)
+            {
+                File.WriteAllText(Path.Combine(m_objServer.DataFolder, "hal@example.com", "calendar", "cal" + i + ".ics"), CalendarOfTwoEvents);
+                File.WriteAllText(Path.Combine(m_objServer.DataFolder, "hal@example.com", "drive", "doc" + i + ".txt"), "document " + i);
+            }
             File.WriteAllText(Path.Combine(m_objServer.DataFolder, "hal@example.com", "contacts", "all.vcf"), string.Concat(Enumerable.Range(0, 26).Select(i =>
                 "BEGIN:VCARD\r\nVERSION:3.0\r\nFN:Friend " + i + "\r\nN:" + i + ";Friend;;;\r\nEMAIL:friend" + i + "@example.com\r\nEND:VCARD\r\n")));
             ListDictionary objUsers = new ListDictionary { { "hal@example.com", "halpass" } };
@@ -241,8 +248,10 @@ namespace GMailBackup.Tests
 
             DataGridViewRow[] objRows = RunBackup(objUsers, OUTPUT_MAILSTORE_TYPE.MBOX, m_strDestination, p_bOthers: true);
 
-            Assert.Equal("25", objRows.Single().Cells[3].Value.ToString());
+            Assert.Equal(new[] { "25", "25", "25" }, objRows.Single().Cells.Cast<DataGridViewCell>().Skip(2).Take(3).Select(c => c.Value.ToString()).ToArray());
             Assert.Equal(25, Directory.GetFiles(Path.Combine(m_strDestination, "hal@example.com", "Contacts"), "*.vcf").Length);
+            Assert.Equal(25, Directory.GetFiles(Path.Combine(m_strDestination, "hal@example.com", "Calendars"), "*.ics").Length);
+            Assert.Equal(25, Directory.GetFiles(Path.Combine(m_strDestination, "hal@example.com", "Documents")).Length);
         }
 
         [Fact]

@@ -366,7 +366,7 @@ namespace GoogleMailDownloaderDataSource
                 objCloudParams.UserName = m_objClassSourceCredentials.STR_USER_NAME;
                 objCloudParams.Password = m_objClassSourceCredentials.STR_USER_PASSWORD;
 
-                string strCDTtempFolerPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\TORTEZATemp";
+                string strCDTtempFolerPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "TORTEZATemp");
 
                 //if folder doesn't exists, create it
                 if (!System.IO.Directory.Exists(strCDTtempFolerPath))
@@ -376,7 +376,7 @@ namespace GoogleMailDownloaderDataSource
                 objCloudParams.m_strDestinationPath = strCDTtempFolerPath;
                 objCloudParams.m_IsDemoVersion = m_bISDemoVersion;
 
-                string strTorteZaPLDATFolderPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\CDTPLDAT";
+                string strTorteZaPLDATFolderPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "CDTPLDAT");
 
                 if (!System.IO.Directory.Exists(strTorteZaPLDATFolderPath))
                 {

@@ -182,6 +182,7 @@ namespace GoogleMailDownloaderDataSource
                                 ms.Close();
                                 ms.Dispose();
                             }
+                            response.Close();
 
                             if (IsLastByte == false)
                             {
