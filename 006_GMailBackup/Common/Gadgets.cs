@@ -91,5 +91,19 @@ namespace PrinoVex.Gadgets
                 return string.Empty;
             return p_bIsEncoded ? Encoding.UTF8.GetString(Convert.FromBase64String(p_strText)) : p_strText;
         }
+
+        /// <summary>
+        /// Whether this is the licensed full version. The program runs only the demo (Program starts FrmMain with "DEMO") and
+        /// the project has no licence store, so the answer is no.
+        /// </summary>
+        public static bool IsFullVersion()
+        {
+            return false;
+        }
+
+        public static DialogResult ShowAlert(string p_strTitle, string p_strMessage)
+        {
+            return GalneVan.Tools.SysUtil.ShowAlert(p_strTitle, p_strMessage);
+        }
     }
 }
