@@ -20,6 +20,13 @@ namespace TORTEZA.MailExaminerCommon
         Incremental
     }
 
+    /// <summary>A folder whose items a reader has all given.</summary>
+    public class ClsFolderCompletion
+    {
+        public TORTEZA.SysMessagingItems.FolderID m_objFolderID;
+        public uint m_uiFolderItemsCnt;
+    }
+
     /// <summary>The export formats of Google documents, from the application's settings.</summary>
     [Serializable]
     public class DocumentFormat

@@ -54,6 +54,12 @@ namespace TORTEZA.MessagingHelper
             }
         }
 
+        /// <summary>Fills m_objMail from the .eml as MailHeaderPropertiesMapping does, with no attachment filter.</summary>
+        public void MailHeaderPropertiesMappingUsingChilkat(string p_strEMLPath, string p_strFolderPath, string p_strDestinationPath)
+        {
+            MailHeaderPropertiesMapping(p_strEMLPath, p_strFolderPath, p_strDestinationPath, null);
+        }
+
         /// <summary>The attachment of the .eml that the id names (by file name or content id).</summary>
         public Attachment GetAttachment(string p_strEMLPath, AttachmentID p_objAttachmentID, string p_strFolderPath, string p_strDestinationPath)
         {

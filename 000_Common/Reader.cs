@@ -17,13 +17,6 @@ namespace TORTEZA.Reader
     public delegate void UpdatePercentage(int p_iPercentage);
     public delegate void FolderItemsCompletion(ClsFolderCompletion p_objFolderCompletion);
 
-    /// <summary>A folder whose items a reader has all given.</summary>
-    public class ClsFolderCompletion
-    {
-        public FolderID m_objFolderID;
-        public uint m_uiFolderItemsCnt;
-    }
-
     /// <summary>Asks a reader to stop one user's download.</summary>
     public class ClsStopProcessParams
     {

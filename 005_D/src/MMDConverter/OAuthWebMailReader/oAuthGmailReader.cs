@@ -15,7 +15,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 
 namespace TORTEZA.OAuthWebMailReader
 {
-    public class oAuthMailReader : ICloudReader, IReader2, IReader
+    public partial class oAuthMailReader : ICloudReader, IReader2, IReader
     {
         private ExceptionLogger m_LoggerObj;
         private bool m_isDeleteMailFromServer;
