@@ -1164,6 +1164,11 @@ namespace GMailBackup.Controlls
         /// <param name="ee"></param>
         private void m_objIGmailDownloadDs_OnDownloadSuccess(object sender, OnUserCompletionEventArgs ee)
         {
+            if (sysUserNameGridView.InvokeRequired)
+            {
+                sysUserNameGridView.Invoke(new OnUserDownloadingCompltion(m_objIGmailDownloadDs_OnDownloadSuccess), new object[] { sender, ee });
+                return;
+            }
             try
             {
                 foreach (DataGridViewRow dr in sysUserNameGridView.Rows)
