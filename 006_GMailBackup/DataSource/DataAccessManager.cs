@@ -47,20 +47,10 @@ namespace GMailBackup
                 if (ColumnName(p_arrColumnName[i]) == "PROFILENAME")
                     l_strProfileName = p_arrColumnValue[i];
             }
-            lock (m_objLock)
-            {
-                int l_iProfileID = 0;
-                foreach (DataRow l_objRow in Tables[PROFILE].Rows)
-                {
-                    if (Convert.ToString(l_objRow["PROFILENAME"]) == l_strProfileName)
-                    {
-                        SetValues(l_objRow, p_arrColumnName, p_arrColumnValue);
-                        l_iProfileID = Convert.ToInt32(l_objRow["PROFILEID"]);
-                    }
-                }
-                Save();
-                return l_iProfileID;
-            }
+            Predicate<DataRow> l_objMatch = l_objRow => Convert.ToString(l_objRow["PROFILENAME"]) == l_strProfileName;
+            Update(PROFILE, p_arrColumnName, p_arrColumnValue, l_objMatch);
+            DataTable l_objProfiles = Select(PROFILE, l_objMatch);
+            return l_objProfiles.Rows.Count > 0 ? Convert.ToInt32(l_objProfiles.Rows[l_objProfiles.Rows.Count - 1]["PROFILEID"]) : 0;
         }
 
         public bool deleteProfile(int p_iProfileID)
