@@ -59,8 +59,9 @@ namespace GMailBackup.Tests
             }
         }
 
-        /// <summary>Shows the progress grid in a window, starts its backup, waits until all users are done and returns the grid's rows.</summary>
-        internal static DataGridViewRow[] Run(MutiUserBackUpControlProgress objProgress)
+        /// <summary>Shows the progress grid in a window, starts its backup, waits until all users are done, runs p_actDone on the grid
+        /// while its window is still open, and returns the grid's rows.</summary>
+        internal static DataGridViewRow[] Run(MutiUserBackUpControlProgress objProgress, Action<DataGridView> p_actDone = null)
         {
             objProgress.Dock = DockStyle.Fill;
             bool bCompleted = false;
@@ -81,6 +82,7 @@ namespace GMailBackup.Tests
                 Application.DoEvents();
                 Assert.True(bCompleted, "the backup did not complete; alerts: " + string.Join(" | ", lstAlerts));
                 DataGridView objGrid = (DataGridView)objProgress.Controls.Find("sysUserNameGridView", true).Single();
+                p_actDone?.Invoke(objGrid);
                 return objGrid.Rows.Cast<DataGridViewRow>().ToArray();
             }
         }
@@ -301,6 +303,36 @@ namespace GMailBackup.Tests
                 Assert.True(wait(() => bCompleted, 60), "the resumed backup did not complete");
             }
             Assert.Equal(Enumerable.Range(0, 99).Select(i => "Mail " + i + "PrinoVex.eml").OrderBy(f => f).ToArray(), WrittenMails("eve@example.com"));
+        }
+
+        [Fact]
+        public void TheGridTakesTheMouseOffTheCellsItReplacesWhenAUserCompletesAndWhenItsFolderLinkIsClicked()
+        {
+            MutiUserBackUpControlProgress objProgress = Progress(new ListDictionary { { "ann@example.com", "annpass" } }, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination);
+            DataGridView objGrid = (DataGridView)objProgress.Controls.Find("sysUserNameGridView", true).Single();
+            System.Reflection.BindingFlags enumFlags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            // The mouse moved onto a cell of the grid, as the window hands the grid the move (an exception here is one on the window's thread).
+            Action<int> mouseTo = p_iColumn =>
+            {
+                System.Drawing.Rectangle objCell = objGrid.GetCellDisplayRectangle(p_iColumn, 0, false);
+                typeof(DataGridView).GetMethod("OnMouseMove", enumFlags).Invoke(objGrid, new object[] { new MouseEventArgs(MouseButtons.None, 0, objCell.X + 2, objCell.Y + 2, 0) });
+            };
+            objGrid.RowsAdded += (s, e) => objGrid.BeginInvoke(new Action(() => mouseTo(6)));
+
+            DataGridViewRow objRow = Run(objProgress, g =>
+            {
+                mouseTo(0);
+                // The Status cell's "Click Here" makes it a link to the user's folder.
+                mouseTo(5);
+                typeof(DataGridView).GetMethod("OnCellMouseClick", enumFlags).Invoke(objGrid, new object[] { new DataGridViewCellMouseEventArgs(5, 0, 2, 2, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)) });
+                mouseTo(0);
+            }).Single();
+
+            Assert.Equal(7, objRow.Cells.Count);
+            Assert.Equal(Path.Combine(m_strDestination, "ann@example.com"), objRow.Cells[5].Value);
+            Assert.IsType<DataGridViewLinkCell>(objRow.Cells[5]);
+            Assert.Equal("Complete", objRow.Cells[6].Value);
+            Assert.IsType<DataGridViewTextBoxCell>(objRow.Cells[6]);
         }
 
         [Fact]

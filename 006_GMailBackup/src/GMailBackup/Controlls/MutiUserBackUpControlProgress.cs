@@ -1190,6 +1190,7 @@ namespace GMailBackup.Controlls
 
                             }
 
+                            if (Type.GetType("Mono.Runtime") != null) dr.Cells.RemoveAt(6); // Mono's cell setter inserts and keeps the old link cell beside, where the mouse's leave of it fails
                             dr.Cells[6] = new DataGridViewTextBoxCell();
                             dr.Cells[6].Value = "Complete";
                             dr.Cells[6].ReadOnly = true;
@@ -1338,13 +1339,14 @@ namespace GMailBackup.Controlls
                         DataGridViewLinkCell cell = new DataGridViewLinkCell();
                         cell.Value = dr.Cells[e.ColumnIndex].Value.ToString();
                         cell.LinkColor = Color.AliceBlue;
+                        if (Type.GetType("Mono.Runtime") != null) dr.Cells.RemoveAt(e.ColumnIndex); // Mono's cell setter inserts; the old cell went into the Action column
                         sysUserNameGridView[e.ColumnIndex, dr.Index] = cell;
                     }
                     string l_strPath = dr.Cells[5].Value.ToString();
                     if (!l_strPath.Equals("In Progress") && !l_strPath.Equals("Pending") && !l_strPath.Equals("Wrong Credentials"))
                     {
                         if (Directory.Exists(l_strPath))
-                            System.Diagnostics.Process.Start(l_strPath);
+                            System.Diagnostics.Process.Start("xdg-open", l_strPath);
                         else SysUtil.ShowAlert(Constants.PRODUCTNAME, "Directory doesn't exist.", Choice.OK, IconType.Exclamation);
 
                     }
