@@ -59,9 +59,8 @@ namespace GMailBackup.Tests
             }
         }
 
-        /// <summary>Shows the progress grid in a window, starts its backup, waits until all users are done, runs p_actDone on the grid
-        /// while its window is still open, and returns the grid's rows.</summary>
-        internal static DataGridViewRow[] Run(MutiUserBackUpControlProgress objProgress, Action<DataGridView> p_actDone = null)
+        /// <summary>Shows the progress grid in a window, starts its backup, waits until all users are done, runs p_actDone while its window is still open, and returns the grid's rows.</summary>
+        internal static DataGridViewRow[] Run(MutiUserBackUpControlProgress objProgress, Action p_actDone = null)
         {
             objProgress.Dock = DockStyle.Fill;
             bool bCompleted = false;
@@ -82,7 +81,7 @@ namespace GMailBackup.Tests
                 Application.DoEvents();
                 Assert.True(bCompleted, "the backup did not complete; alerts: " + string.Join(" | ", lstAlerts));
                 DataGridView objGrid = (DataGridView)objProgress.Controls.Find("sysUserNameGridView", true).Single();
-                p_actDone?.Invoke(objGrid);
+                p_actDone?.Invoke();
                 return objGrid.Rows.Cast<DataGridViewRow>().ToArray();
             }
         }
@@ -319,7 +318,7 @@ namespace GMailBackup.Tests
             };
             objGrid.RowsAdded += (s, e) => objGrid.BeginInvoke(new Action(() => mouseTo(6)));
 
-            DataGridViewRow objRow = Run(objProgress, g =>
+            DataGridViewRow objRow = Run(objProgress, () =>
             {
                 mouseTo(0);
                 // The Status cell's "Click Here" makes it a link to the user's folder.
