@@ -59,8 +59,8 @@ namespace GMailBackup.Tests
             }
         }
 
-        /// <summary>Shows the progress grid in a window, starts its backup, waits until all users are done, runs p_actDone while its window is still open, and returns the grid's rows.</summary>
-        internal static DataGridViewRow[] Run(MutiUserBackUpControlProgress objProgress, Action p_actDone = null)
+        /// <summary>Shows the progress grid in a window, starts its backup, runs p_actStarted with the grid, waits until all users are done, runs p_actDone while its window is still open, and returns the grid's rows.</summary>
+        internal static DataGridViewRow[] Run(MutiUserBackUpControlProgress objProgress, Action p_actDone = null, Action<DataGridView> p_actStarted = null)
         {
             objProgress.Dock = DockStyle.Fill;
             bool bCompleted = false;
@@ -71,19 +71,35 @@ namespace GMailBackup.Tests
             {
                 objForm.Controls.Add(objProgress);
                 objForm.Show();
-                objProgress.StartMultiUserBackUpBackUp();
-                DateTime dtEnd = DateTime.Now.AddSeconds(90);
-                while (!bCompleted && DateTime.Now < dtEnd)
-                {
-                    Application.DoEvents();
-                    System.Threading.Thread.Sleep(20);
-                }
-                Application.DoEvents();
-                Assert.True(bCompleted, "the backup did not complete; alerts: " + string.Join(" | ", lstAlerts));
                 DataGridView objGrid = (DataGridView)objProgress.Controls.Find("sysUserNameGridView", true).Single();
+                objProgress.StartMultiUserBackUpBackUp();
+                p_actStarted?.Invoke(objGrid);
+                Wait(() => bCompleted, 90);
+                Assert.True(bCompleted, "the backup did not complete; alerts: " + string.Join(" | ", lstAlerts));
                 p_actDone?.Invoke();
                 return objGrid.Rows.Cast<DataGridViewRow>().ToArray();
             }
+        }
+
+        /// <summary>Lets the window's events run until p_funcDone holds or p_iSeconds have passed.</summary>
+        private static bool Wait(Func<bool> p_funcDone, int p_iSeconds)
+        {
+            DateTime dtEnd = DateTime.Now.AddSeconds(p_iSeconds);
+            while (!p_funcDone() && DateTime.Now < dtEnd)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+            Application.DoEvents();
+            return p_funcDone();
+        }
+
+        /// <summary>The Pause / Resume link of the grid's first row, as a click on it raises it.</summary>
+        private static void ClickAction(DataGridView p_objGrid)
+        {
+            p_objGrid.CurrentCell = p_objGrid.Rows[0].Cells[6];
+            typeof(DataGridView).GetMethod("OnCellContentClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(p_objGrid, new object[] { new DataGridViewCellEventArgs(6, 0) });
         }
 
         /// <summary>Closes the program's alerts (MessageBoxForm, modal) as they come up and keeps their text, so that none holds a test up.</summary>
@@ -261,47 +277,43 @@ namespace GMailBackup.Tests
             for (int i = 0; i < 99; i++)
                 m_objServer.WriteMail("eve@example.com", "INBOX", i + ".eml", "Mail " + i, "Bob <bob@example.com>", "Mon, 02 Mar 2026 10:00:00 +0000", null);
             m_objServer.AddAccount("eve@example.com", "evepass");
-            MutiUserBackUpControlProgress objProgress = Progress(new ListDictionary { { "eve@example.com", "evepass" } }, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination);
-            objProgress.Dock = DockStyle.Fill;
-            bool bCompleted = false;
-            objProgress.OnAllUsersCompleted += (count, table) => bCompleted = true;
-            using (Form objForm = new Form())
-            using (Timer objAlertCloser = CloseAlerts(new System.Collections.Generic.List<string>()))
+            Run(Progress(new ListDictionary { { "eve@example.com", "evepass" } }, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination), p_actStarted: objGrid =>
             {
-                objForm.Controls.Add(objProgress);
-                objForm.Show();
-                DataGridView objGrid = (DataGridView)objProgress.Controls.Find("sysUserNameGridView", true).Single();
-                Func<Func<bool>, int, bool> wait = (p_funcDone, p_iSeconds) =>
-                {
-                    DateTime dtEnd = DateTime.Now.AddSeconds(p_iSeconds);
-                    while (!p_funcDone() && DateTime.Now < dtEnd)
-                    {
-                        Application.DoEvents();
-                        System.Threading.Thread.Sleep(10);
-                    }
-                    return p_funcDone();
-                };
-                // The Pause / Resume link of the user's row, as a click on it raises it.
-                Action clickLink = () =>
-                {
-                    objGrid.CurrentCell = objGrid.Rows[0].Cells[6];
-                    typeof(DataGridView).GetMethod("OnCellContentClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                        .Invoke(objGrid, new object[] { new DataGridViewCellEventArgs(6, 0) });
-                };
-                objProgress.StartMultiUserBackUpBackUp();
-                Assert.True(wait(() => objGrid.Rows.Count > 0 && "In Progress".Equals(objGrid.Rows[0].Cells[5].Value), 30));
-                clickLink();
+                Assert.True(Wait(() => objGrid.Rows.Count > 0 && "In Progress".Equals(objGrid.Rows[0].Cells[5].Value), 30));
+                ClickAction(objGrid);
                 Assert.Equal("Resume", objGrid.Rows[0].Cells[6].Value);
-                wait(() => false, 3);
+                Wait(() => false, 3);
                 int iPaused = WrittenMails("eve@example.com").Length;
-                wait(() => false, 2);
+                Wait(() => false, 2);
                 Assert.Equal(iPaused, WrittenMails("eve@example.com").Length);
                 Assert.InRange(iPaused, 1, 98);
-
-                clickLink();
-                Assert.True(wait(() => bCompleted, 60), "the resumed backup did not complete");
-            }
+                ClickAction(objGrid);
+            });
             Assert.Equal(Enumerable.Range(0, 99).Select(i => "Mail " + i + "PrinoVex.eml").OrderBy(f => f).ToArray(), WrittenMails("eve@example.com"));
+        }
+
+        [Fact]
+        public void AUserResumedAfterTheServerConnectionDroppedGoesOnWithTheFolderItWasReading()
+        {
+            for (int i = 0; i < 99; i++)
+                m_objServer.WriteMail("gus@example.com", "INBOX", i + ".eml", "Mail " + i, "Bob <bob@example.com>", "Mon, 02 Mar 2026 10:00:00 +0000", null);
+            m_objServer.AddAccount("gus@example.com", "guspass");
+            Run(Progress(new ListDictionary { { "gus@example.com", "guspass" } }, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination), p_actStarted: objGrid =>
+            {
+                Assert.True(Wait(() => Directory.Exists(Path.Combine(m_strDestination, "gus@example.com")) && WrittenMails("gus@example.com").Length > 0, 30));
+                m_objServer.Stop();
+                try
+                {
+                    Assert.True(Wait(() => "Resume".Equals(objGrid.Rows[0].Cells[6].Value), 30), "the dropped connection left no Resume");
+                    Assert.InRange(WrittenMails("gus@example.com").Length, 1, 98);
+                }
+                finally
+                {
+                    m_objServer.Start();
+                }
+                ClickAction(objGrid);
+            });
+            Assert.Equal(Enumerable.Range(0, 99).Select(i => "Mail " + i + "PrinoVex.eml").OrderBy(f => f).ToArray(), WrittenMails("gus@example.com"));
         }
 
         [Fact]

@@ -14,7 +14,7 @@ namespace GMailBackup.Tests
     public sealed class StandInServer : IDisposable
     {
         public readonly string DataFolder = Path.Combine(Path.GetTempPath(), "standin-" + Guid.NewGuid().ToString("N"));
-        private readonly Process m_objServer;
+        private Process m_objServer;
 
         public StandInServer()
         {
@@ -24,7 +24,12 @@ namespace GMailBackup.Tests
             WriteMail("ann@example.com", "Work", "1.eml", "Project plan", "Dave <dave@example.com>", "Thu, 12 Mar 2026 09:00:00 +0000", null);
             WriteMail("bob@example.com", "INBOX", "1.eml", "Hi Bob", "Ann <ann@example.com>", "Fri, 13 Mar 2026 09:00:00 +0000", null);
             File.WriteAllText(Path.Combine(DataFolder, "accounts.txt"), "ann@example.com annpass\nbob@example.com bobpass\n");
+            Start();
+        }
 
+        /// <summary>Starts the server on the data folder and waits until it answers.</summary>
+        internal void Start()
+        {
             string strStubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "stubs", "GoogleServer"));
             m_objServer = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(strStubs, "bin", "Debug", "GoogleServer.exe") + "\" \"" + DataFolder
                                                              + "\" 19993 18080 \"" + Path.Combine(strStubs, "certs", "server.pfx") + "\"")
@@ -74,10 +79,17 @@ namespace GMailBackup.Tests
             File.WriteAllText(Path.Combine(MailPath(p_strUser, p_strLabel), p_strFile), strMail);
         }
 
-        public void Dispose()
+        /// <summary>Ends the server, as a server that goes away: its connections drop.</summary>
+        internal void Stop()
         {
             if (!m_objServer.HasExited)
                 m_objServer.Kill();
+            m_objServer.WaitForExit();
+        }
+
+        public void Dispose()
+        {
+            Stop();
             Directory.Delete(DataFolder, true);
         }
     }

@@ -296,6 +296,7 @@ namespace TORTEZA.WebMailReader
 
                                             return;
                                         }
+                                        if (LastErrorCode == ErrorCode_Messages.NetConnectionDisconnected) return;
 
                                         if ((++index) > RETRY_DOWNLOADING_COUNT)
                                         {
@@ -729,7 +730,7 @@ namespace TORTEZA.WebMailReader
             catch (Exception ex)
             {
                 m_objLogFile.LogError(CLASS_NAME, methodName, ex);
-                InternetConnectionCheck();
+                if (InternetConnectionCheck()) LastErrorCode = ErrorCode_Messages.NetConnectionDisconnected;
             }
 
         }

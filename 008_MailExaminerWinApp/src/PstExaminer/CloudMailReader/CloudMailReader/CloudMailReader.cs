@@ -606,6 +606,7 @@ namespace TORTEZA.WebMailReader
             catch (Exception exc)
             {
                 m_objLogFile.LogError(CLASS_NAME, strErrMsg, (Exception)exc);
+                if (InternetConnectionCheck()) LastErrorCode = ErrorCode_Messages.NetConnectionDisconnected;
             }
             m_objLogFile.LogInformation(CLASS_NAME + " " + strErrMsg + " out CreateTcpClient method.");
         }
