@@ -94,6 +94,19 @@ namespace GMailBackup.Tests
         }
 
         [Fact]
+        public void TheDemoWritesAHundredMailsOfADomainUser()
+        {
+            for (int i = 0; i < 101; i++)
+                m_objServer.WriteMail("ivy@example.com", "INBOX", i + ".eml", "Mail " + i, "Bob <bob@example.com>", "Mon, 02 Mar 2026 10:00:00 +0000", null);
+            m_objServer.AddAccount("ivy@example.com", "ivypass");
+
+            DataGridViewRow[] objRows = RunBackup(new ArrayList { "ivy@example.com" }, MakeAdminData(null), OUTPUT_MAILSTORE_TYPE.EML);
+
+            Assert.Equal("100", objRows.Single().Cells[1].Value.ToString());
+            Assert.Equal(100, Directory.GetFiles(Path.Combine(m_strDestination, "ivy@example.com"), "*.eml", SearchOption.AllDirectories).Length);
+        }
+
+        [Fact]
         public void DomainUsersContactsCalendarAndDocumentsGoIntoThePstStore()
         {
             string strUser = Path.Combine(m_objServer.DataFolder, "ann@example.com");

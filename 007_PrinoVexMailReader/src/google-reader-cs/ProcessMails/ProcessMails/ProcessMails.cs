@@ -1508,6 +1508,7 @@ namespace PrinoVex.GoogleReader
             int lastIndex = -1;
             
                 List<Message> pMessagesLeft = new List<Message>();
+                ItemDownloadlimit objLimit = p_objparam.p_objDownloadParams.demolimit;
 
             try
             {
@@ -1524,6 +1525,8 @@ namespace PrinoVex.GoogleReader
                             else lastIndex = j;
                             break;
                         }
+                        if (objLimit != null && m_UserLIst[p_objparam.objFolderId.m_objMailboxId.m_strMailboxID].FolderList.Values.Sum(f => f.MailList.Count) >= objLimit.Maildemolimit)
+                            break;
 
                         if (!MessageClass.CheckInternetConnection())                        
                         {
