@@ -235,9 +235,7 @@ namespace GMailBackup.Tests
         [Fact]
         public void TheDemoWritesAHundredMailsOfAUser()
         {
-            for (int i = 0; i < 101; i++)
-                m_objServer.WriteMail("dan@example.com", "INBOX", i + ".eml", "Mail " + i, "Bob <bob@example.com>", "Mon, 02 Mar 2026 10:00:00 +0000", null);
-            m_objServer.AddAccount("dan@example.com", "danpass");
+            m_objServer.AddAccountWithMails("dan@example.com", "danpass", 101);
 
             DataGridViewRow[] objRows = RunBackup(new ListDictionary { { "dan@example.com", "danpass" } }, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination);
 
@@ -274,9 +272,7 @@ namespace GMailBackup.Tests
         [Fact]
         public void APausedUserResumesWhereItStoppedWithoutWritingAMailTwice()
         {
-            for (int i = 0; i < 99; i++)
-                m_objServer.WriteMail("eve@example.com", "INBOX", i + ".eml", "Mail " + i, "Bob <bob@example.com>", "Mon, 02 Mar 2026 10:00:00 +0000", null);
-            m_objServer.AddAccount("eve@example.com", "evepass");
+            m_objServer.AddAccountWithMails("eve@example.com", "evepass", 99);
             Run(Progress(new ListDictionary { { "eve@example.com", "evepass" } }, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination), p_actStarted: objGrid =>
             {
                 Assert.True(Wait(() => objGrid.Rows.Count > 0 && "In Progress".Equals(objGrid.Rows[0].Cells[5].Value), 30));
@@ -295,9 +291,7 @@ namespace GMailBackup.Tests
         [Fact]
         public void AUserResumedAfterTheServerConnectionDroppedGoesOnWithTheFolderItWasReading()
         {
-            for (int i = 0; i < 99; i++)
-                m_objServer.WriteMail("gus@example.com", "INBOX", i + ".eml", "Mail " + i, "Bob <bob@example.com>", "Mon, 02 Mar 2026 10:00:00 +0000", null);
-            m_objServer.AddAccount("gus@example.com", "guspass");
+            m_objServer.AddAccountWithMails("gus@example.com", "guspass", 99);
             Run(Progress(new ListDictionary { { "gus@example.com", "guspass" } }, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination), p_actStarted: objGrid =>
             {
                 Assert.True(Wait(() => Directory.Exists(Path.Combine(m_strDestination, "gus@example.com")) && WrittenMails("gus@example.com").Length > 0, 30));

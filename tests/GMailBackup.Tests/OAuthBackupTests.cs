@@ -96,9 +96,7 @@ namespace GMailBackup.Tests
         [Fact]
         public void TheDemoWritesAHundredMailsOfADomainUser()
         {
-            for (int i = 0; i < 101; i++)
-                m_objServer.WriteMail("ivy@example.com", "INBOX", i + ".eml", "Mail " + i, "Bob <bob@example.com>", "Mon, 02 Mar 2026 10:00:00 +0000", null);
-            m_objServer.AddAccount("ivy@example.com", "ivypass");
+            m_objServer.AddAccountWithMails("ivy@example.com", "ivypass", 101);
 
             DataGridViewRow[] objRows = RunBackup(new ArrayList { "ivy@example.com" }, MakeAdminData(null), OUTPUT_MAILSTORE_TYPE.EML);
 

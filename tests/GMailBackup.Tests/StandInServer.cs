@@ -59,6 +59,14 @@ namespace GMailBackup.Tests
             File.AppendAllText(Path.Combine(DataFolder, "accounts.txt"), p_strUser + " " + p_strPassword + "\n");
         }
 
+        /// <summary>Adds an account whose INBOX holds p_iCount mails, "Mail 0" onwards.</summary>
+        internal void AddAccountWithMails(string p_strUser, string p_strPassword, int p_iCount)
+        {
+            for (int i = 0; i < p_iCount; i++)
+                WriteMail(p_strUser, "INBOX", i + ".eml", "Mail " + i, "Bob <bob@example.com>", "Mon, 02 Mar 2026 10:00:00 +0000", null);
+            AddAccount(p_strUser, p_strPassword);
+        }
+
         public string MailPath(string p_strUser, string p_strLabel)
         {
             return Path.Combine(DataFolder, p_strUser, "mail", p_strLabel);
