@@ -888,8 +888,8 @@ namespace GoogleMailDownloaderDataSource
             string _MethodName = "stop";
             try
             {
-                m_Reader2Obj.StopProcess();
                 m_bStopExplicitly = true;
+                m_Reader2Obj.StopProcess();
             }
             catch (Exception ex)
             {

@@ -1731,7 +1731,7 @@ namespace GMailBackup.Controlls
                                 }
 
                             }
-                            if (l_iErrorCode != 1 && l_iErrorCode != 3 && l_iErrorCode != 0 && l_iErrorCode != 2)
+                            if (l_iErrorCode != 1 && l_iErrorCode != 3 && l_iErrorCode != 0 && l_iErrorCode != 2 && !(l_iErrorCode == 5 && l_objGmailReader.m_bStopExplicitly))
                             {
                                 objIGmailDownloadDs_OnStatus(strErrorMessage);
                                 l_objGmailReader.m_bIsCompleteUser = false;
