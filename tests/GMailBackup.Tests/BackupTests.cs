@@ -82,7 +82,7 @@ namespace GMailBackup.Tests
         }
 
         /// <summary>Lets the window's events run until p_funcDone holds or p_iSeconds have passed.</summary>
-        private static bool Wait(Func<bool> p_funcDone, int p_iSeconds)
+        internal static bool Wait(Func<bool> p_funcDone, int p_iSeconds)
         {
             DateTime dtEnd = DateTime.Now.AddSeconds(p_iSeconds);
             while (!p_funcDone() && DateTime.Now < dtEnd)

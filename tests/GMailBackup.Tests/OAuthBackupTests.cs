@@ -163,12 +163,7 @@ namespace GMailBackup.Tests
             using (BackupTests.CloseAlerts(objAlerts))
             {
                 objProfile.GetFromOath();
-                DateTime dtEnd = DateTime.Now.AddSeconds(30);
-                while (objAlerts.Count == 0 && DateTime.Now < dtEnd)
-                {
-                    Application.DoEvents();
-                    System.Threading.Thread.Sleep(20);
-                }
+                BackupTests.Wait(() => objAlerts.Count > 0, 30);
             }
             objProfile.ProcessOnNextButtonClick();
 
