@@ -23,12 +23,15 @@ namespace TORTEZA.MessagingHelper
         /// </summary>
         public void MailHeaderPropertiesMapping(string p_strEMLPath, string p_strFolderPath, string p_strDestinationPath, AttachFilterOptions p_objAttachFilter)
         {
-            string[] strLines = File.ReadAllLines(p_strEMLPath);
+            byte[] bytData = File.ReadAllBytes(p_strEMLPath);
             int iFirst = 0;
-            while (iFirst < strLines.Length && strLines[iFirst].StartsWith("* "))
-                iFirst++;
+            while (iFirst + 1 < bytData.Length && bytData[iFirst] == '*' && bytData[iFirst + 1] == ' ')
+            {
+                int iEnd = Array.IndexOf(bytData, (byte)'\n', iFirst);
+                iFirst = iEnd < 0 ? bytData.Length : iEnd + 1;
+            }
             if (iFirst > 0)
-                File.WriteAllLines(p_strEMLPath, strLines.Skip(iFirst));
+                File.WriteAllBytes(p_strEMLPath, bytData.Skip(iFirst).ToArray());
 
             MimeMessage objMessage = MimeMessage.Load(p_strEMLPath);
             MailboxAddress objSender = objMessage.From.Mailboxes.FirstOrDefault();
