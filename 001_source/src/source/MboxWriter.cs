@@ -517,12 +517,14 @@ namespace TORTEZA.MboxWriter
                         WriteBinary(sEMLPath, SB);
                     }
                     catch (Exception Ex) { m_LogFileObj.LogError("SysFolderHierarchyView", "addEMLFromPath", Ex.Message); }
+                    return false;
                 }
 
             }
             catch (Exception ex)
             {
                 m_LogFileObj.LogError("SysFolderHierarchyView", "addEMLFromPath", ex.Message);
+                return false;
             }
             finally
             {
@@ -547,10 +549,10 @@ namespace TORTEZA.MboxWriter
                 string line;
                 oSW.Write(Encoding.UTF8.GetBytes(sEML.ToString()));
                 oSW.Write(Encoding.UTF8.GetBytes("\r\n"));
-                System.IO.StreamReader objbody = new System.IO.StreamReader(sEMLPath);
+                System.IO.StreamReader objbody = new System.IO.StreamReader(sEMLPath, Encoding.GetEncoding(28591));
                 while ((line = objbody.ReadLine()) != null)
                 {
-                    oSW.Write(Encoding.UTF8.GetBytes(line + "\r\n"));
+                    oSW.Write(Encoding.GetEncoding(28591).GetBytes(line + "\r\n"));
                 }
                 objbody.Close();
                 oSW.Write(Encoding.UTF8.GetBytes("\r\n\r\n"));
@@ -624,7 +626,7 @@ namespace TORTEZA.MboxWriter
                             {
                                 System.IO.Directory.CreateDirectory(AttachPath);
                             }
-                            AttachPath = AttachPath + System.IO.Path.DirectorySeparatorChar + objAttachment.FileName;
+                            AttachPath = AttachPath + System.IO.Path.DirectorySeparatorChar + System.IO.Path.GetFileName(objAttachment.FileName);
                             byte[] Data = objAttachment.AsArray;
 
                             if (objAttachment.Hidden)
