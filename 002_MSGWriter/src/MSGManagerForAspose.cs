@@ -291,6 +291,7 @@ namespace MSGWriter
                 {
                     try
                     {
+                        itemCreated = false;
                         objItemInfo = new ItemInfo();
                         if (p_objParams[iCount].objGenericMsgItem != null)
                         {
@@ -475,7 +476,7 @@ namespace MSGWriter
                         itemCreated = this.m_ContactToMSGConverter.SaveContact(p_Params, out p_strFilePath, isDriveFull, out isLongPath, out originalFilePath);
                         if (!itemCreated && DiskFullContinue)
                         {
-                            itemCreated = this.m_ContactToMSGConverter.SaveContact(p_Params, out p_strFilePath, isDriveFull, out isLongPath, out originalFilePath);
+                            itemCreated = this.m_ContactToMSGConverter.SaveContact(p_Params, out p_strFilePath, DiskFullContinue, out isLongPath, out originalFilePath);
                         }
 
                         if (!itemCreated)
@@ -501,7 +502,7 @@ namespace MSGWriter
                         itemCreated = this.m_JournalToMSGConverter.SaveJournal(p_Params, out p_strFilePath, isDriveFull, out isLongPath, out originalFilePath);
                         if (!itemCreated && DiskFullContinue)
                         {
-                            itemCreated = this.m_JournalToMSGConverter.SaveJournal(p_Params, out p_strFilePath, isDriveFull, out isLongPath, out originalFilePath);
+                            itemCreated = this.m_JournalToMSGConverter.SaveJournal(p_Params, out p_strFilePath, DiskFullContinue, out isLongPath, out originalFilePath);
                         }
                         
                         if (!itemCreated)
@@ -527,7 +528,7 @@ namespace MSGWriter
                         itemCreated = this.m_TaskToMSGConverter.SaveTask(p_Params, out p_strFilePath, isDriveFull, out isLongPath, out originalFilePath);
                         if (!itemCreated && DiskFullContinue)
                         {
-                            itemCreated = this.m_TaskToMSGConverter.SaveTask(p_Params, out p_strFilePath, isDriveFull, out isLongPath, out originalFilePath);
+                            itemCreated = this.m_TaskToMSGConverter.SaveTask(p_Params, out p_strFilePath, DiskFullContinue, out isLongPath, out originalFilePath);
                         }
                         
                         if (!itemCreated)
@@ -553,7 +554,7 @@ namespace MSGWriter
                         itemCreated = this.m_StickyNoteToMSGConverter.SaveStickyNotes(p_Params, out p_strFilePath, isDriveFull, out isLongPath, out originalFilePath);
                         if (!itemCreated && DiskFullContinue)
                         {
-                            itemCreated = this.m_StickyNoteToMSGConverter.SaveStickyNotes(p_Params, out p_strFilePath, isDriveFull, out isLongPath, out originalFilePath);
+                            itemCreated = this.m_StickyNoteToMSGConverter.SaveStickyNotes(p_Params, out p_strFilePath, DiskFullContinue, out isLongPath, out originalFilePath);
                         }
                        
                         if (!itemCreated)
@@ -579,7 +580,7 @@ namespace MSGWriter
                         itemCreated = this.m_objCalendarToMSGConverter.SaveCalendar(p_Params, out p_strFilePath, isDriveFull, out isLongPath, out originalFilePath);
                         if (!itemCreated && DiskFullContinue)
                         {
-                            itemCreated = this.m_objCalendarToMSGConverter.SaveCalendar(p_Params, out p_strFilePath, isDriveFull, out isLongPath, out originalFilePath);
+                            itemCreated = this.m_objCalendarToMSGConverter.SaveCalendar(p_Params, out p_strFilePath, DiskFullContinue, out isLongPath, out originalFilePath);
                         }
                         
                         if (!itemCreated)
