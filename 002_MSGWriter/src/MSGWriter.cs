@@ -358,6 +358,7 @@ namespace MSGWriter
                 for (int i = 0; i < p_Params.Length; i++)
                 {
                     objInfo = new ItemInfo();
+                    blisItemCreated = false;
                     try
                     {
                         if (p_Params[i].objGenericMsgItem != null)
@@ -437,7 +438,7 @@ namespace MSGWriter
                     itemCreated = m_objMailToMSGConverter.SaveMail(p_Params, out strSavedFilePath,out blFileNameChanged, blDiskFullContinue);
                     if (!itemCreated && DiskFullContinue)
                     {
-                        itemCreated = m_objMailToMSGConverter.SaveMail(p_Params, out strSavedFilePath, out blFileNameChanged, blDiskFullContinue);
+                        itemCreated = m_objMailToMSGConverter.SaveMail(p_Params, out strSavedFilePath, out blFileNameChanged, DiskFullContinue);
                     }
                     if (!itemCreated)
                     {
@@ -456,7 +457,7 @@ namespace MSGWriter
                     itemCreated = m_ContactToMSGConverter.SaveContact(p_Params, out strSavedFilePath, blDiskFullContinue,out blFileNameChanged,out strOriginalFilePath);
                     if (!itemCreated && DiskFullContinue)
                     {
-                        itemCreated = m_ContactToMSGConverter.SaveContact(p_Params, out strSavedFilePath, blDiskFullContinue, out blFileNameChanged, out strOriginalFilePath);
+                        itemCreated = m_ContactToMSGConverter.SaveContact(p_Params, out strSavedFilePath, DiskFullContinue, out blFileNameChanged, out strOriginalFilePath);
                     }
                     if (!itemCreated)
                     {
@@ -472,7 +473,7 @@ namespace MSGWriter
                     itemCreated = m_JournalToMSGConverter.SaveJournal(p_Params, out strSavedFilePath, blDiskFullContinue, out blFileNameChanged, out strOriginalFilePath);
                     if (!itemCreated && DiskFullContinue)
                     {
-                        itemCreated = m_JournalToMSGConverter.SaveJournal(p_Params, out strSavedFilePath, blDiskFullContinue, out blFileNameChanged, out strOriginalFilePath);
+                        itemCreated = m_JournalToMSGConverter.SaveJournal(p_Params, out strSavedFilePath, DiskFullContinue, out blFileNameChanged, out strOriginalFilePath);
                     }
                     if (!itemCreated)
                     {
@@ -488,7 +489,7 @@ namespace MSGWriter
                     itemCreated = m_TaskToMSGConverter.SaveTask(p_Params, out strSavedFilePath, blDiskFullContinue, out blFileNameChanged, out strOriginalFilePath);
                     if (!itemCreated && DiskFullContinue)
                     {
-                        itemCreated = m_TaskToMSGConverter.SaveTask(p_Params, out strSavedFilePath, blDiskFullContinue, out blFileNameChanged, out strOriginalFilePath);
+                        itemCreated = m_TaskToMSGConverter.SaveTask(p_Params, out strSavedFilePath, DiskFullContinue, out blFileNameChanged, out strOriginalFilePath);
                     }
                     if (!itemCreated)
                     {
@@ -505,7 +506,7 @@ namespace MSGWriter
                     itemCreated = m_StickyNoteToMSGConverter.SaveStickyNotes(p_Params, out strSavedFilePath,blDiskFullContinue, out blFileNameChanged, out strOriginalFilePath);
                     if (!itemCreated && DiskFullContinue)
                     {
-                        itemCreated = m_StickyNoteToMSGConverter.SaveStickyNotes(p_Params, out strSavedFilePath, blDiskFullContinue, out blFileNameChanged, out strOriginalFilePath);
+                        itemCreated = m_StickyNoteToMSGConverter.SaveStickyNotes(p_Params, out strSavedFilePath, DiskFullContinue, out blFileNameChanged, out strOriginalFilePath);
                     }
                     if (!itemCreated)
                     {
@@ -521,7 +522,7 @@ namespace MSGWriter
                     itemCreated = m_objCalendarToMSGConverter.SaveCalendar(p_Params, out strSavedFilePath, blDiskFullContinue, out blFileNameChanged, out strOriginalFilePath);
                     if (!itemCreated && DiskFullContinue)
                     {
-                        itemCreated = m_objCalendarToMSGConverter.SaveCalendar(p_Params, out strSavedFilePath, blDiskFullContinue, out blFileNameChanged, out strOriginalFilePath);
+                        itemCreated = m_objCalendarToMSGConverter.SaveCalendar(p_Params, out strSavedFilePath, DiskFullContinue, out blFileNameChanged, out strOriginalFilePath);
                     }
                     if (!itemCreated)
                     {
