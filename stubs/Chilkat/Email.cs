@@ -194,6 +194,16 @@ namespace Chilkat
             SetTextBody("html", html);
         }
 
+        /// <summary>The charset of the text body (utf-8 when it names none).</summary>
+        public string Charset
+        {
+            get
+            {
+                TextPart part = FindTextBody(m_message.Body, "html") ?? FindTextBody(m_message.Body, "plain");
+                return part == null || part.ContentType.Charset == null ? "utf-8" : part.ContentType.Charset;
+            }
+        }
+
         /// <summary>The HTML body encoded in the charset (UTF-8 when the charset is not known), or null when there is none.</summary>
         public byte[] GetMbHtmlBody(string charset)
         {
