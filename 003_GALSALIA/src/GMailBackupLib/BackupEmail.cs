@@ -623,7 +623,7 @@ namespace GMailBackupLib
 								startIndex += downloadGroupCount;
 								endIndex += downloadGroupCount;
 								fetchCount++;
-								if (mailBundle.MessageCount == 0)
+								if (mailBundle == null || mailBundle.MessageCount == 0)
 								{
 									Thread.Sleep(20000);
 									fetchBundleRetries++;
@@ -641,8 +641,6 @@ namespace GMailBackupLib
 									}
 									if (fetchBundleRetries < 5)
 									{
-										startIndex += downloadGroupCount;
-										endIndex += downloadGroupCount;
 										if (this.onMailRead != null)
 										{
 											try
@@ -754,6 +752,7 @@ namespace GMailBackupLib
 							{
 								m_objLogFile.Error(groupEx.Message);
 								m_objLogFile.Error(groupEx.StackTrace);
+								return false;
 							}
 						}
 					}
@@ -784,7 +783,7 @@ namespace GMailBackupLib
 							headerBundle = impClient.FetchHeaders(lastSet);
 							mailBundle = impClient.FetchBundle(lastSet);
 							int fetchRetries = 0;
-							while (headerBundle.MessageCount == 0)
+							while (headerBundle == null || mailBundle == null || headerBundle.MessageCount == 0)
 							{
 								fetchRetries++;
 								if (!(fetchRetries < 3))
@@ -814,11 +813,12 @@ namespace GMailBackupLib
 							try
 							{
 								string errorText = null;
+								int startMail = 0;
 								bool restart = true;
 								while (restart)
 								{
 									restart = false;
-									for (int index = 0; index < mailBundle.MessageCount; index++)
+									for (int index = startMail; index < mailBundle.MessageCount; index++)
 									{
 										try
 										{
@@ -845,7 +845,7 @@ namespace GMailBackupLib
 													catch
 													{
 													}
-													remaining--;
+													startMail = index + 1;
 													impClient.Connect("imap.gmail.com");
 													impClient.Login(UName, PassWord);
 													impClient.SelectMailbox(FolderName);
@@ -886,6 +886,7 @@ namespace GMailBackupLib
 						{
 							m_objLogFile.Error(lastEx.Message);
 							m_objLogFile.Error(lastEx.StackTrace);
+							return false;
 						}
 					}
 				}
@@ -911,8 +912,8 @@ namespace GMailBackupLib
 				{
 					return result;
 				}
-				unseenSet = impClient.Search("UNSEEN", true);
-				seenSet = impClient.Search("SEEN", true);
+				unseenSet = FilterSet(impClient.Search("UNSEEN", true), ms);
+				seenSet = FilterSet(impClient.Search("SEEN", true), ms);
 				if (unseenSet != null && unseenSet.Count > 0)
 				{
 					result = iterateMails(false, unseenSet, fName, impClient, UName, PassWord, downloadGroupCount);
@@ -927,6 +928,25 @@ namespace GMailBackupLib
 			{
 				throw;
 			}
+		}
+
+		private static Chilkat.MessageSet FilterSet(Chilkat.MessageSet source, Chilkat.MessageSet allowed)
+		{
+			if (source == null)
+			{
+				return null;
+			}
+			Chilkat.MessageSet filtered = new Chilkat.MessageSet();
+			filtered.HasUids = source.HasUids;
+			for (int i = 0; i < source.Count; i++)
+			{
+				int id = source.GetId(i);
+				if (allowed.ContainsId(id))
+				{
+					filtered.InsertId(id);
+				}
+			}
+			return filtered;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -992,8 +1012,8 @@ namespace GMailBackupLib
 						int mailIndex = 0;
 						for (int j = 1; j <= groupCount; j++)
 						{
-							int firstIndex = 0;
-							int lastIndex = 100;
+							int firstIndex = (j - 1) * 50;
+							int lastIndex = (j == groupCount) ? count - 1 : firstIndex + 49;
 							Chilkat.MessageSet messageSet = new Chilkat.MessageSet();
 							for (int i = firstIndex; i <= lastIndex; i++)
 							{
@@ -1019,7 +1039,7 @@ namespace GMailBackupLib
 								this.onProgress(this, new OnProgressEventArgs(m_UserName, Message, percent));
 							}
 						}
-						processedCount = groupCount * 100;
+						processedCount = count;
 					}
 					remaining = count - processedCount;
 					if (remaining == 0)
@@ -1070,7 +1090,7 @@ namespace GMailBackupLib
 							catch
 							{
 							}
-							email = ImapClient.FetchSingle(index, false);
+							email = ImapClient.FetchSingle(mSet.GetId(index - 1), mSet.HasUids);
 							EmailClass emailClass = new EmailClass(email);
 							if (email == null)
 							{
@@ -1128,7 +1148,14 @@ namespace GMailBackupLib
 			newFileName = folderName;
 			Path = System.IO.Path.Combine(Path, newFileName);
 			Directory.CreateDirectory(Path);
-			newFileName = ToFileNamePart(email.Subject.ToString()) + ".eml";
+			string baseFileName = ToFileNamePart(email.Subject.ToString());
+			newFileName = baseFileName + ".eml";
+			int copyNumber = 1;
+			while (File.Exists(System.IO.Path.Combine(Path, newFileName)))
+			{
+				newFileName = baseFileName + "_" + copyNumber + ".eml";
+				copyNumber++;
+			}
 			Path = System.IO.Path.Combine(Path, newFileName);
 			StreamWriter streamWriter = new StreamWriter(Path, append: true);
 			streamWriter.WriteLine(email.GetMime());
