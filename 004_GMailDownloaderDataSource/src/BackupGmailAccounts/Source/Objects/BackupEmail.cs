@@ -240,7 +240,7 @@ namespace GoogleMailDownloaderDataSource
                     }
                     if (OnProgressEvent != null)
                     {
-                        OnProgressEvent(this, new GoogleMailDownloaderDataSource.Events.OnProgressEventArgs(m_strUserName, m_strMessage, PercentageWhole += PercentageWhole));
+                        OnProgressEvent(this, new GoogleMailDownloaderDataSource.Events.OnProgressEventArgs(m_strUserName, m_strMessage, PercentageWhole));
                     }
 
                 }
@@ -374,7 +374,7 @@ namespace GoogleMailDownloaderDataSource
                     }
                     if (OnProgressEvent != null)
                     {
-                        OnProgressEvent(this, new GoogleMailDownloaderDataSource.Events.OnProgressEventArgs(m_strUserName, m_strMessage, PercentageWhole += PercentageWhole));
+                        OnProgressEvent(this, new GoogleMailDownloaderDataSource.Events.OnProgressEventArgs(m_strUserName, m_strMessage, PercentageWhole));
                     }
                 }
             }
@@ -462,7 +462,7 @@ namespace GoogleMailDownloaderDataSource
                             startIndex = startIndex + downloadGroupCount;
                             endIndex = endIndex + downloadGroupCount;
                             t++;//Index to fill the grid with Network interrupt
-                            if (bundle.MessageCount == 0)
+                            if (bundle == null || bundle.MessageCount == 0)
                             {
                                 System.Threading.Thread.Sleep(20000);
                                 k++;
@@ -481,8 +481,6 @@ namespace GoogleMailDownloaderDataSource
                                 }
                                 else if (k < 5) //We assume that download is failed because of network interrupt
                                 {
-                                    startIndex = startIndex + downloadGroupCount;
-                                    endIndex = endIndex + downloadGroupCount;
                                     if (this.OnMailReadEvent != null)
                                     {
                                         try
@@ -644,7 +642,7 @@ namespace GoogleMailDownloaderDataSource
                         bundle1 = impClient.FetchHeaders(bulkDownLoadSet1);
                         bundle = impClient.FetchBundle(bulkDownLoadSet1);
                         int count = 0;
-                        while (bundle1.MessageCount == 0)
+                        while (bundle1 == null || bundle == null || bundle1.MessageCount == 0)
                         {
                             count++;
                             if (count >= 3)
@@ -671,7 +669,7 @@ namespace GoogleMailDownloaderDataSource
 
                         }
 
-                        if (bundle1.MessageCount == 0)
+                        if (bundle1 == null || bundle == null || bundle1.MessageCount == 0)
                         {
                             m_objLogFile.Debug("IN -> m_stopDownLoading_TWO = true");
                             m_bFlagstopDownLoading = true;
@@ -718,7 +716,7 @@ namespace GoogleMailDownloaderDataSource
                                             impClient.Connect("imap.gmail.com");
                                             impClient.Login(UName, PassWord);
                                             flag = impClient.SelectMailbox(m_strFolderName);
-                                            goto loop1;
+                                            continue;
 
                                         }
 
@@ -793,6 +791,10 @@ namespace GoogleMailDownloaderDataSource
                                 percentageFolderDuePercentageWhole = 100 * (i + 1) / bundle.MessageCount;
 
                                 Email email = bundle.GetEmail(i);
+                                if (OnMailReadEvent != null)
+                                {
+                                    OnMailReadEvent(this, new GoogleMailDownloaderDataSource.Events.OnMailReadEventArgs(UName, "imap.gmail.com", fName, m_strNewPath, email, percentageFolderDuePercentageWhole, null));
+                                }
                             }
                             catch (System.Exception ex)
                             {
@@ -808,13 +810,13 @@ namespace GoogleMailDownloaderDataSource
                     else
                     {
                         int from = 0;
+                        int uptoSigned = 0;
+                        int upto = 100;
                         for (int j = 1; j <= bundlesCount; j++)
                         {
 
-                            int uptoSigned = 0;
-                            int upto = 100;
                             MessageSet ms1 = new MessageSet();
-                            for (int i = uptoSigned; i <= upto; i++)
+                            for (int i = uptoSigned; i < upto && i < ms.Count; i++)
                             {
                                 int messageId = ms.GetId(i);
                                 ms1.InsertId(messageId);
@@ -832,6 +834,7 @@ namespace GoogleMailDownloaderDataSource
 
                                 if (OnMailReadEvent != null)
                                 {
+                                    OnMailReadEvent(this, new GoogleMailDownloaderDataSource.Events.OnMailReadEventArgs(UName, "imap.gmail.com", fName, m_strNewPath, email, percentageFolderDuePercentageWhole, null));
                                     from += 1;
                                 }
                             }
@@ -894,7 +897,7 @@ namespace GoogleMailDownloaderDataSource
                         {
                         }
 
-                        em = ImapClient.FetchSingle(i, false);
+                        em = ImapClient.FetchSingle(mSet.GetId(i - 1), mSet.HasUids);
                         EmailClass ec = new EmailClass(em);
 
                         if (em == null)
@@ -912,6 +915,7 @@ namespace GoogleMailDownloaderDataSource
                             i = i + 1;
                             ImapClient.Connect("imap.gmail.com");
                             ImapClient.Login(userName, passWord);
+                            ImapClient.SelectMailbox(fname);
 
                             goto loop2;
                         }
@@ -970,8 +974,16 @@ namespace GoogleMailDownloaderDataSource
                     subjectFileName = subjectFileName.Replace(invalidChar, '_');
                 }
                 m_strNewFileName = subjectFileName + ".eml";
+                string emlFolder = Path;
                 Path = System.IO.Path.Combine(Path, m_strNewFileName);
-                StreamWriter SwEML = new StreamWriter(Path, true);
+                int duplicateIndex = 1;
+                while (File.Exists(Path))
+                {
+                    m_strNewFileName = subjectFileName + "_" + duplicateIndex + ".eml";
+                    Path = System.IO.Path.Combine(emlFolder, m_strNewFileName);
+                    duplicateIndex++;
+                }
+                StreamWriter SwEML = new StreamWriter(Path, false);
                 SwEML.WriteLine(email.GetMime());
                 SwEML.Close();
             
