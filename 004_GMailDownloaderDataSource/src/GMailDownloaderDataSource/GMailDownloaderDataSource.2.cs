@@ -614,6 +614,8 @@ namespace GoogleMailDownloaderDataSource
                     {
                         MessageClass.m_objLogFile.Error("Contacts Class -> CreateVCard() next feed :: " + exp.Message);
                         MessageClass.m_objLogFile.Error("Stack Strace :: " + exp.StackTrace);
+                        if (CheckForInternetConnection())
+                            break;
                     }
                 }
             }
