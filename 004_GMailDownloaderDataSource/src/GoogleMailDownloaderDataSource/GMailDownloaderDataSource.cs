@@ -145,6 +145,17 @@ namespace GoogleMailDownloaderDataSource
                                                 {
                                                     var request = m_objCalendarService.Events.List(objCalendar.Id);
                                                     Google.Apis.Calendar.v3.Data.Events objEvent = request.Execute();
+                                                    string strPageToken = objEvent.NextPageToken;
+                                                    while (!String.IsNullOrEmpty(strPageToken))
+                                                    {
+                                                        request.PageToken = strPageToken;
+                                                        Google.Apis.Calendar.v3.Data.Events objNextPage = request.Execute();
+                                                        if (objNextPage.Items != null)
+                                                        {
+                                                            foreach (Google.Apis.Calendar.v3.Data.Event objNextEntry in objNextPage.Items) objEvent.Items.Add(objNextEntry);
+                                                        }
+                                                        strPageToken = objNextPage.NextPageToken;
+                                                    }
 
                                                     iCalendar objiCalendar = new iCalendar();
                                                     m_CalendarEntryID = cale.Id;
@@ -448,11 +459,12 @@ namespace GoogleMailDownloaderDataSource
 
                                     if (!String.IsNullOrEmpty(strUntil))
                                     {
-                                        string strDate = strUntil.Substring(0, strUntil.IndexOf('T'));
+                                        bool bHasTime = strUntil.Length > 8 && strUntil[8] == 'T';
+                                        string strDate = bHasTime ? strUntil.Substring(0, strUntil.IndexOf('T')) : strUntil;
                                         strYear = strDate.Substring(0, 4);
                                         strMonth = strDate.Substring(4, 2);
                                         strDay = strDate.Substring(6, 2);
-                                        string strTime = strUntil.Substring(strUntil.IndexOf('T') + 1, strUntil.Length - strUntil.IndexOf('T') - 1);
+                                        string strTime = bHasTime ? strUntil.Substring(strUntil.IndexOf('T') + 1, strUntil.Length - strUntil.IndexOf('T') - 1) : "000000";
                                         strHour = strTime.Substring(0, 2);
                                         strMinute = strTime.Substring(2, 2);
                                         strSecond = strTime.Substring(4, 2);
@@ -489,13 +501,13 @@ namespace GoogleMailDownloaderDataSource
                 if (Reminder != null && Reminder.Overrides != null)
                 {
                     IList<Google.Apis.Calendar.v3.Data.EventReminder> EventReminderlist = Reminder.Overrides;
-                    IAlarm objAlarm = new Alarm();
                     if (EventReminderlist != null && EventReminderlist.Count > 0)
                     {
                         foreach (Google.Apis.Calendar.v3.Data.EventReminder objEventReminder in EventReminderlist)
                         {
                             try
                             {
+                                IAlarm objAlarm = new Alarm();
                                 string strReminderType = objEventReminder.Method;
 
                                 if (!String.IsNullOrEmpty(strReminderType) && strReminderType.ToLower() == "popup") objAlarm.Action = AlarmAction.Display;
@@ -504,7 +516,7 @@ namespace GoogleMailDownloaderDataSource
                                 if (objEventReminder.Minutes != null)
                                 {
                                     int Minute = Convert.ToInt32(objEventReminder.Minutes);
-                                    ITrigger objTrigger = new DDay.iCal.Trigger(new TimeSpan(0, Minute, 0));
+                                    ITrigger objTrigger = new DDay.iCal.Trigger(new TimeSpan(0, -Minute, 0));
                                     objAlarm.Trigger = objTrigger;
                                 }
                                 iCalEvent.Alarms.Add(objAlarm);
@@ -610,11 +622,11 @@ namespace GoogleMailDownloaderDataSource
                     }
                     else
                     {
-                        strFilenameWithoutPath = Path.Combine(strDestPathMsg, "cal_Big_path.ics");
+                        strFilenameWithoutPath = Path.Combine(strDestPathMsg, "cal_Big_path(" + intCount + ").ics");
                     }
                     if (((strDestPathMsg + "\\" + strFilenameWithoutPath)).Length > 244)
                     {
-                        strFilenameWithoutPath = Path.Combine(strDestPathMsg, "cal_Big_path.ics");
+                        strFilenameWithoutPath = Path.Combine(strDestPathMsg, "cal_Big_path(" + intCount + ").ics");
                     }
                 }
 
@@ -778,6 +790,12 @@ namespace GoogleMailDownloaderDataSource
                         {
                             fileContent = fileContent + currentString + Environment.NewLine;
                             currentString = objReader.ReadLine();
+                        }
+                        if (currentString.Equals("END:VCALENDAR"))
+                        {
+                            objWriter.Close();
+                            File.Delete(strDestFilePath);
+                            break;
                         }
                         fileContent = fileContent + "END:VEVENT" + Environment.NewLine;
                         fileContent = fileContent + "END:VCALENDAR" + Environment.NewLine;
