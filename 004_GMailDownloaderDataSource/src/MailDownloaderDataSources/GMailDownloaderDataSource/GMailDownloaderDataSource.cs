@@ -160,7 +160,7 @@ namespace GoogleMailDownloaderDataSource
                 m_objClassDownLoadOptions = f_objClassDownLoadOptions;
 
                 m_UserName = p_UserToMigrte[0].ToString();
-                IntializeWriter(m_strDestinationFolderPathWithUser, m_objClassDownLoadOptions.EMLFORMAT, null);
+                IntializeWriter(m_strDestinationFolderPathWithUser, m_objClassDownLoadOptions.EMLFORMAT, m_UserName);
 
                 IntializOauthReader(p_UserToMigrte);
             }
