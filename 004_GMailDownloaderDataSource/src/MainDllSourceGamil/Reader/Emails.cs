@@ -93,7 +93,7 @@ namespace GoogleMailDownloaderDataSource.Reader
         TORTEZA.Reader.Reader2.ICloudReader.ICloudReader m_Reader2Obj = null;
 
         int m_count = 0;
-        DateTime m_fromDate = DateTime.MaxValue;
+        DateTime m_fromDate = DateTime.MinValue;
         DateTime m_ToDate = DateTime.MaxValue;	
 
         public event OnEmlWriteEventHandler OnWriteEmail;
@@ -540,12 +540,16 @@ namespace GoogleMailDownloaderDataSource.Reader
 	                }
 	                catch (Exception ex)
 	                {
+                        MessageClass.m_objLogFile.Error("CLASS : " + CLASS_NAME + "Method Name:" + "DownloadEmails(OUTPUT_MAILSTORE_TYPE)" + ex.Message);
+                        MessageClass.m_objLogFile.Error("Stack Strace :: " + ex.StackTrace);
 	                }
                 }
 
             }
             catch (Exception ex)
             {
+                MessageClass.m_objLogFile.Error("CLASS : " + CLASS_NAME + "Method Name:" + "DownloadEmails(OUTPUT_MAILSTORE_TYPE)" + ex.Message);
+                MessageClass.m_objLogFile.Error("Stack Strace :: " + ex.StackTrace);
             }
         }
 
