@@ -218,6 +218,8 @@ namespace GoogleMailDownloaderDataSource
                     }
                 }
 
+                fileStream.Close();
+
                 if (chunkdownloadbool == true)
                 {
                     fileStream.Close();
@@ -635,7 +637,7 @@ namespace GoogleMailDownloaderDataSource
                     }
                      if (OnProgressEvent != null)
                         {
-                            OnProgressEvent(this, new OnProgressEventArgs(m_UserName, Message, PercentageWhole += PercentageWhole));
+                            OnProgressEvent(this, new OnProgressEventArgs(m_UserName, Message, PercentageWhole));
                         }
 
                 }
