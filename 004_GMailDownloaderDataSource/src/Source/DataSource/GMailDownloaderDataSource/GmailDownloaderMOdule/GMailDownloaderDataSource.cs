@@ -458,7 +458,7 @@ namespace GoogleMailDownloaderDataSource
                         }
 
                         if (this.OnProgressEvent != null)
-                            this.OnProgressEvent(this, new OnProgressEventArgs(this.m_UserName, this.Message, this.PercentageWhole += this.PercentageWhole));
+                            this.OnProgressEvent(this, new OnProgressEventArgs(this.m_UserName, this.Message, this.PercentageWhole));
                     }
                 }
             }
@@ -587,7 +587,7 @@ namespace GoogleMailDownloaderDataSource
                                     this.OnFolderReadEvent(this, new OnFolderReadEventArgs(this.m_UserName, "imap.gmail.com", FolderName, newPath, Baseboxes.Count, subfolderCount, "Completed", this.PercentageFolder));
                             }
                             if (this.OnProgressEvent != null)
-                                this.OnProgressEvent(this, new OnProgressEventArgs(this.m_UserName, this.Message, this.PercentageWhole += this.PercentageWhole));
+                                this.OnProgressEvent(this, new OnProgressEventArgs(this.m_UserName, this.Message, this.PercentageWhole));
                         }
                     }
                 }
