@@ -505,7 +505,7 @@ namespace Chilkat
         private readonly HashSet<int> m_present = new HashSet<int>();
 
         // Sets built by hand in this project hold UIDs from UID searches.
-        internal bool HasUids = true;
+        public bool HasUids = true;
 
         public int Count
         {

@@ -78,7 +78,7 @@ namespace GoogleMailDownloaderDataSource
                             endSet = endSet + downloadGroupCount;
 
                             fetchedCount++;
-                            if (bundle1.MessageCount == 0)
+                            if (bundle1 == null || bundle1.MessageCount == 0)
                             {
                                 Thread.Sleep(20000);
 
@@ -99,8 +99,6 @@ namespace GoogleMailDownloaderDataSource
 
                                 if (fetchBundleRetries < 5)
                                 {
-                                    startSet = startSet + downloadGroupCount;
-                                    endSet = endSet + downloadGroupCount;
                                     if (OnMailReadEvent != null)
                                     {
                                         try
@@ -192,7 +190,7 @@ namespace GoogleMailDownloaderDataSource
 
                                     if (OnMailReadEvent != null)
                                     {
-                                        string subj = receivedEmail.Subject;
+                                        string subj = receivedEmail != null ? receivedEmail.Subject : null;
                                         OnMailReadEvent(this, new OnMailReadEventArgs(UName, "imap.gmail.com", fName, newPath, receivedEmail, indexCounter, errorMsg));
                                     }
 
@@ -244,7 +242,7 @@ namespace GoogleMailDownloaderDataSource
                         bundle1 = impClient.FetchBundle(ms1);
                         int fetchBundleRetries = 0;
 
-                        while (bundle.MessageCount == 0)
+                        while (bundle == null || bundle1 == null || bundle.MessageCount == 0)
                         {
                             fetchBundleRetries++;
                             if (fetchBundleRetries >= 3)
@@ -278,8 +276,9 @@ namespace GoogleMailDownloaderDataSource
                         try
                         {
                             string errorMsg = null;
+                            int emailErrorCount = 0;
                         A:
-                            for (int i = 0; i < bundle1.MessageCount; i++)
+                            for (int i = emailErrorCount; i < bundle1.MessageCount; i++)
                             {
                                 try
                                 {
@@ -304,6 +303,7 @@ namespace GoogleMailDownloaderDataSource
                                             }
                                             catch { }
 
+                                            emailErrorCount = i + 1;
                                             messagesCounterLevel--;
                                             impClient.Connect("imap.gmail.com");
                                             impClient.Login(UName, PassWord);
@@ -317,7 +317,7 @@ namespace GoogleMailDownloaderDataSource
                                     }
                                     if (OnMailReadEvent != null)
                                     {
-                                        string subj = receivedEmail.Subject;
+                                        string subj = receivedEmail != null ? receivedEmail.Subject : null;
                                         OnMailReadEvent(this, new OnMailReadEventArgs(UName, "imap.gmail.com", fName, newPath, receivedEmail, indexCounter, errorMsg));
                                         errorMsg = null;
                                     }
@@ -385,6 +385,8 @@ namespace GoogleMailDownloaderDataSource
                             {
                                 percentage = (100 * (i + 1)) / (bundle.MessageCount);
                                 Email email = bundle.GetEmail(i);
+                                if (OnMailReadEvent != null)
+                                    OnMailReadEvent(this, new OnMailReadEventArgs(UName, "imap.gmail.com", fName, newPath, email, percentage, null));
                             }
                             catch (Exception)
                             {
@@ -400,12 +402,12 @@ namespace GoogleMailDownloaderDataSource
                     else //count/50 is at least 1
                     {
                         int totalCounter = 0;
+                        int low = 0;
+                        int high = 100;
                         for (int part = 1; part <= lastForn; part++)
                         {
-                            int low = 0;
-                            int high = 100;
                             MessageSet subSet = new MessageSet();
-                            for (int i = low; i <= high; i++)
+                            for (int i = low; i < high && i < ms.Count; i++)
                             {
                                 int id = ms.GetId(i);
                                 subSet.InsertId(id);
@@ -419,6 +421,7 @@ namespace GoogleMailDownloaderDataSource
                                 Email email = bundle.GetEmail(i);
                                 if (OnMailReadEvent != null)
                                 {
+                                    OnMailReadEvent(this, new OnMailReadEventArgs(UName, "imap.gmail.com", fName, newPath, email, percentage, null));
                                     totalCounter++;
                                 }
                             }
@@ -445,7 +448,7 @@ namespace GoogleMailDownloaderDataSource
                     {
                         if (OnProgressEvent != null)
                         {
-                            OnProgressEvent(this, new OnProgressEventArgs(fName, Message, PercentageWhole += PercentageWhole));
+                            OnProgressEvent(this, new OnProgressEventArgs(fName, Message, PercentageWhole));
                         }
                     }
                 } 
@@ -481,7 +484,7 @@ namespace GoogleMailDownloaderDataSource
                             email = eBundle.GetEmail(i);
                         }
                         catch { }
-                        email1 = ImapClient.FetchSingle(i, false);
+                        email1 = ImapClient.FetchSingle(mSet.GetId(i - 1), mSet.HasUids);
                         Classes.EmailClass ec = new Classes.EmailClass(email1);
                         if (email1 == null)
                         {
@@ -490,6 +493,7 @@ namespace GoogleMailDownloaderDataSource
                             startIndex = i + 1;
                             ImapClient.Connect("imap.gmail.com");
                             ImapClient.Login(userName, passWord);
+                            ImapClient.SelectMailbox(fname);
                             goto A;
                         }
                         generateEMLPath(email1, intYear, newPath, fname);
@@ -568,6 +572,12 @@ namespace GoogleMailDownloaderDataSource
                     subject = subject.Replace(invalidChar, '_');
                 }
                 newFileName = subject + ".eml";
+                int nameSuffix = 1;
+                while (System.IO.File.Exists(System.IO.Path.Combine(Path, newFileName)))
+                {
+                    newFileName = subject + "_" + nameSuffix + ".eml";
+                    nameSuffix++;
+                }
                 Path = System.IO.Path.Combine(Path, newFileName);
 
                 sw = new StreamWriter(Path, true);
