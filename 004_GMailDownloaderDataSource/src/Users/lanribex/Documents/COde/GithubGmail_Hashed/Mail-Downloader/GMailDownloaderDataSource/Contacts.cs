@@ -405,11 +405,13 @@ namespace GoogleMailDownloaderDataSource.Classes
                 foreach (char c in f_invalid)
                     sEmail = sEmail.Replace(c, '_');
 
-                strDestination = strDestination + "\\" + sEmail + ".vcf";
+                string strBase = strDestination + "\\" + sEmail;
+                strDestination = strBase + ".vcf";
 
-                if (File.Exists(strDestination))
+                int iSuffix = 0;
+                while (File.Exists(strDestination))
                 {
-                    File.Delete(strDestination);
+                    strDestination = strBase + "_" + (++iSuffix) + ".vcf";
                 }
                 FileStream fs = File.Create(strDestination);
                 BinaryWriter bw = new BinaryWriter(fs, System.Text.Encoding.ASCII);
