@@ -361,6 +361,7 @@ namespace TORTEZA.OAuthWebMailReader
       string loginKey = string.Empty;
 
       bool connected = false;
+      int lastRetriedFolder = -1;
       try
       {
         if (!m_Pause)
@@ -385,6 +386,10 @@ namespace TORTEZA.OAuthWebMailReader
                     if (!((folder.Parent == null)))
                     {
                       folderid = folder.Parent.Name;
+                      if ((this.m_ParentFolderList.ContainsKey(folderid)))
+                      {
+                        parentFolderid = ((string)(this.m_ParentFolderList[folderid]));
+                      }
                     }
                     else
                     {
@@ -423,7 +428,7 @@ namespace TORTEZA.OAuthWebMailReader
                     }
                     try
                     {
-                      m_ParentFolderList.Add(folderid, fid.m_strFolderID);
+                      m_ParentFolderList.Add(folder.Name, fid.m_strFolderID);
                     }
                     catch (Exception ex)
                     {
@@ -462,7 +467,11 @@ namespace TORTEZA.OAuthWebMailReader
                   imap.Dispose();
                   imap = this.createImapInstance(m_ConsumerKey, m_ConsumerSecretKey, p_user);
                   isClientReistablished = true;
-                  i = i - 1;
+                  if (lastRetriedFolder != i)
+                  {
+                    lastRetriedFolder = i;
+                    i = i - 1;
+                  }
                   break;
                 }
                 catch (Exception ex2)
@@ -488,6 +497,7 @@ namespace TORTEZA.OAuthWebMailReader
             if (this.m_UIDlist != null && m_UIDlist.Count > 0)
             {
               DeleteMails(imap, m_UIDlist);
+              m_UIDlist.Clear();
             }
             imap.Close();
             connected = true;
@@ -630,6 +640,7 @@ namespace TORTEZA.OAuthWebMailReader
     private void IteratratingMail(string p_strUserName, string f_Path, Limilabs.Client.IMAP.Imap P_ImapUser, List<long> f_uids, Limilabs.Client.IMAP.FolderInfo p_FolderObj, string p_FodlerId, ref int p_mailDemoCount, bool p_isDeleteMailFromServer, string p_LoginKey)
     {
       List<long> ltempUidList = new List<long>();
+      int lastRetriedIndex = -1;
       try
       {
         this.m_logObj.LogError("Download", "IteratratingMail", "Selected folder => " + p_FolderObj.Name + " => No.of mails =>" + f_uids.Count);
@@ -729,7 +740,11 @@ namespace TORTEZA.OAuthWebMailReader
                 Limilabs.Client.IMAP.Imap l_imapClient = this.createImapInstance(m_ConsumerKey, m_ConsumerSecretKey, p_strUserName);
                 P_ImapUser = l_imapClient;
                 P_ImapUser.Select(p_FolderObj);
-                i--;
+                if (lastRetriedIndex != i)
+                {
+                  lastRetriedIndex = i;
+                  i--;
+                }
                 break;
               }
               catch (Exception ex)
@@ -1095,11 +1110,6 @@ namespace TORTEZA.OAuthWebMailReader
                           OnMailDownload(objContactItem, objFolderID.m_strFolderID, uniqueID, strFilePath);
                           p_ContIndex = p_ContIndex + 1;
                         }
-                        if (contactFeed.AtomFeed.NextChunk != null)
-                        {
-                          Google.GData.Contacts.ContactsQuery nextQuery = new Google.GData.Contacts.ContactsQuery(contactFeed.AtomFeed.NextChunk);
-                          contactFeed = contactsRequest.Get<Google.Contacts.Contact>(nextQuery);
-                        }
                         m_MailIdList.Add(contact.Id);
                       }
                     }
@@ -1108,6 +1118,12 @@ namespace TORTEZA.OAuthWebMailReader
                       LastErrorCode = TORTEZA.Reader.Reader2.ICloudReader.ErrorCode_Messages.DownloadStopped;
                       break;
                     }
+                  }
+                  if (!m_Pause && contactFeed.AtomFeed.NextChunk != null)
+                  {
+                    Google.GData.Contacts.ContactsQuery nextQuery = new Google.GData.Contacts.ContactsQuery(contactFeed.AtomFeed.NextChunk);
+                    contactFeed = contactsRequest.Get<Google.Contacts.Contact>(nextQuery);
+                    continue;
                   }
                   break;
                 }
@@ -1508,7 +1524,7 @@ namespace TORTEZA.OAuthWebMailReader
                 this.ProcessTheFeedForFindingDocuments(p_User, feed, objParentFolder_All, ref m_DocumentDemoCount);
                 if (feed.NextChunk != null)
                 {
-                  feed = m_serviceObj.Query(query);
+                  feed = m_serviceObj.Query(new Google.GData.Documents.DocumentsListQuery(feed.NextChunk));
                   if (feed.NextChunk == null)
                   {
                     this.ProcessTheFeedForFindingDocuments(p_User, feed, objParentFolder_All, ref m_DocumentDemoCount);
@@ -1972,8 +1988,14 @@ namespace TORTEZA.OAuthWebMailReader
                   OnMailDownload(objNewDocumentItem, objNewDocumentID.m_objFolderID.m_strFolderID, objNewDocumentID.m_strDocumentID, destpath);
                   p_DocIndex = p_DocIndex + 1;
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                  this.m_logObj.LogError("Download", "ProcessTheFeedForFindingDocuments", ex);
+                  if (this.OnDocumentFailure != null)
+                  {
+                    this.OnDocumentFailure(p_user, entry.Title.Text, ex.Message);
+                  }
+                  continue;
                 }
                 m_MailIdList.Add(entry.Id);
               }
