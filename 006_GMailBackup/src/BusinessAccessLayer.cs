@@ -31,8 +31,8 @@ namespace GMailBackup
         private Thread workerLoging;
         private DownloadedMailQue m_objQue;
         private BackupEmail m_objBMail;
-        private static bool m_downloadComplete;
-        private static bool m_saveComplete;
+        private static volatile bool m_downloadComplete;
+        private static volatile bool m_saveComplete;
         private ExportManager m_objExportToPST;
         private ClsSourceCredentials m_objSourceCredentials;
 
@@ -337,7 +337,7 @@ namespace GMailBackup
 
                     result = m_objGMailDownLoadDS.StartDownladingMails(objgMailDownLoadInfo);
                     m_downloadComplete = true;
-                    while (!m_saveComplete)
+                    while (workerLoging != null && workerLoging.IsAlive)
                     {
                         Thread.Sleep(100);
                     }
@@ -415,7 +415,7 @@ namespace GMailBackup
                 m_objGMailDownLoadDS.StartDownladingMails(objgMailDownLoadInfo);
                 loadProgressControll();
                 m_downloadComplete = true;
-                while (!m_saveComplete)
+                while (workerLoging != null && workerLoging.IsAlive)
                 {
                     Thread.Sleep(100);
                 }
@@ -475,7 +475,7 @@ namespace GMailBackup
                 RegisterEvents();
                 result = m_objBMail.StartResume(Convert.ToDateTime(f_fromDate), Convert.ToDateTime(f_toDate), true, f_downloadStartTimeFactor, Constants.DOWNLOADGROUPCOUNT, ObjectHolder.BACKUPTYPE, f_hashTableFolder, f_CompletedFolders);
                 m_downloadComplete = true;
-                while (!m_saveComplete)
+                while (workerLoging != null && workerLoging.IsAlive)
                 {
                     Thread.Sleep(100);
                 }
@@ -1294,8 +1294,11 @@ namespace GMailBackup
             {
                 logException("getProfileDetail", ex);
             }
-            dt.Columns.Add("Error Count");
-            dt.Rows[0]["Error Count"] = errorCount;
+            if (dt != null)
+            {
+                dt.Columns.Add("Error Count");
+                if (dt.Rows.Count > 0) dt.Rows[0]["Error Count"] = errorCount;
+            }
             return dt;
         }
 
