@@ -552,6 +552,16 @@ namespace GMailBackup.Controlls
 
         private void sysDataGridView_CellClick(object sender, DataGridViewCellEventArgs e)
         {
+            if (e.ColumnIndex == 0 && e.RowIndex >= 0)
+            {
+                Rectangle cellRect = sysDataGridView.GetCellDisplayRectangle(e.ColumnIndex, e.RowIndex, false);
+                Rectangle contentRect = sysDataGridView[e.ColumnIndex, e.RowIndex].ContentBounds;
+                contentRect.Offset(cellRect.Location);
+                if (contentRect.Contains(sysDataGridView.PointToClient(Control.MousePosition)))
+                {
+                    return;
+                }
+            }
             sysDataGridView_CellContentClick(sender, e);
         }
 
