@@ -116,6 +116,7 @@ namespace GMailBackup.Dialog
         private bool CheckSlotRange(DateTime p_startDate, DateTime p_EndDate, decimal p_ThrottlePerc)
         {
             bool l_isTimeRangeExist = false;
+            bool l_replaceConfirmed = false;
             ThrottleDates throttleDate = null;
             try
             {
@@ -147,13 +148,14 @@ namespace GMailBackup.Dialog
                     
                     else
                     {
-                        var retValue = SysUtil.ShowAlert(COMMON.Constants.COMPANY_NAME, COMMON.Constants.PRODUCTNAME, "This time slot is already occupied.Do you want to change time slot?", Choice.YESNO, IconType.Question);
-                        
-                        if ((DialogResult.Yes).Equals(retValue))
+                        if (!l_replaceConfirmed)
                         {
-                            SysdgvBandwidth.Rows.RemoveAt(i); l_isTimeRangeExist = false;return l_isTimeRangeExist;
+                            var retValue = SysUtil.ShowAlert(COMMON.Constants.COMPANY_NAME, COMMON.Constants.PRODUCTNAME, "This time slot is already occupied.Do you want to change time slot?", Choice.YESNO, IconType.Question);
+                            
+                            l_replaceConfirmed = (DialogResult.Yes).Equals(retValue);
+                            if (!l_replaceConfirmed) { return true; }
                         }
-                        else { return true; }
+                        SysdgvBandwidth.Rows.RemoveAt(i); i--; l_isTimeRangeExist = false;
                     }
                 }
                
