@@ -295,7 +295,9 @@ namespace GMailBackup
 
                 if (Path.Length > 255)
                 {
-                    Path = Path.Substring(0, 250);
+                    string dirPath = System.IO.Path.GetDirectoryName(Path);
+                    int keepLength = 250 - dirPath.Length - 1 - ".eml".Length;
+                    Path = generateFilePath(dirPath, subjectName.Substring(0, Math.Max(0, Math.Min(keepLength, subjectName.Length))) + ".eml");
                 }
 
                 StreamWriter writer = new StreamWriter(Path, true);
@@ -322,7 +324,7 @@ namespace GMailBackup
                 path = Path.Combine(f_path, f_subject);
                 if (File.Exists(path))
                 {
-                    for (int t = 0; t < 100; t++)
+                    for (int t = 0; ; t++)
                     {
                         try
                         {
