@@ -149,9 +149,13 @@ namespace GMailBackup.Dialog
                 {
                     if (eveGetAdminData != null)
                         eveGetAdminData(txtBoxAdminUserName.Text, txtBoxDomainName.Text, txtBoxCSVPath.Text, true);
-                }
 
-                Close();
+                    Close();
+                }
+                else
+                {
+                    Util.ShowAlert(Constants.CAPTION, Constants.PRODUCTNAME, "Authentication failed. Please check the details and try again.", Choice.OK, IconType.Error);
+                }
             }
         }
 
