@@ -404,7 +404,10 @@ namespace GMailBackup
             {
 
                 m_objExceptionLogger.LogError(CLASS_NAME, "LoadMultiUserProgressDetails", ex);
-                m_objMultiUserBackUp_OnAllUsersCompleted(0, null);
+                GalneVan.Tools.SysUtil.ShowAlert(Common.Constants.PRODUCTNAME, "Error occurs while downloading.", GalneVan.Tools.Choice.OK, GalneVan.Tools.IconType.Info);
+                toolStripBtn_Backup.Enabled = true;
+                preferencesToolStripMenuItem.Enabled = true;
+                backupToolStripMenuItem.Enabled = true;
 
             }
             finally
@@ -1232,12 +1235,12 @@ namespace GMailBackup
         }
         private void supportToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            Process.Start("xdg-open", "http://messenger.providesupport.com/messenger/support-desk.html");
+            if (Environment.OSVersion.Platform == PlatformID.Unix) Process.Start("xdg-open", "http://messenger.providesupport.com/messenger/support-desk.html"); else Process.Start("http://messenger.providesupport.com/messenger/support-desk.html");
         }
 
         private void toolStripBtn_Support_Click(object sender, EventArgs e)
         {
-            Process.Start("xdg-open", "http://messenger.providesupport.com/messenger/support-desk.html");
+            if (Environment.OSVersion.Platform == PlatformID.Unix) Process.Start("xdg-open", "http://messenger.providesupport.com/messenger/support-desk.html"); else Process.Start("http://messenger.providesupport.com/messenger/support-desk.html");
         }
 
 
@@ -1527,17 +1530,17 @@ namespace GMailBackup
             Common.BACKUP_TYPE m_objSelected = Common.ObjectHolder.m_objBackUpTypeHolder;
             if (m_objSelected == Common.BACKUP_TYPE.MULTI_USER)
             {
-                Process.Start("xdg-open", Common.ConfigurationManager.BUYLINK);
+                if (Environment.OSVersion.Platform == PlatformID.Unix) Process.Start("xdg-open", Common.ConfigurationManager.BUYLINK); else Process.Start(Common.ConfigurationManager.BUYLINK);
             }
             else
-                Process.Start("xdg-open", Common.ConfigurationManager.BUYLINK_FOR_SINGLEUSER);
+                if (Environment.OSVersion.Platform == PlatformID.Unix) Process.Start("xdg-open", Common.ConfigurationManager.BUYLINK_FOR_SINGLEUSER); else Process.Start(Common.ConfigurationManager.BUYLINK_FOR_SINGLEUSER);
         }
 
         private void helpContentsToolStripMenuItem_Click(object sender, EventArgs e)
         {
             try
             {
-                Process.Start("xdg-open", @"http://docs.vendor.example/google-apps-backup/");
+                if (Environment.OSVersion.Platform == PlatformID.Unix) Process.Start("xdg-open", @"http://docs.vendor.example/google-apps-backup/"); else Process.Start(@"http://docs.vendor.example/google-apps-backup/");
             }
             catch (Exception ex)
             {
