@@ -561,12 +561,13 @@ namespace PrinoVex.GoogleReader
 
                                     if (!string.IsNullOrEmpty(RecurrenceEndDate))
                                     {
-                                        strTime = RecurrenceEndDate.Substring(0, RecurrenceEndDate.IndexOf('T'));
+                                        bool bHasTime = RecurrenceEndDate.Length > 8 && RecurrenceEndDate[8] == 'T';
+                                        strTime = bHasTime ? RecurrenceEndDate.Substring(0, RecurrenceEndDate.IndexOf('T')) : RecurrenceEndDate;
                                         yr = strTime.Substring(0, 4);
                                         month = strTime.Substring(4, 2);
                                         day = strTime.Substring(6, 2);
 
-                                        string Time = RecurrenceEndDate.Substring(RecurrenceEndDate.IndexOf('T') + 1, RecurrenceEndDate.Length - RecurrenceEndDate.IndexOf('T') - 1);
+                                        string Time = bHasTime ? RecurrenceEndDate.Substring(RecurrenceEndDate.IndexOf('T') + 1, RecurrenceEndDate.Length - RecurrenceEndDate.IndexOf('T') - 1) : "000000";
                                         Hr = Time.Substring(0, 2);
                                         Min = Time.Substring(2, 2);
                                         Sec = Time.Substring(4, 2);
@@ -603,8 +604,6 @@ namespace PrinoVex.GoogleReader
 
                     IList<Google.Apis.Calendar.v3.Data.EventReminder> ReminderOverride = CalReminders.Overrides;
 
-                    IAlarm oIAlarm = new Alarm();
-
                     if (ReminderOverride != null && ReminderOverride.Count > 0)
                     {
 
@@ -612,7 +611,7 @@ namespace PrinoVex.GoogleReader
                         {
                             try
                             {
-
+                                IAlarm oIAlarm = new Alarm();
                                 string strReminderMethod = EventReminder.Method;
 
                                 if (!string.IsNullOrEmpty(strReminderMethod) && strReminderMethod.ToLower()== "popup")
@@ -625,7 +624,7 @@ namespace PrinoVex.GoogleReader
                                 {
                                     int iMinutes = System.Convert.ToInt32(EventReminder.Minutes);
 
-                                    ITrigger oTrigger = new Trigger(new TimeSpan(0, iMinutes, 0));
+                                    ITrigger oTrigger = new Trigger(new TimeSpan(0, -iMinutes, 0));
 
                                     oIAlarm.Trigger = oTrigger;
                                 }
@@ -1061,9 +1060,13 @@ namespace PrinoVex.GoogleReader
                         {
                             if (eventResultItem.End.DateTime != null)
                             {
-                                string strEndTime = eventResultItem.End.DateTimeRaw;
-                                strEndTime = strEndTime.Substring(0, strEndTime.IndexOf('T') + 9);
-                                oAppointmentItem.End = System.Convert.ToDateTime(strEndTime);
+                                oAppointmentItem.End = (DateTime)eventResultItem.End.DateTime;
+                                if (eventResultItem.End.TimeZone == null)
+                                {
+                                    string strEndTime = eventResultItem.End.DateTimeRaw;
+                                    strEndTime = strEndTime.Substring(0, strEndTime.IndexOf('T') + 9);
+                                    oAppointmentItem.End = System.Convert.ToDateTime(strEndTime);
+                                }
                             }
                             else if (eventResultItem.End.Date != null)
                             {
@@ -1096,6 +1099,8 @@ namespace PrinoVex.GoogleReader
                                 {
                                     try
                                     {
+                                        if (!strRecurrence.Contains("FREQ="))
+                                            continue;
                                         oAppointmentItem.RecurrenceObject = new Recurrence();
                                         oAppointmentItem.RecurrenceObject.RecurrenceStartDate = oAppointmentItem.Start;
                                         if (strRecurrence.Contains("UNTIL"))
@@ -1242,7 +1247,7 @@ namespace PrinoVex.GoogleReader
                                                             BYDAY = BYDAY.Substring(0, BYDAY.IndexOf(';'));
                                                         string strWeekNumber = BYDAY.Substring(0, 1);
                                                         oAppointmentItem.RecurrenceObject.MonthlyRecurrence.Week = int.Parse(strWeekNumber) - 1;
-                                                        if (oAppointmentItem.RecurrenceObject.MonthlyRecurrence.Week != 0)
+                                                        if (BYDAY.Length > 2)
                                                         {
                                                             BYDAY = BYDAY.Substring(1);
                                                         }
@@ -1744,6 +1749,8 @@ namespace PrinoVex.GoogleReader
                                             Google.Apis.Calendar.v3.Data.Events resultsEvents = data.Execute();
                                             iCalendar iCalNew = new iCalendar();
                                             m_CalendarEntryID = AllCalendars.Id;
+                                            do
+                                            {
                                             foreach (Google.Apis.Calendar.v3.Data.Event eventResultItem in resultsEvents.Items)
                                             {
 
@@ -1764,6 +1771,10 @@ namespace PrinoVex.GoogleReader
                                                     m_objLogFile.LogError("Stack Trace", null, oEx.StackTrace);
                                                 }
                                             }
+                                            data.PageToken = resultsEvents.NextPageToken;
+                                            if (data.PageToken != null)
+                                                resultsEvents = data.Execute();
+                                            } while (data.PageToken != null);
                                             m_CalItemsDownloadedList.Add(AllCalendars.Id);
 
                                             if (iCalNew != null)
@@ -1921,12 +1932,12 @@ namespace PrinoVex.GoogleReader
                     }
                     else
                     {
-                        strModFile = strCalendarPath + "\\" + "cal_Big_path" + ".ics";
+                        strModFile = strCalendarPath + "\\" + "cal_Big_path(" + count + ").ics";
                     }
 
                     if (strModFile.Length > 244)
                     {
-                        strModFile = strCalendarPath + "\\" + "cal_Big_path" + ".ics";
+                        strModFile = strCalendarPath + "\\" + "cal_Big_path(" + count + ").ics";
                     }
                 }
 
@@ -2076,6 +2087,12 @@ namespace PrinoVex.GoogleReader
                         {
                             content += currentLine + Environment.NewLine;
                             currentLine = oEventReader.ReadLine().ToUpper();
+                        }
+                        if (currentLine.Equals("END:VCALENDAR"))
+                        {
+                            oOLendCalendarWriter.Close();
+                            File.Delete(targetPath);
+                            break;
                         }
 
                         content += "END:VEVENT" + Environment.NewLine;
