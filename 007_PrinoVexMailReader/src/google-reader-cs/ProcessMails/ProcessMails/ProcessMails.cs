@@ -311,7 +311,8 @@ namespace PrinoVex.GoogleReader
                         {
                          LastErrorCode = ICloudReader.ErrorCode_Messages.ERR_NETWORK_NOT_AVAILABLE;
                     }
-                    if (ICloudReader.ErrorCode_Messages.ERR_UNKNOWN_ERROR == LastErrorCode)
+                    if (ICloudReader.ErrorCode_Messages.ERR_UNKNOWN_ERROR == LastErrorCode
+                        || ICloudReader.ErrorCode_Messages.ERR_NO_ERROR == LastErrorCode)
                     {
                         LastErrorCode = ICloudReader.ErrorCode_Messages.ERR_NO_ERROR;
                         pReturnValue = true;
@@ -802,9 +803,6 @@ namespace PrinoVex.GoogleReader
                 if (service != null)
                     service.Dispose();
                 service = null;
-                if (objMail != null)
-                    objMail.Dispose();
-                objMail = null;
             }
             return objMail;
         }
@@ -1213,7 +1211,10 @@ namespace PrinoVex.GoogleReader
                                         break;
                                     }
                                     if (true == CallDownloadMail(TH))                                       
+                                    {
                                         listMessageResponse.Remove(listMessageResponse[j]);
+                                        j--;
+                                    }
                                 }
                                 catch (Exception exp)
                                 {
@@ -1221,7 +1222,7 @@ namespace PrinoVex.GoogleReader
                                 }
                             }
                         }
-                        if (!m_StopProcess || !m_IsNetConnectionNotAvailable)
+                        if (!m_StopProcess && !m_IsNetConnectionNotAvailable)
                         {
                             m_UserLIst[mailboxObj.m_objMailboxID.m_strMailboxID].IsMailboxDownloadCompleted = true;
                         }
@@ -1245,15 +1246,15 @@ namespace PrinoVex.GoogleReader
             {
                 userData = null;
                 f_objDownloadParams = null;
+                if (null != OnUserComplete)
+                    OnUserComplete(f_userMailID, 0);
+
                 f_userMailID = null;
                 f_strDocLocation = null;
                 listLabelsResponse = null;
                 listMessageResponse = null;
                 Messageid = null;
                 message = null;
-
-                if (null != OnUserComplete)
-                    OnUserComplete(f_userMailID, 0);
                 System.GC.Collect();
             }
 
@@ -1815,6 +1816,8 @@ namespace PrinoVex.GoogleReader
                     catch (Exception e)
                     {
                         Console.WriteLine("An error occurred: " + e.Message);
+                        m_objLogFile.LogError("ProcessMails", "GetMessageIDList", e);
+                        return null;
                     }
                 } while (!String.IsNullOrEmpty(request.PageToken));
 
@@ -2139,7 +2142,7 @@ namespace PrinoVex.GoogleReader
                             String attachData = attachPart.Data.Replace('-', '+');
                             attachData = attachData.Replace('_', '/');
                             byte[] data = Convert.FromBase64String(attachData);
-                            File.WriteAllBytes(Path.Combine(outputDir, part.Filename), data);
+                            File.WriteAllBytes(Path.Combine(outputDir, Path.GetFileName(part.Filename)), data);
                         }
                     }
                 }
