@@ -81,10 +81,10 @@ namespace TORTEZA.WebMailReader
                     }
                     if (iReadBytesCount > 0)
                     {
-                        replyString = Encoding.ASCII.GetString(buffer, 0, iReadBytesCount);
+                        replyString = Encoding.GetEncoding(28591).GetString(buffer, 0, iReadBytesCount);
                         stringBuilder.Append(replyString);
 
-                        if (!replyString.Contains("$ OK"))
+                        if (!(replyString.EndsWith("\r\n", StringComparison.Ordinal) && IsTaggedOkComplete(stringBuilder.ToString())))
                         {
                             if (param.command.Equals("$ LIST \"\" \"*\"\r\n") && (replyString.Contains("$ OK LIST completed") || replyString.Contains("OK LIST completed\r\n")))
                             {
@@ -160,7 +160,7 @@ namespace TORTEZA.WebMailReader
                         e = oex;
                         m_objLogFile.LogError(CLASS_NAME, c + "[while creating the directory at temporary]", e);
                     }
-                    objsWriter = new StreamWriter(param.fileName, true);
+                    objsWriter = new StreamWriter(param.fileName, true, Encoding.GetEncoding(28591));
                     objsWriter.Write(stringBuilder.ToString());
                     objsWriter.Flush();
                     objsWriter.BaseStream.Flush();
@@ -547,6 +547,7 @@ namespace TORTEZA.WebMailReader
             bool disconnected = false;
             bool isAuthenticated = false;
             bool isValidFolder = false;
+            bool isFailed = false;
             try
             {
                 m_objLogFile.LogInformation("DownloadSelectedFolderMails ::::Error Set as : :: Other");
@@ -625,6 +626,7 @@ namespace TORTEZA.WebMailReader
             catch (Exception e)
             {
                 m_objLogFile.LogError(CLASS_NAME, "DownloadSelectedFolderMails", e);
+                isFailed = true;
             }
             finally
             {
@@ -640,12 +642,12 @@ namespace TORTEZA.WebMailReader
                 {
                     if (disconnected)
                         checkForConnection(ref m_tcpClient, ref sslStream, false);
-                    else if (!m_bStopProcess)
+                    else if (!m_bStopProcess && !isFailed)
                     {
                         m_objLogFile.LogInformation("DownloadSelectedFolderMails ::::Error Set as : :: DownloadCompleted");
                         LastErrorCode = ErrorCode_Messages.DownloadCompleted;
                     }
-                    else
+                    else if (m_bStopProcess)
                     {
                         m_objLogFile.LogInformation("DownloadSelectedFolderMails ::::Error Set as : :: DownloadingStopExplicitly");
                         LastErrorCode = ErrorCode_Messages.DownloadingStopExplicitly;
