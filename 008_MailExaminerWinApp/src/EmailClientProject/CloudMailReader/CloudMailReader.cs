@@ -850,10 +850,10 @@ namespace TORTEZA.WebMailReader
 
                     if (bytesReceived > 0)
                     {
-                        downloadingString = System.Text.Encoding.ASCII.GetString(data, 0, bytesReceived);
+                        downloadingString = System.Text.Encoding.GetEncoding(28591).GetString(data, 0, bytesReceived);
                         downloadingStringBuilder.Append(downloadingString);
 
-                        if (!downloadingString.Contains("$ OK"))
+                        if (!(downloadingString.EndsWith("\r\n", StringComparison.Ordinal) && IsTaggedOkComplete(downloadingStringBuilder.ToString())))
                         {
                             if (downloadingString.Contains("$ BAD Invalid Arguments") || downloadingString.Contains("$ BAD ") || downloadingString.ToLower().Contains("$ no"))
                             {
@@ -940,7 +940,7 @@ namespace TORTEZA.WebMailReader
                         m_objLogFile.LogError(CLASS_NAME, methodName + "[while creating the directory at temporary]", dirEx);
                     }
 
-                    sw = new StreamWriter(p_param.fileName, true);
+                    sw = new StreamWriter(p_param.fileName, true, System.Text.Encoding.GetEncoding(28591));
                     sw.Write(downloadingStringBuilder.ToString());
                     sw.Flush();
                     sw.BaseStream.Flush();
@@ -981,6 +981,29 @@ namespace TORTEZA.WebMailReader
 
 
         }
+        private static bool IsTaggedOkComplete(string text)
+        {
+            int pos = 0;
+            int lineEnd;
+            while (pos <= text.Length && (lineEnd = text.IndexOf("\r\n", pos, StringComparison.Ordinal)) >= 0)
+            {
+                string line = text.Substring(pos, lineEnd - pos);
+                if (line.StartsWith("$ OK", StringComparison.Ordinal) || line.StartsWith(")$ OK", StringComparison.Ordinal))
+                    return true;
+                int open = line.LastIndexOf('{');
+                long literalLength;
+                if (open >= 0 && line.EndsWith("}") && long.TryParse(line.Substring(open + 1, line.Length - open - 2), out literalLength))
+                {
+                    if (lineEnd + 2 + literalLength > text.Length)
+                        return false;
+                    pos = (int)(lineEnd + 2 + literalLength);
+                }
+                else
+                    pos = lineEnd + 2;
+            }
+            return false;
+        }
+
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private bool f_ObjEmailEngine_eve_CheckPreviousMailDownload(string p_MailID, string p_FoldeID)
         {
