@@ -761,6 +761,7 @@ namespace TORTEZA.WebMailReader
                             {
                                 m_objLogFile.LogInformation("downloadInvalidMails() ::::Error Set as : :: DownloadingStopExplicitly");
                                 LastErrorCode = Reader.Reader2.ICloudReader.ErrorCode_Messages.DownloadingStopExplicitly;
+                                Interlocked.Decrement(ref m_intThreadCounter);
                                 break;
                             }
 
