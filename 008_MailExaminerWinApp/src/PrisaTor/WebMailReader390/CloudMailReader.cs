@@ -250,7 +250,7 @@ namespace TORTEZA.WebMailReader
                     break;
                 }
 
-                ProcessMAIL(null, f_objMailID);
+                mail = ProcessMAIL(null, f_objMailID);
 
                 if (mailFound != null && mail != null && !m_bStopProcess)
                 {
