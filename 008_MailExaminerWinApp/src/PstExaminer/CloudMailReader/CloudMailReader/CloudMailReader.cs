@@ -283,11 +283,11 @@ namespace TORTEZA.WebMailReader
                 m_objLogFile.LogInformation(CLASS_NAME + " getMailFlag In getMailFlag Method.");
                 //	* 1771 FETCH (FLAGS (\Seen))
                 //		\Seen means mail flag read...
-                if (!ResultString.Contains("\\Seen"))
+                if (ResultString.Contains("\\Seen"))
                     attachFlag = "read";
 
                 
-                if (!ResultString.Contains("\\Seen"))
+                if (ResultString.Contains("\\Seen"))
                     attachFlag = "read";
             }
             catch (Exception exc)
@@ -421,6 +421,12 @@ namespace TORTEZA.WebMailReader
                     {
                         buf.Append(ch);
                     }
+                }
+                if (buf.Length > 0)
+                {
+                    outStr.Append(Encoding.UTF8.GetString(Encoding.UTF7.GetBytes(buf.ToString()))
+                        .Replace('/', ',')
+                        .Replace('+', '&'));
                 }
             }
             catch (Exception exc) { }
