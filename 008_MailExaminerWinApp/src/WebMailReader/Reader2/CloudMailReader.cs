@@ -46,18 +46,25 @@ namespace TORTEZA.WebMailReader
             {
                 if (p_isremove)
                 {
-                    if ((this.m_InvalidMailList != null) && (this.m_InvalidMailList.ContainsKey(p_MaiId)))
-                    {
-                        this.m_InvalidMailList.Remove(p_MaiId);
-                        p_MaiId = null;
-                    }
+                    if (this.m_InvalidMailList != null)
+                        lock (this.m_InvalidMailList)
+                        {
+                            if (this.m_InvalidMailList.ContainsKey(p_MaiId))
+                            {
+                                this.m_InvalidMailList.Remove(p_MaiId);
+                                p_MaiId = null;
+                            }
+                        }
                 }
                 else
                 {
-                    if (!(this.m_InvalidMailList.ContainsKey(p_MaiId)))
+                    lock (this.m_InvalidMailList)
                     {
-                        this.m_InvalidMailList.Add(p_MaiId, p_info);
-                        p_MaiId = null;
+                        if (!(this.m_InvalidMailList.ContainsKey(p_MaiId)))
+                        {
+                            this.m_InvalidMailList.Add(p_MaiId, p_info);
+                            p_MaiId = null;
+                        }
                     }
                 }
             }
@@ -333,6 +340,7 @@ namespace TORTEZA.WebMailReader
                             if (_Params.isForceFullyCloseConnection)
                             {
                                 retryConnection(folderName, ref sslStream);
+                                o_Params = retryDownloading(uid, folderName, EmlFileName, ref this.m_tcpClient, ref sslStream);
                                 if (o_Params != null) _Params = o_Params;
                                 else _Params.RetryDownloading = true;
                             }
@@ -345,6 +353,7 @@ namespace TORTEZA.WebMailReader
                                         this.m_folderList[folderId.m_strFolderID].SkippedUids.Add(uid);
                                     break;
                                 }
+                                o_Params = retryDownloading(uid, folderName, EmlFileName, ref this.m_tcpClient, ref sslStream);
                                 if (o_Params != null) _Params = o_Params;
                                 else _Params.RetryDownloading = true;
                             }
@@ -428,11 +437,15 @@ namespace TORTEZA.WebMailReader
                             m_objLogFile.LogInformation(CLASS_NAME + " ProcessMail Out of mail event.");
 
                             p_StrUID = p_objMailID.GetUniqueID();
-                            if ((this.m_InvalidMailList != null) && (this.m_InvalidMailList.ContainsKey(p_StrUID)))
-                            {
-                                this.m_InvalidMailList.Remove(p_StrUID);
-                                p_StrUID = null;
-                            }
+                            if (this.m_InvalidMailList != null)
+                                lock (this.m_InvalidMailList)
+                                {
+                                    if (this.m_InvalidMailList.ContainsKey(p_StrUID))
+                                    {
+                                        this.m_InvalidMailList.Remove(p_StrUID);
+                                        p_StrUID = null;
+                                    }
+                                }
                         }
                         else
                             _ProcessSuccess = false;
@@ -452,11 +465,14 @@ namespace TORTEZA.WebMailReader
                                 p_objImproperInfo.FolderPath = l_objMail.m_strFolderPath;
 
                                 p_StrUID = p_objMailID.GetUniqueID();
-                                if (!this.m_InvalidMailList.ContainsKey(p_StrUID))
+                                lock (this.m_InvalidMailList)
                                 {
-                                    m_objLogFile.LogError("Add mail to error list :: " + p_StrUID, "", "From folder :: " + folderName);
-                                    this.m_InvalidMailList.Add(p_StrUID, p_objImproperInfo);
-                                    p_StrUID = null;
+                                    if (!this.m_InvalidMailList.ContainsKey(p_StrUID))
+                                    {
+                                        m_objLogFile.LogError("Add mail to error list :: " + p_StrUID, "", "From folder :: " + folderName);
+                                        this.m_InvalidMailList.Add(p_StrUID, p_objImproperInfo);
+                                        p_StrUID = null;
+                                    }
                                 }
                             }
                             catch (Exception objex)
