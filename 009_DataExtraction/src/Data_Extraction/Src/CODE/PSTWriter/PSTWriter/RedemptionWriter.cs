@@ -370,6 +370,10 @@ namespace PSTWriter
                     {
                         charsetStartIndex += charsetTag.Length;
 
+                        // skip an opening quote directly after the equals sign
+                        if (charsetStartIndex < p_strHtmlBody.Length && p_strHtmlBody[charsetStartIndex] == '"')
+                            charsetStartIndex++;
+
                         // find chars "
                         charsetEndIndex = p_strHtmlBody.IndexOf("\"", charsetStartIndex + 1);
 
@@ -595,6 +599,10 @@ namespace PSTWriter
                         else if (p_EmailItemObj.InternetCodepage != 0)
                         {
                             p_RDOMailObj.set_Fields("http://schemas.microsoft.com/mapi/proptag/0x10130102", p_EmailItemObj.ByteArrHtmlBody);
+                        }
+                        else if (!String.IsNullOrEmpty(p_EmailItemObj.HTMLBody))
+                        {
+                            p_RDOMailObj.HTMLBody = p_EmailItemObj.HTMLBody;
                         }
                         
                     }
