@@ -58,7 +58,7 @@ namespace PSTWriter
 
                             string sMessageItem = GetNoteMD5Hash(oDupItem);
 
-                            string sDateCreated = createDateTime(oNewMsgItem.ReceivedTime.Day, oNewMsgItem.ReceivedTime.Month, oNewMsgItem.ReceivedTime.Second, oNewMsgItem.ReceivedTime.Minute, oNewMsgItem.ReceivedTime.Hour, oNewMsgItem.ReceivedTime.Year);
+                            string sDateCreated = createDateTime(oDupItem.ReceivedTime.Day, oDupItem.ReceivedTime.Month, oDupItem.ReceivedTime.Second, oDupItem.ReceivedTime.Minute, oDupItem.ReceivedTime.Hour, oDupItem.ReceivedTime.Year);
                             string sRestrictKey = "ReceivedTime";
                             oDupItems = (RDOItems)oNewFolder.Items.Restrict(sRestrictKey + " = '" + sDateCreated + "'");
                             for (int i = 1; i <= oDupItems.Count; i++)
@@ -94,7 +94,7 @@ namespace PSTWriter
                         }
                         else
                         {
-                            string sMsgItemHash = GetNoteMD5Hash(oNewMsgItem);
+                            string sMsgItemHash = GetNoteMD5Hash(oDupItem != null ? oDupItem : oNewMsgItem);
                             RDOUserProperty oNewUserProp1 = (RDOUserProperty)oNewMsgItem.UserProperties.Add("SysUserProp", rdoUserPropertyType.olText, null, null);
                             oNewUserProp1.Value = sMsgItemHash;
 
@@ -233,13 +233,13 @@ namespace PSTWriter
 
                                                                         if (!String.IsNullOrEmpty(objAttachment.FileName))
                                                                         {
-                                                                            sSubject = objAttachment.FileName.Remove(objAttachment.FileName.IndexOf(".eml"));
+                                                                            sSubject = Path.GetFileName(objAttachment.FileName).Remove(Path.GetFileName(objAttachment.FileName).IndexOf(".eml"));
                                                                         }
                                                                         else { sSubject = "No subject"; }
 
                                                                         if (!String.IsNullOrEmpty(objAttachment.FileName))
                                                                         {
-                                                                            sTempAttachFile = Path.Combine("Attach", objAttachment.FileName);
+                                                                            sTempAttachFile = Path.Combine("Attach", Path.GetFileName(objAttachment.FileName));
                                                                         }
                                                                         else { sTempAttachFile = Path.Combine("Attach", "no subject.eml"); }
 
@@ -482,11 +482,13 @@ namespace PSTWriter
                 if (p_objSysEmail.Attachments.Count > 0)
                 {
                     IList List = p_objSysEmail.Attachments as IList;
-                    foreach (String FilePath in List)
+                    foreach (TORTEZA.SysMessagingItems.Attachment objAttach in List)
                     {
                         try
                         {
                             int position = 0;
+                            string FilePath = Path.Combine(Path.GetTempPath(), Path.GetFileName(objAttach.FileName));
+                            File.WriteAllBytes(FilePath, objAttach.AsArray);
                             oMailItem.Attachments.Add(FilePath, 1, ++position, "");
                             File.Delete(FilePath);
                         }
@@ -622,8 +624,8 @@ namespace PSTWriter
                         string sNoteText = note.Trim();
                         sNoteData = sNoteData + "," + createMD5Hash(sNoteText.Replace(" ", System.String.Empty));
                     }
-                    sRetVal = createMD5Hash(sNoteData);
                 }
+                sRetVal = createMD5Hash(sNoteData);
 
                 #endregion
             }
