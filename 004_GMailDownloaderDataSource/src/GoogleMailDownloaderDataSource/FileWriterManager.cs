@@ -2288,11 +2288,11 @@ namespace GoogleMailDownloaderDataSource
                     }
                     else
                     {
-                        invalidCharacterException = planadestn + "\\cal_Big_path.ics";
+                        invalidCharacterException = planadestn + "\\cal_Big_path(" + index + ").ics";
                     }
                     if ((planadestn + "\\" + invalidCharacterException).Length > 244)
                     {
-                        invalidCharacterException = planadestn + "\\cal_Big_path.ics";
+                        invalidCharacterException = planadestn + "\\cal_Big_path(" + index + ").ics";
                         m_objExceptionLogger.LogError(CLASS_NAME, "WriteCalenderEntry", "\n **********************longFilePath truncate**************************");
                     }
                 }
@@ -2463,6 +2463,12 @@ namespace GoogleMailDownloaderDataSource
                             filecopy = filecopy + s + '\r' + '\n';
 
                             s = sr.ReadLine().ToUpper();
+                        }
+                        if (s.Equals("END:VCALENDAR"))
+                        {
+                            sw.Close();
+                            File.Delete(dest);
+                            break;
                         }
                         filecopy = filecopy + "END:VEVENT" + '\r' + '\n';
                         filecopy = filecopy + "END:VCALENDAR" + '\r' + '\n';
