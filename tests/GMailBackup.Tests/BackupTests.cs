@@ -134,6 +134,22 @@ namespace GMailBackup.Tests
         }
 
         [Fact]
+        public void AMailInAnEightBitCharsetKeepsItsBytes()
+        {
+            System.Text.Encoding objLatin1 = System.Text.Encoding.GetEncoding(28591);
+            Directory.CreateDirectory(m_objServer.MailPath("jay@example.com", "INBOX"));
+            File.WriteAllBytes(Path.Combine(m_objServer.MailPath("jay@example.com", "INBOX"), "menu.eml"), objLatin1.GetBytes(
+                "From: bob@example.com\r\nTo: jay@example.com\r\nSubject: Menu\r\nDate: Mon, 02 Mar 2026 10:00:00 +0000\r\nMessage-ID: <menu@example.com>\r\n"
+                + "MIME-Version: 1.0\r\nContent-Type: text/plain; charset=iso-8859-1\r\nContent-Transfer-Encoding: 8bit\r\n\r\nCaf\u00e9 cr\u00e8me\r\n"));
+            m_objServer.AddAccount("jay@example.com", "jaypass");
+
+            RunBackup(new ListDictionary { { "jay@example.com", "jaypass" } }, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination);
+
+            string strWritten = objLatin1.GetString(File.ReadAllBytes(Directory.GetFiles(Path.Combine(m_strDestination, "jay@example.com", "INBOX"), "*.eml").Single()));
+            Assert.Contains("Caf\u00e9 cr\u00e8me", strWritten);
+        }
+
+        [Fact]
         public void CsvOfTwoAccountsIsBackedUpAsMbox()
         {
             string strCsv = Path.Combine(m_strDestination, "users.csv");
@@ -428,7 +444,7 @@ namespace GMailBackup.Tests
             Assert.Equal(new[] { "4", "1", "2", "1" }, objRows.Single().Cells.Cast<DataGridViewCell>().Skip(1).Take(4).Select(c => c.Value.ToString()).ToArray());
             string strStore = Path.Combine(m_strDestination, "ann@example.com", "ann@example.com.pst.d");
             Assert.Equal(new[] { "carol@example.com.msg", "dave@example.com.msg" }, Directory.GetFiles(Path.Combine(strStore, "Contacts"), "*.msg").Select(Path.GetFileName).OrderBy(f => f).ToArray());
-            Assert.NotEmpty(Directory.GetFiles(Path.Combine(strStore, "Calendar", "ann@example.com"), "*.msg"));
+            Assert.Equal(2, Directory.GetFiles(Path.Combine(strStore, "Calendar", "ann@example.com"), "*.msg").Length);
             Assert.Equal("some notes", File.ReadAllText(Path.Combine(m_strDestination, "ann@example.com", "Documents", "notes.txt")));
         }
 
