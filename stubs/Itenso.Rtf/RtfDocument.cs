@@ -1,5 +1,5 @@
 // Stand-in for Itenso.Rtf (not available): RTF to HTML and plain text, implemented on RtfPipe.
-// 002_MSGWriter's MailToMSGConverter.cs imports Itenso.Rtf.Converter.Html and Itenso.Rtf.Interpreter; the RTF work itself sits in the
+// MSGWriter's MailToMSGConverter.cs imports Itenso.Rtf.Converter.Html and Itenso.Rtf.Interpreter; the RTF work itself sits in the
 // MSG writer's Methods.ConvertRtfToHtml / GetPlainTextFromRtfScript, which use the usual Itenso calls:
 //   IRtfDocument doc = RtfInterpreterTool.BuildDoc(rtf); string html = new RtfHtmlConverter(doc).Convert();
 //   RtfTextConverter text = new RtfTextConverter(); RtfInterpreterTool.Interpret(rtf, text); string plain = text.PlainText;

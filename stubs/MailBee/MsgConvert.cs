@@ -1,5 +1,5 @@
 // Stand-in for MailBee.NET (not available): only the members this project calls, implemented on MimeKit and MsgKit.
-// MsgConvert converts between EML (MIME) and Outlook .msg: MsgKit's Converter does the work. Callers: 002_MSGWriter
+// MsgConvert converts between EML (MIME) and Outlook .msg: MsgKit's Converter does the work. Callers: MSGWriter
 // MailToMSGConverter.cs (static LicenseKey; MsgToMailMessage, MailMessageToMsg) and the MSG writer's Methods.ConvertEmlToMSG
 // (EmlToMsg).
 using System;

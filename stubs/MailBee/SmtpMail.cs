@@ -1,5 +1,5 @@
 // Stand-in for MailBee.NET (not available): only the members this project calls.
-// 002_MSGWriter's TaskToMSGConverter.cs and StickyNoteToMSGConverter.cs import the namespace MailBee.SmtpMail but use nothing
+// MSGWriter's TaskToMSGConverter.cs and StickyNoteToMSGConverter.cs import the namespace MailBee.SmtpMail but use nothing
 // from it; this internal type only makes the namespace exist. No SMTP client is provided.
 namespace MailBee.SmtpMail
 {

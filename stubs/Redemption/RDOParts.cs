@@ -1,7 +1,7 @@
 // Stand-in for Outlook Redemption (COM, not available): keeps the PST store as a folder tree of .msg files written with MsgKit;
 // no PST format is written. The parts of a message: recipients, attachments (their bytes are read when they are added, so the
 // caller may delete the source file at once) and user properties (kept in the folder's .rdoitems index, not in the .msg).
-// Callers: 009_DataExtraction RedemptionWriter.cs (RW-A createMailItem: Recipients.Add; RW-A/RW-C/RW-D: Attachments.Add,
+// Callers: PSTWriter RedemptionWriter.cs (RW-A createMailItem: Recipients.Add; RW-A/RW-C/RW-D: Attachments.Add,
 // RDOAttachment.Hidden/set_Fields/Save; RW-A: UserProperties.Add/Find, RDOUserProperty.Value).
 using System;
 using System.Collections;

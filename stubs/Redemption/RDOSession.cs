@@ -17,8 +17,8 @@
 // folders. A "<name>.pst.d" directory left without its store file (the caller deleted the .pst to start afresh) is moved aside to
 // "<name>.pst.d.orphan-<yyyyMMddHHmmss>" rather than deleted, and a new empty store is made.
 //
-// Callers: 009_DataExtraction RedemptionWriter.cs (RW-A splitNewPST/Release/saveSysEmailToPST, RW-D CreateFolderIfNotPresent) and
-// 006_GMailBackup/src/Gmail/ExportManager.cs (createPST, splitNewPST). These are plain managed classes, not COM objects.
+// Callers: PSTWriter RedemptionWriter.cs (RW-A splitNewPST/Release/saveSysEmailToPST, RW-D CreateFolderIfNotPresent) and
+// GMailBackup/src/Gmail/ExportManager.cs (createPST, splitNewPST). These are plain managed classes, not COM objects.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
