@@ -73,7 +73,7 @@ namespace TORTEZA.SysMessagingItems
     {
     }
 
-    // What the MSG writer (002) and the PST writer (009) read of the items besides mail.
+    // What the MSG writer (MSGWriter) and the PST writer (PSTWriter) read of the items besides mail.
 
     public partial class AppointmentItem
     {
@@ -84,7 +84,7 @@ namespace TORTEZA.SysMessagingItems
         public Recurrence RecurrenceObject;
     }
 
-    // What the service-account calendar reader (007 CalendarManager) sets on an appointment.
+    // What the service-account calendar reader (GoogleReader CalendarManager) sets on an appointment.
 
     public enum BusyStatus { Free, Tentative, Busy, OutOfOffice }
 

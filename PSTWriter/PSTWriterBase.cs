@@ -14,7 +14,7 @@ namespace PSTWriter
     }
 
     /// <summary>
-    /// The formats RDOMail.Import reads a mail's .eml with: Redemption's own RFC 822 reader (olRFC822, 0x400, the value 006's
+    /// The formats RDOMail.Import reads a mail's .eml with: Redemption's own RFC 822 reader (olRFC822, 0x400, the value GMailBackup's
     /// ExportManager passes too), and the one the writer falls back on. Outlook's own reader has no value known here, so the
     /// fallback names the same reader.
     /// </summary>

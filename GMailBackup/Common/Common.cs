@@ -44,7 +44,7 @@ namespace GMailBackup.Common
         public static BACKUP_TYPE m_objBackUpTypeHolder = BackUpTypeFromSetting(PrinoVex.Gadgets.Util.Decrypt(System.Configuration.ConfigurationManager.AppSettings["BackupType"], true));
         public static int ThrottlePercent;
 
-        // The older single-account engine's run (src/BusinessAccessLayer.cs, src/Gmail/ExportManager.cs): its account and profile,
+        // The older single-account engine's run (BusinessAccessLayer.cs, ExportManager.cs): its account and profile,
         // the backup's id, type, date range, output format and folders, and its counts.
         public static string USERNAME;
         public static string PASSWORD;

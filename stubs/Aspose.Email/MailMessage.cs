@@ -1,5 +1,5 @@
 // Stand-in for Aspose.Email (not available): only the members this project calls, implemented on MimeKit and MsgKit.
-// Used by MSGWriter/src/source/MSGWriter/MailToMSGConverter.cs (convertMailToMSG_2): MailMessage.Load(eml, DefaultEml),
+// Used by MSGWriter/MailToMSGConverter.cs (convertMailToMSG_2): MailMessage.Load(eml, DefaultEml),
 // ReplyToList/To/CC/Bcc .Clear()/.Add(MailAddress)/.Add(string), From (.Count and assignment of a MailAddress), Subject, Date,
 // Save(path, SaveOptions.DefaultMsgUnicode), Dispose(). The message is held as a MimeKit MimeMessage; saving as MSG writes a real
 // Outlook .msg through MsgKit's Converter.ConvertEmlToMsg.

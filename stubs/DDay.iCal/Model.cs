@@ -2,10 +2,10 @@
 // No caller loads .ics files (they only build calendars and serialize them), so only the writer side exists.
 //
 // DDay.iCal: the object model the callers build.
-// Callers: 004 GoogleMailDownloaderDataSource/GMailDownloaderDataSource.cs (CreateICSFile, createCalendarEvent,
-// WriteCalenderEntry), 004 FileWriterManager.cs (WriteCalenderEntry), 007 GoogleReader/CalendarManager.cs
+// Callers: GMailDownloaderDataSource.Calendar.cs (CreateICSFile, createCalendarEvent,
+// WriteCalenderEntry), GMailDownloaderDataSource FileWriterManager.cs (WriteCalenderEntry), GoogleReader CalendarManager.cs
 // (createCalendarEvent, ResumeCalendarDownloadingItem, CreateSysMessingAppointmentItem, WriteCalenderEntry),
-// 007 WriteGoogleCalendarEntry.cs and 004 MailExaminer GoogleMailDownloaderDataSource.cs (iCalendar fields).
+// GoogleReader WriteCalendarEntry.cs and GMailDownloaderDataSourceFactory.cs (iCalendar fields).
 
 using System;
 using System.Collections.Generic;

@@ -2,8 +2,8 @@
 // No caller loads .ics files (they only build calendars and serialize them), so only the writer side exists.
 //
 // DDay.iCal.Serialization.iCalendar: iCalendarSerializer.Serialize(iCalendar, path) writes RFC 5545 text.
-// Callers: 004 GoogleMailDownloaderDataSource/GMailDownloaderDataSource.cs WriteCalenderEntry,
-// 004 FileWriterManager.cs WriteCalenderEntry, 007 GoogleReader/CalendarManager.cs WriteCalenderEntry.
+// Callers: GMailDownloaderDataSource.Calendar.cs WriteCalenderEntry,
+// GMailDownloaderDataSource FileWriterManager.cs WriteCalenderEntry, GoogleReader CalendarManager.cs WriteCalenderEntry.
 // Their readICS code splits the file on "END:VEVENT" lines and re-creates the header with
 // "PRODID:-//ddaysoftware.com//NONSGML DDay.iCal 1.0//EN", so the writer puts the VEVENTs one after the
 // other right after the three header lines, and ends with END:VCALENDAR. DDay.iCal.Components only holds

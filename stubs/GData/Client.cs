@@ -2,8 +2,8 @@
 //
 // Google.GData.Client: request settings and credentials, the Atom feed/entry model, the feed query base,
 // the service base (HTTP GET with Bearer or 2-legged OAuth 1.0 authorisation) and the paged Feed<T>.
-// Callers: 004 GMailDownloaderDataSource.2.cs (CreateVCard), 004 piece A (fields), 005 OAuthWebMailReader.cs
-// (contactDownload, downloaddocs), 007 ProcessMails.cs (GetContactsServiceObject, GetContactsForUser).
+// Callers: GMailDownloaderDataSource.Contacts.cs (CreateVCard), GMailDownloaderDataSource.cs (fields), OAuthWebMailReader Download.cs
+// (contactDownload, downloaddocs), GoogleReader ProcessMailBox.cs (GetContactsServiceObject, GetContactsForUser).
 
 using System;
 using System.Collections.Generic;

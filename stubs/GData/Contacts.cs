@@ -2,9 +2,9 @@
 //
 // Google.GData.Contacts: ContactsService, ContactsQuery, ContactEntry and the gContact: elements
 // (event, website, relation, nickname, birthday). Google.Contacts: Contact and ContactsRequest.
-// Callers: 004 GMailDownloaderDataSource.2.cs (CreateVCard, incl. the photo via ContactsService.Query(Uri)),
-// 004 piece A (RequestSettings/ContactsRequest fields), 005 OAuthWebMailReader.cs (contactDownload),
-// 007 ProcessMails.cs (GetContactsServiceObject, GetContactsForUser).
+// Callers: GMailDownloaderDataSource.Contacts.cs (CreateVCard, incl. the photo via ContactsService.Query(Uri)),
+// GMailDownloaderDataSource.cs (RequestSettings/ContactsRequest fields), OAuthWebMailReader Download.cs (contactDownload),
+// GoogleReader ProcessMailBox.cs (GetContactsServiceObject, GetContactsForUser).
 
 using System;
 using System.Collections.Generic;

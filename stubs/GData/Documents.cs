@@ -1,7 +1,7 @@
 // Stand-in for Google's GData .NET client (not available): only the members this project calls; reads the contacts Atom feed over HTTP.
 //
 // Google.GData.Documents: the Documents List feed (DocumentsService, DocumentsListQuery, DocumentsFeed, DocumentEntry).
-// Caller: 005 OAuthWebMailReader.cs (downloaddocs, ProcessTheFeedForFindingDocuments, FindParentFolders),
+// Caller: OAuthWebMailReader Download.cs (downloaddocs, ProcessTheFeedForFindingDocuments, FindParentFolders),
 // which signs with GOAuthRequestFactory (2-legged OAuth 1.0) and downloads exports via Service.Query(Uri).
 
 using System;

@@ -2,8 +2,8 @@
 //
 // Google.GData.Extensions: the gd: elements of a contact entry that the callers read
 // (gd:name, gd:phoneNumber, gd:structuredPostalAddress, gd:organization, gd:email, gd:im, gd:when).
-// Callers: 004 GMailDownloaderDataSource.2.cs (CreateVCard), 005 OAuthWebMailReader.cs (contactDownload),
-// 007 ProcessMails.cs (Name).
+// Callers: GMailDownloaderDataSource.Contacts.cs (CreateVCard), OAuthWebMailReader Download.cs (contactDownload),
+// GoogleReader ProcessMailBox.cs (Name).
 
 using System;
 using System.Xml.Linq;

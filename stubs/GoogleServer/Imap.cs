@@ -1,6 +1,6 @@
 // Stand-in for Google's servers (Gmail IMAP and the Google APIs the program calls); not Google's code.
 // This file: the IMAP server over TLS, answering in Gmail's reply wording with Gmail's "/" separator and folder flags,
-// which 008's CloudMailReader parses text-wise (tag "$", "$ OK ... (Success)", "* SEARCH ...", "* n FETCH (UID u ...)"),
+// which WebMailReader's CloudMailReader parses text-wise (tag "$", "$ OK ... (Success)", "* SEARCH ...", "* n FETCH (UID u ...)"),
 // and in plain IMAP4rev1 for MailKit. Like Gmail's default ("Auto-Expunge on"), a mail flagged \Deleted is
 // expunged at once: its file leaves the data folder.
 

@@ -1,5 +1,5 @@
 // Stand-in for Limilabs Mail.dll (not available): only the members this project calls, implemented on MailKit.
-// Callers: 005 OAuthWebMailReader.cs (createImapInstance, mailDownload, GetUidList, ApplyDateFilterBeforeDownloading,
+// Callers: OAuthWebMailReader Download.cs (createImapInstance, mailDownload, GetUidList, ApplyDateFilterBeforeDownloading,
 // IteratratingMail, DeleteMails).
 using System;
 using System.Collections.Generic;

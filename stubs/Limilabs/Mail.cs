@@ -1,5 +1,5 @@
 // Stand-in for Limilabs Mail.dll (not available): only the members this project calls, implemented on MimeKit.
-// Callers: 005 OAuthWebMailReader.cs (DownloadItems, IteratratingMail, createMailInstance).
+// Callers: OAuthWebMailReader Download.cs (DownloadItems, IteratratingMail, createMailInstance).
 using System.IO;
 using System.Text;
 using MimeKit;

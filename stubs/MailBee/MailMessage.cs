@@ -1,5 +1,5 @@
 // Stand-in for MailBee.NET (not available): only the members this project calls, implemented on MimeKit and MsgKit.
-// Used by MSGWriter/src/source/MSGWriter/MailToMSGConverter.cs (ModifyMSGProperties): new MailMessage(), Headers["Received"] = ...,
+// Used by MSGWriter/MailToMSGConverter.cs (ModifyMSGProperties): new MailMessage(), Headers["Received"] = ...,
 // DateSent = .... The message is held as a MimeKit MimeMessage.
 using System;
 using MimeKit;

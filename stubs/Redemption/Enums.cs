@@ -6,7 +6,7 @@ namespace Redemption
     public enum rdoItemType
     {
         olMailItem = 0,
-        /// <summary>Same as olMailItem (spelling used by 009's RedemptionWriter).</summary>
+        /// <summary>Same as olMailItem (spelling used by PSTWriter's RedemptionWriter).</summary>
         olMail = 0,
         olAppointmentItem = 1,
         olContactItem = 2,

@@ -1,7 +1,7 @@
 // Stand-in for Outlook Redemption (COM, not available): keeps the PST store as a folder tree of .msg files written with MsgKit;
 // no PST format is written. RDOMail is one message of a folder: Save() writes it as "<folder directory>/<subject>.msg" (MsgKit)
 // and records it in the folder's .rdoitems index; Import() reads an EML (or .msg) file into the item, SaveAs() writes a .msg
-// anywhere. Callers: PSTWriter RedemptionWriter.cs (all four pieces) and GMailBackup/src/Gmail/ExportManager.cs.
+// anywhere. Callers: PSTWriter RedemptionWriter.cs (RedemptionWriter.*.cs) and GMailBackup/ExportManager.cs.
 //
 // What is written into the .msg: subject, sender, sent-on-behalf-of, received-by, recipients, plain/HTML/RTF body, sent and received
 // times, Internet message ID, transport headers, importance, editor format, attachments (with content ID and hidden state), the

@@ -18,7 +18,7 @@
 // "<name>.pst.d.orphan-<yyyyMMddHHmmss>" rather than deleted, and a new empty store is made.
 //
 // Callers: PSTWriter RedemptionWriter.cs (RW-A splitNewPST/Release/saveSysEmailToPST, RW-D CreateFolderIfNotPresent) and
-// GMailBackup/src/Gmail/ExportManager.cs (createPST, splitNewPST). These are plain managed classes, not COM objects.
+// GMailBackup/ExportManager.cs (createPST, splitNewPST). These are plain managed classes, not COM objects.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,5 +1,5 @@
 // Stand-in for Outlook Redemption (COM, not available): keeps the PST store as a folder tree of .msg files written with MsgKit;
-// no PST format is written. The filter of RDOItems.Restrict (the Jet-style subset that 009's RedemptionWriter uses:
+// no PST format is written. The filter of RDOItems.Restrict (the Jet-style subset that PSTWriter's RedemptionWriter uses:
 // "ReceivedTime = 'yyyy-MM-dd HH:mm:ss'"), evaluated on the items' properties.
 using System;
 using System.Collections.Generic;
