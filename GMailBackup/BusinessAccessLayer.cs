@@ -236,8 +236,7 @@ namespace GMailBackup
             string[] m_columnName = { "[PROFILENAME]", "[SERVERTYPE]", "[PORT]", "[USERNAME]", "[PASSWORD]", "[ENABLESSL]", "[DESTINATIONFOLDER]", "[CREATIONDATETIME]" };
             string[] m_columnValue = { f_profileName, f_serverType, f_port.ToString(), f_userName, f_password, f_SSL.ToString(), f_destinationFolder, DateTime.Now.ToString() };
 
-            int m_iPROFILEID = m_objDAM.updateProfileDetail(m_columnName, m_columnValue);
-            return m_iPROFILEID;
+            return m_objDAM.updateProfileDetail(m_columnName, m_columnValue);
         }
 
         public bool deleteProfile(int m_profileID)
@@ -571,8 +570,7 @@ namespace GMailBackup
                         string fileName = ObjectHolder.ACTIVEDIR + "\\Profile\\" + ObjectHolder.USERNAME + "\\" + ObjectHolder.DOWNLOADSTARTTIME_FOLDERNAME + ".pst"; 
                         ObjectHolder.PSTFILENAME = fileName;
                         ObjectHolder.FINALPATH = fileName;
-                        bool isResume = ObjectHolder.ISRESUME;
-                        m_objExportToPST.createPST(fileName,isResume);
+                        m_objExportToPST.createPST(fileName,ObjectHolder.ISRESUME);
                     }
                     catch (Exception ex)
                     {
@@ -680,9 +678,9 @@ namespace GMailBackup
 
                     if (e.FolderPath == null)
                     {
-                        string profileName = Path.Combine(ObjectHolder.ACTIVEDIR, "Profile");
-                        profileName = Path.Combine(profileName, ObjectHolder.ACOUNTNAME);
-                        string folderPath = Path.Combine(profileName, ObjectHolder.DOWNLOADSTARTTIME_FOLDERNAME);
+                        string accountFolderPath = Path.Combine(ObjectHolder.ACTIVEDIR, "Profile");
+                        accountFolderPath = Path.Combine(accountFolderPath, ObjectHolder.ACOUNTNAME);
+                        string folderPath = Path.Combine(accountFolderPath, ObjectHolder.DOWNLOADSTARTTIME_FOLDERNAME);
                         objFolder.m_FolderPath = folderPath + "\\" + e.FolderName;
                     }
                     else
@@ -1341,18 +1339,18 @@ namespace GMailBackup
             try
             {
                 folderName = m_objDAM.getRootFolder(f_backupID).Tables[0].Rows[0]["FOLDERPATH"].ToString();
-                string[] temp1 = folderName.Split('\\');
+                string[] pathParts = folderName.Split('\\');
                 int i = 0;
-                foreach (string temp2 in temp1)
+                foreach (string pathPart in pathParts)
                 {
                     i++;
-                    if (temp2 == "Profile")
+                    if (pathPart == "Profile")
                     {
                         break;
                     }
                 }
                 i++;
-                 folderName = temp1[i];
+                 folderName = pathParts[i];
             }
             catch (Exception ex)
             {

@@ -375,5 +375,5 @@ namespace GMailBackup
 namespace GMailBackup.DataSource
 {
     // The namespace ExportManager.cs imports for the store; the store's class, DataAccessManager, stands in
-    // GMailBackup, where src/BusinessAccessLayer.cs finds it too.
+    // GMailBackup, where BusinessAccessLayer.cs finds it too.
 }

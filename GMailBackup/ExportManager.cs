@@ -68,9 +68,7 @@ namespace GMailBackup
                 {
                     try
                     {
-                        int tmpLen;
-                        tmpLen = singleFolderName.Length;
-                        if (tmpLen > 20)
+                        if (singleFolderName.Length > 20)
                         {
                             try
                             {
@@ -86,14 +84,14 @@ namespace GMailBackup
                         logException("foreach (string singleFolderName in folderNames)", ex);
                     }
                 }
-                StringBuilder foo = new StringBuilder();
+                StringBuilder joinedFolderNames = new StringBuilder();
                 foreach (string s in folderNames)
                 {
-                    foo.Append(s);
-                    foo.Append('/');
+                    joinedFolderNames.Append(s);
+                    joinedFolderNames.Append('/');
                 }
-                foo.Remove(foo.Length - 1, 1);
-                fname = foo.ToString();
+                joinedFolderNames.Remove(joinedFolderNames.Length - 1, 1);
+                fname = joinedFolderNames.ToString();
             }
             else
             {
@@ -217,9 +215,7 @@ namespace GMailBackup
                     int i = 0;
                     foreach (string singleFolderName in folderNames)
                     {
-                        int tmpLen;
-                        tmpLen = singleFolderName.Length;
-                        if (tmpLen > 20)
+                        if (singleFolderName.Length > 20)
                         {
                             try
                             {
@@ -230,14 +226,14 @@ namespace GMailBackup
                         }
                         i++;
                     }
-                    StringBuilder foo = new StringBuilder();
+                    StringBuilder joinedFolderNames = new StringBuilder();
                     foreach (string s in folderNames)
                     {
-                        foo.Append(s);
-                        foo.Append('/');
+                        joinedFolderNames.Append(s);
+                        joinedFolderNames.Append('/');
                     }
-                    foo.Remove(foo.Length - 1, 1);
-                    newFileName = foo.ToString();
+                    joinedFolderNames.Remove(joinedFolderNames.Length - 1, 1);
+                    newFileName = joinedFolderNames.ToString();
                 }
                 else
                 {
@@ -599,7 +595,7 @@ namespace GMailBackup
                         unescSubFolderName = null;
 
                         strSubFolderName = astrFolders[t];
-                        objSubFolder = objContainerFolder.Folders.Add(strSubFolderName, 0x6);
+                        objSubFolder = objContainerFolder.Folders.Add(strSubFolderName, rdoDefaultFolders.olFolderInbox);
                     }
                 }
                 catch (Exception)

@@ -433,8 +433,8 @@ namespace GMailBackup
                     backupToolStripMenuItem.Enabled = true;
                     try
                     {
-                        string anyfilename = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                        string strTORTEZADir = Path.Combine(anyfilename, "TORTEZATemp");
+                        string strAppDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                        string strTORTEZADir = Path.Combine(strAppDir, "TORTEZATemp");
                         if (Directory.Exists(strTORTEZADir))
                             Directory.Delete(strTORTEZADir, true);
                     }
@@ -1001,10 +1001,10 @@ namespace GMailBackup
         private void FrmMain_FormClosingEx(object sender, FormClosingEventArgs e)
         {
             
-            string anyfilename = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            string strTempDir = anyfilename + "\\" + "TempFolder";
-            string strTORTEZADir = anyfilename + "\\" + "TORTEZATemp";
-            string strCDTPLDAT = anyfilename + "\\" + "CDTPLDAT";
+            string strAppDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            string strTempDir = strAppDir + "\\" + "TempFolder";
+            string strTORTEZADir = strAppDir + "\\" + "TORTEZATemp";
+            string strCDTPLDAT = strAppDir + "\\" + "CDTPLDAT";
             if (GalneVan.Tools.SysUtil.ShowAlert(Common.ConfigurationManager.PRODUCTNAME,
                                                 "Are you sure you want to close this application?",
                                                 GalneVan.Tools.Choice.YesNo, GalneVan.Tools.IconType.Tick) == 
@@ -1052,11 +1052,11 @@ namespace GMailBackup
         void FrmMain_FormClosing(object sender, FormClosingEventArgs e)
         {
 
-            string anyfilename = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            string strTempDir = Path.Combine(anyfilename, "TempFolder");
-            string strTORTEZADir = Path.Combine(anyfilename, "TORTEZATemp");
-            string strCDTPLDAT = Path.Combine(anyfilename, "CDTPLDAT");
-            string strTemp = Path.Combine(anyfilename, "Temp");
+            string strAppDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            string strTempDir = Path.Combine(strAppDir, "TempFolder");
+            string strTORTEZADir = Path.Combine(strAppDir, "TORTEZATemp");
+            string strCDTPLDAT = Path.Combine(strAppDir, "CDTPLDAT");
+            string strTemp = Path.Combine(strAppDir, "Temp");
             if (GalneVan.Tools.SysUtil.ShowAlert(Common.ConfigurationManager.PRODUCTNAME,
                                                "Are you sure you want to close this application?",
                                                GalneVan.Tools.Choice.YesNo, GalneVan.Tools.IconType.Question) ==

@@ -18,7 +18,7 @@ namespace GMailBackup.Common
         public const string HELPEXTENSION = "pdf";
         public const string BUYLINK = "http://www.vendor.example/buy/google-apps-email-backup.html";
         public const string BUYLINK_FOR_SINGLEUSER = "http://www.vendor.example/buy/gmail-backup.html";
-        /// <summary>The older engine's IMAP server and port (src/BusinessAccessLayer.cs): the settings the data source reads, else Gmail's.</summary>
+        /// <summary>The older engine's IMAP server and port (BusinessAccessLayer.cs): the settings the data source reads, else Gmail's.</summary>
         public static readonly string SERVER_TYPE = System.Configuration.ConfigurationManager.AppSettings["GoogleImapHost"] ?? "imap.gmail.com";
         public static readonly string PORT = System.Configuration.ConfigurationManager.AppSettings["GoogleImapPort"] ?? "993";
     }

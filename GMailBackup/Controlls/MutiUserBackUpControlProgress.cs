@@ -482,18 +482,18 @@ namespace GMailBackup.Controlls
             try
             {
                 System.IO.TextWriter tw = null;
-                String DestinationFolderPath = null;
+                String l_strSkipFilePath = null;
 
-                DestinationFolderPath = Path.Combine(m_DestinationFolderPath, "MailSkipError.csv");
+                l_strSkipFilePath = Path.Combine(m_DestinationFolderPath, "MailSkipError.csv");
 
-                if (File.Exists(DestinationFolderPath) == false)
+                if (File.Exists(l_strSkipFilePath) == false)
                 {
-                    tw = new StreamWriter(DestinationFolderPath);
+                    tw = new StreamWriter(l_strSkipFilePath);
                     tw.WriteLine("UserName,Document Name,Reason");
                 }
                 else
                 {
-                    tw = new StreamWriter(DestinationFolderPath, true);
+                    tw = new StreamWriter(l_strSkipFilePath, true);
                 }
 
                 tw.WriteLine(UserName + "," + DocumentName + "," + reason);
@@ -652,7 +652,7 @@ namespace GMailBackup.Controlls
             try
             {
 
-                m_objSorceCredentials = new DataSourceCommon.ClsSourceCredentials(m_DestinationFolderPath, m_strUserName, m_strUserPassword, 0, true, true, m_DestinationFolder, (ManualResetEvent)m_doneEvent, m_ConsumerKey, m_ConsumerSecretKey, m_Domain);
+                m_objSorceCredentials = new DataSourceCommon.ClsSourceCredentials(m_DestinationFolderPath, m_strUserName, m_strUserPassword, 0, true, true, m_DestinationFolder, m_doneEvent, m_ConsumerKey, m_ConsumerSecretKey, m_Domain);
 
                 l_objGMailDownloaderFactory = new GoogleMailDownloaderDataSource.GMailDownloaderDataSourceFactory();
 

@@ -212,13 +212,13 @@ namespace GMailBackup.Controlls
                     ClientSecret = Constants.ClientSecret
                 };
 
-                string User = Path.Combine(Application.StartupPath, "GoogleApiAuth", "DomainUser", p_strAdminID);
-                FileDataStore store = new FileDataStore(User, true);
+                string storeFolder = Path.Combine(Application.StartupPath, "GoogleApiAuth", "DomainUser", p_strAdminID);
+                FileDataStore store = new FileDataStore(storeFolder, true);
 
                 credential = GoogleWebAuthorizationBroker.AuthorizeAsync(clientsecret,
                     scopes, p_strAdminID, CancellationToken.None, store).Result;
                 BaseClientService.Initializer initializer = new BaseClientService.Initializer();
-                initializer.HttpClientInitializer = (IConfigurableHttpClientInitializer)credential;
+                initializer.HttpClientInitializer = credential;
                 initializer.ApplicationName = "";
                 servicedirectoryservice = new DirectoryService(initializer);
 
@@ -355,25 +355,25 @@ namespace GMailBackup.Controlls
             }
         }
 
-        private void CreateUserNamePassDataTable(ref DataTable m_objGlobalUserNamePassHolder)
+        private void CreateUserNamePassDataTable(ref DataTable p_objUserNamePassHolder)
         {
             m_objExceptionLogger.LogError("OathUserProfile", "CreateUserNamePassDataTable", "===========Log1==============");
             try
             {
-                if (m_objGlobalUserNamePassHolder == null)
-                    m_objGlobalUserNamePassHolder = new DataTable();
+                if (p_objUserNamePassHolder == null)
+                    p_objUserNamePassHolder = new DataTable();
 
                 m_objExceptionLogger.LogError("OathUserProfile", "CreateUserNamePassDataTable", "===========Log2==============");
 
-                m_objGlobalUserNamePassHolder.Columns.Clear();
+                p_objUserNamePassHolder.Columns.Clear();
 
                 DataColumn chk = new DataColumn("Chk", typeof(bool));
                 chk.Caption = "chk";
-                m_objGlobalUserNamePassHolder.Columns.Add(chk);
+                p_objUserNamePassHolder.Columns.Add(chk);
 
                 DataColumn User = new DataColumn("User", typeof(string));
                 User.Caption = "UserName";
-                m_objGlobalUserNamePassHolder.Columns.Add(User);
+                p_objUserNamePassHolder.Columns.Add(User);
 
                 m_objExceptionLogger.LogError("OathUserProfile", "CreateUserNamePassDataTable", "===========Log3==============");
             }

@@ -52,7 +52,7 @@ namespace GMailBackup.Dialog
                 {
                     if (dt_ToTime.Value != DateTime.MinValue)
                     {
-                        decimal l_weight = nThrotlevalue.Value;
+                        decimal l_ThrottlePerc = nThrotlevalue.Value;
                         if (((TimeSpan.Compare(Convert.ToDateTime(dt_FromTime.Text).TimeOfDay, Convert.ToDateTime(dt_ToTime.Text).TimeOfDay))) >= 0 == true)
                         {
                             SysUtil.ShowAlert(COMMON.Constants.CAPTION, COMMON.Constants.PRODUCTNAME, "Please select valid time interval.From date should be less than To date.", Choice.OK, IconType.Information);
@@ -62,7 +62,7 @@ namespace GMailBackup.Dialog
                         {
                             if (SysdgvBandwidth.RowCount != 0)
                             {
-                                l_isSameDate = CheckSlotRange(dt_FromTime.Value, dt_ToTime.Value, l_weight);
+                                l_isSameDate = CheckSlotRange(dt_FromTime.Value, dt_ToTime.Value, l_ThrottlePerc);
 
 
                             }
@@ -222,7 +222,7 @@ namespace GMailBackup.Dialog
             ThrottleDates throttleDate = null;
             DateTime l_startTime; DateTime l_EndTime; int l_retVal; decimal l_Bandwidth;
             try
-            {                decimal l_ThrottlValue = nBandwidthvalue.Value;
+            {
 
                 if (nBandwidthvalue.Value == 0)
                 {

@@ -2,7 +2,7 @@
 // no PST format is written. A folder is a directory of the store's tree (layout: RDOSession.cs); its subfolders are its
 // subdirectories and its items the .msg files listed in its .rdoitems index. Callers: PSTWriter RedemptionWriter.cs
 // (Folders.Add(name, rdoDefaultFolders|null) and enumeration, Items.Add, Items.Restrict, Name, DefaultItemType) and
-// GMailBackup/ExportManager.cs (Folders.Add(name, 6) and enumeration, Items.Add(olMailItem), Name).
+// GMailBackup/ExportManager.cs (Folders.Add(name, olFolderInbox) and enumeration, Items.Add(olMailItem), Name).
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -14,12 +14,12 @@ namespace GalneVan.Tools.SysPanel
         }
 
         public enum MyEnum { Default, Black, Red, Blue, Green };
-        private MyEnum am;
+        private MyEnum panelBorderColor;
 
         public MyEnum PanelBorderColor
         {
-            get { return am; }
-            set { am = value; }
+            get { return panelBorderColor; }
+            set { panelBorderColor = value; }
         }
 
         #region "EdgeType"
