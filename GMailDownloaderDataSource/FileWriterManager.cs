@@ -2260,47 +2260,44 @@ namespace GoogleMailDownloaderDataSource
 
                 #region "File path and writing file in disk"
                 iCalendarSerializer serializer = new iCalendarSerializer();
-                string invalidCharacterException = "";
+                string strIcsFilePath = "";
 
-                invalidCharacterException = RemoveInvalidChar(strFileName);
-                p_objWriteCalenderEntry.FILE_NAME = invalidCharacterException;
-                string planadestn = strDestPath;
-                if (!string.IsNullOrEmpty(invalidCharacterException) && invalidCharacterException.Length < 230) invalidCharacterException = planadestn + "\\" + invalidCharacterException + ".ics";
+                strIcsFilePath = RemoveInvalidChar(strFileName);
+                p_objWriteCalenderEntry.FILE_NAME = strIcsFilePath;
+                if (!string.IsNullOrEmpty(strIcsFilePath) && strIcsFilePath.Length < 230) strIcsFilePath = strDestPath + "\\" + strIcsFilePath + ".ics";
                 else
                 {
-                    invalidCharacterException = planadestn + "\\cal_Big_path.ics";
+                    strIcsFilePath = strDestPath + "\\cal_Big_path.ics";
                 }
-                if ((planadestn + "\\" + invalidCharacterException).Length > 244)
+                if ((strDestPath + "\\" + strIcsFilePath).Length > 244)
                 {
-                    invalidCharacterException = planadestn + "\\cal_Big_path.ics";
+                    strIcsFilePath = strDestPath + "\\cal_Big_path.ics";
                     m_objExceptionLogger.LogError(CLASS_NAME, "WriteCalenderEntry", " **********************longFilePath truncate**************************");
                 }
-                while (File.Exists(invalidCharacterException))
+                while (File.Exists(strIcsFilePath))
                 {
                     strFileName = strFileName + "_" + index++;
-                    string strtempFilename = strFileName;
-                    invalidCharacterException = strtempFilename = RemoveInvalidChar(strtempFilename);
-                    p_objWriteCalenderEntry.FILE_NAME = invalidCharacterException;
-                    planadestn = strDestPath;
-                    if (!string.IsNullOrEmpty(invalidCharacterException) && invalidCharacterException.Length < 230)
+                    strIcsFilePath = RemoveInvalidChar(strFileName);
+                    p_objWriteCalenderEntry.FILE_NAME = strIcsFilePath;
+                    if (!string.IsNullOrEmpty(strIcsFilePath) && strIcsFilePath.Length < 230)
                     {
-                        invalidCharacterException = planadestn + "\\" + invalidCharacterException + ".ics";
+                        strIcsFilePath = strDestPath + "\\" + strIcsFilePath + ".ics";
                     }
                     else
                     {
-                        invalidCharacterException = planadestn + "\\cal_Big_path(" + index + ").ics";
+                        strIcsFilePath = strDestPath + "\\cal_Big_path(" + index + ").ics";
                     }
-                    if ((planadestn + "\\" + invalidCharacterException).Length > 244)
+                    if ((strDestPath + "\\" + strIcsFilePath).Length > 244)
                     {
-                        invalidCharacterException = planadestn + "\\cal_Big_path(" + index + ").ics";
+                        strIcsFilePath = strDestPath + "\\cal_Big_path(" + index + ").ics";
                         m_objExceptionLogger.LogError(CLASS_NAME, "WriteCalenderEntry", "\n **********************longFilePath truncate**************************");
                     }
                 }
 
-                //invalidCharacterException must contain full path including filename(works using unc paths also).
+                //strIcsFilePath must contain full path including filename(works using unc paths also).
                 try
                 {
-                    serializer.Serialize(IcalEvenrtEntryWrite, invalidCharacterException);
+                    serializer.Serialize(IcalEvenrtEntryWrite, strIcsFilePath);
 
                     isWriteSuccessful = true;
                 }
@@ -2328,7 +2325,7 @@ namespace GoogleMailDownloaderDataSource
                     Directory.CreateDirectory(strNewDestination);
 
 
-                    ArrayList writeFiles = readICS(invalidCharacterException, strDestination);
+                    ArrayList writeFiles = readICS(strIcsFilePath, strDestination);
                     bool _return = writeFolder(objFolder);
                     foreach (string icsFiles in writeFiles)
                     {

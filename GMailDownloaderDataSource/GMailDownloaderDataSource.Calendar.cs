@@ -558,8 +558,7 @@ namespace GoogleMailDownloaderDataSource
 
                 if (file.DownloadUrl != null)
                 {
-                    System.Threading.Tasks.Task<byte[]> obTyr = m_ObjDriveService.HttpClient.GetByteArrayAsync(file.DownloadUrl);
-                    calFile = obTyr.Result;
+                    calFile = m_ObjDriveService.HttpClient.GetByteArrayAsync(file.DownloadUrl).Result;
 
                 }
 

@@ -728,13 +728,13 @@ namespace GoogleMailDownloaderDataSource
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void WriteContactEntry(GoogleMailDownloaderDataSource.Events.WriterEvents.OnWriteContactEntry p_objWriteCalenderEntry)
+        private void WriteContactEntry(GoogleMailDownloaderDataSource.Events.WriterEvents.OnWriteContactEntry p_objWriteContactEntry)
         {
             try
             {
-                m_objFileWriteManager.WriteContactEntry(p_objWriteCalenderEntry);
+                m_objFileWriteManager.WriteContactEntry(p_objWriteContactEntry);
 
-                DataTable l_dtTable = p_objWriteCalenderEntry.CONTACT_ENTRY_DATA;
+                DataTable l_dtTable = p_objWriteContactEntry.CONTACT_ENTRY_DATA;
             }
             catch (Exception ex)
             {

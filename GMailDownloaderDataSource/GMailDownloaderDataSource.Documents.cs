@@ -94,7 +94,7 @@ namespace GoogleMailDownloaderDataSource
             {
                 m_objCalendarService = new CalendarService(new Google.Apis.Services.BaseClientService.Initializer()
                 {
-                    HttpClientInitializer = (IConfigurableHttpClientInitializer)m_UserCredentials,
+                    HttpClientInitializer = m_UserCredentials,
                     ApplicationName = "",
 
                 });
@@ -286,13 +286,13 @@ namespace GoogleMailDownloaderDataSource
                 }
                 catch (Exception ex)
                 {
-                    MessageClass.m_objLogFile.Error((object)("Documents Class -> DownloadDocs() Error while cheching file exist or not Due to:-  " + ex.Message));
-                    MessageClass.m_objLogFile.Error((object)(Environment.NewLine + "Stack Strace :: " + ex.StackTrace));
+                    MessageClass.m_objLogFile.Error("Documents Class -> DownloadDocs() Error while cheching file exist or not Due to:-  " + ex.Message);
+                    MessageClass.m_objLogFile.Error(Environment.NewLine + "Stack Strace :: " + ex.StackTrace);
                 }
                 continue;
             }
 
-            MessageClass.m_objAppLogFile.Error((object)("DocumentLog:-  GMailDownloaderDataSource-->GetFilePath  Sucessfullu Out."));
+            MessageClass.m_objAppLogFile.Error("DocumentLog:-  GMailDownloaderDataSource-->GetFilePath  Sucessfullu Out.");
             return strFilePath;
         }
 
@@ -511,14 +511,14 @@ namespace GoogleMailDownloaderDataSource
             string refName;
             string searchPattern;
 
-            refName = "*";
+            refName = FPath;
 
-            searchPattern = FPath;
+            searchPattern = "*";
 
             try
             {
 
-                chilkatMailboxes = imap.ListMailboxes(searchPattern, refName);
+                chilkatMailboxes = imap.ListMailboxes(refName, searchPattern);
 
                 if (chilkatMailboxes == null)
                 {

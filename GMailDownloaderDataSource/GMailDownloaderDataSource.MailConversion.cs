@@ -189,8 +189,8 @@ namespace GoogleMailDownloaderDataSource
                 ObjCreateParams.DestinationFolderPath = this.m_DestiPath;
                 if (m_objClassDownLoadOptions.IsOauthCredential)
                 {
-                    var primaryKeys = p_ObjMail.m_objMail_ID.m_objFolderID.m_objMailboxId.m_strMailboxID;
-                    this.m_UserName = m_UserIDList[primaryKeys].ToString();
+                    string strMailboxID = p_ObjMail.m_objMail_ID.m_objFolderID.m_objMailboxId.m_strMailboxID;
+                    this.m_UserName = m_UserIDList[strMailboxID].ToString();
                 }
                 var ObjEmailEntry = new GoogleMailDownloaderDataSource.Events.WriterEvents.OnWriteEmailEntry(p_ObjMail, m_strDestinationFolderPathWithUser, OUTPUT_MAILSTORE_TYPE.EML);
                 ObjEmailEntry.CREATE_PARAMS_FOR_SINGLE_ITEM = ObjCreateParams;

@@ -156,7 +156,7 @@ namespace GoogleMailDownloaderDataSource
                                         }
                                         catch (System.Exception ee)
                                         {
-                                            m_objExceptionLogger.LogError(CLASS_NAME, "IterateMails", (Exception)ee);
+                                            m_objExceptionLogger.LogError(CLASS_NAME, "IterateMails", ee);
                                         }
 
                                         receivedEmail = bundle1.GetEmail(m);
@@ -197,7 +197,7 @@ namespace GoogleMailDownloaderDataSource
                                 }
                                 catch (System.Exception e)
                                 {
-                                    m_objExceptionLogger.LogError(CLASS_NAME, "IterateMails", (Exception)e);
+                                    m_objExceptionLogger.LogError(CLASS_NAME, "IterateMails", e);
                                 }
                             }
 
@@ -233,7 +233,7 @@ namespace GoogleMailDownloaderDataSource
                             }
                             catch (System.Exception ee)
                             {
-                                m_objExceptionLogger.LogError(CLASS_NAME, "IterateMails", (Exception)ee);
+                                m_objExceptionLogger.LogError(CLASS_NAME, "IterateMails", ee);
                             }
                         }
                         EmailBundle bundle = new EmailBundle();
@@ -261,7 +261,7 @@ namespace GoogleMailDownloaderDataSource
                                 }
                                 catch (System.Exception e)
                                 {
-                                    m_objExceptionLogger.LogError(CLASS_NAME, "IterateMails", (Exception)e);
+                                    m_objExceptionLogger.LogError(CLASS_NAME, "IterateMails", e);
                                 }
                             }
 
@@ -324,7 +324,7 @@ namespace GoogleMailDownloaderDataSource
                                 }
                                 catch (System.Exception e)
                                 {
-                                    m_objExceptionLogger.LogError(CLASS_NAME, "IterateMails", (Exception)e);
+                                    m_objExceptionLogger.LogError(CLASS_NAME, "IterateMails", e);
                                 }
                             }
                         }
@@ -339,7 +339,7 @@ namespace GoogleMailDownloaderDataSource
                     }
                     catch (System.Exception e)
                     {
-                        m_objExceptionLogger.LogError(CLASS_NAME, "IterateMails", (Exception)e);
+                        m_objExceptionLogger.LogError(CLASS_NAME, "IterateMails", e);
                     }
                 }
                 success = true;
@@ -533,7 +533,7 @@ namespace GoogleMailDownloaderDataSource
             }
             catch (Exception e)
             {
-                m_objExceptionLogger.LogError(CLASS_NAME, "SaveEmptyFolder", (Exception)e);
+                m_objExceptionLogger.LogError(CLASS_NAME, "SaveEmptyFolder", e);
             }
         }
 
@@ -599,7 +599,7 @@ namespace GoogleMailDownloaderDataSource
             }
             catch (Exception e)
             {
-                m_objExceptionLogger.LogError(CLASS_NAME, "retrieveHeaders", (Exception)e);
+                m_objExceptionLogger.LogError(CLASS_NAME, "retrieveHeaders", e);
             }
         }
 
@@ -612,7 +612,7 @@ namespace GoogleMailDownloaderDataSource
             }
             catch (Exception e)
             {
-                m_objExceptionLogger.LogError(CLASS_NAME, "retrieveandCreateEmailClObject", (Exception)e);
+                m_objExceptionLogger.LogError(CLASS_NAME, "retrieveandCreateEmailClObject", e);
             }
         }
 
@@ -676,7 +676,7 @@ namespace GoogleMailDownloaderDataSource
             }
             catch (Exception e)
             {
-                m_objExceptionLogger.LogError(CLASS_NAME, "getMonthByName", (Exception)e);
+                m_objExceptionLogger.LogError(CLASS_NAME, "getMonthByName", e);
             }
             return strmonth;
         }
@@ -687,11 +687,11 @@ namespace GoogleMailDownloaderDataSource
         internal Mailboxes getAllFolders(Imap imap, string FPath)
         {
             Mailboxes objMailBoxCl = null;
-            String RefName = "*";
-            String SearchPattern = FPath;
+            String RefName = FPath;
+            String SearchPattern = "*";
             try
             {
-                objMailBoxCl = imap.ListMailboxes(SearchPattern, RefName);
+                objMailBoxCl = imap.ListMailboxes(RefName, SearchPattern);
 
                 if (objMailBoxCl == null)
                 {
@@ -700,7 +700,7 @@ namespace GoogleMailDownloaderDataSource
             }
             catch (Exception e)
             {
-                m_objExceptionLogger.LogError(CLASS_NAME, "getAllFolders", (Exception)e);
+                m_objExceptionLogger.LogError(CLASS_NAME, "getAllFolders", e);
             }
             return objMailBoxCl;
         }
@@ -724,7 +724,7 @@ namespace GoogleMailDownloaderDataSource
                     if (ConnectionSuccessEvent != null)
                     {
                         BackupErrorMessages objBackupError = new BackupErrorMessages();
-                        ConnectionSuccessEvent(this, new ConnectionSuccessEventArgs("imap.gmail.com", 3, "LOGIN TO THE SERVER SUCCESSFUL."));
+                        ConnectionSuccessEvent(this, new ConnectionSuccessEventArgs("imap.gmail.com", (int)Events.BackupECodeEnum.CONNECTION_TO_THE_IMAP_SERVER_SUCCESS, "LOGIN TO THE SERVER SUCCESSFUL."));
                     }
 
                     if (Username != null && Password != null)
@@ -736,7 +736,7 @@ namespace GoogleMailDownloaderDataSource
                             if (OnLoginSuccessEvent != null)
                             {
                                 BackupErrorMessages objBackupError = new BackupErrorMessages();
-                                OnLoginSuccessEvent(this, new OnLoginSuccessEventArgs(m_UserName, 4, "LOGIN SUCCEEDED."));
+                                OnLoginSuccessEvent(this, new OnLoginSuccessEventArgs(m_UserName, (int)Events.BackupECodeEnum.LOGIN_SUCCESS, "LOGIN SUCCEEDED."));
                             }
                         }
                         else
@@ -744,7 +744,7 @@ namespace GoogleMailDownloaderDataSource
                             if (OnLoginFailureEvent != null)
                             {
                                 BackupErrorMessages objBackupError = new BackupErrorMessages();
-                                OnLoginFailureEvent(this, new OnLoginFailureEventArgs(m_UserName, 2, "LOGIN FAILED BECAUSE OF INCORRECT USER NAME AND PASSWORD."));
+                                OnLoginFailureEvent(this, new OnLoginFailureEventArgs(m_UserName, (int)Events.BackupECodeEnum.USER_NAME_AND_PASSWORD_IS_INCORRECT, "LOGIN FAILED BECAUSE OF INCORRECT USER NAME AND PASSWORD."));
                             }
                         }
                     }
@@ -763,7 +763,7 @@ namespace GoogleMailDownloaderDataSource
             }
             catch (Exception ex)
             {
-                m_objExceptionLogger.LogError(CLASS_NAME, "ConnectToImapServer", (Exception)ex);
+                m_objExceptionLogger.LogError(CLASS_NAME, "ConnectToImapServer", ex);
             }
             return isConnected;
         }
@@ -842,7 +842,7 @@ namespace GoogleMailDownloaderDataSource
             }
             catch (Exception ex)
             {
-                m_objExceptionLogger.LogError(CLASS_NAME, "[ getMonthValue ] ", (Exception)ex);
+                m_objExceptionLogger.LogError(CLASS_NAME, "[ getMonthValue ] ", ex);
             }
             return month;
         }

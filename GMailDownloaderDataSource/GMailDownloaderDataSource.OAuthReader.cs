@@ -520,7 +520,7 @@ namespace GoogleMailDownloaderDataSource
                 {
                     m_iErrorCode = iErrorCode;
 
-                    if (m_iErrorCode == 5)
+                    if (m_iErrorCode == (int)ErrorCode_Messages.DownloadingStopExplicitly)
                     {
                         m_objExceptionLogger.LogError(CLASS_NAME, methodName, "stopexplicitly", null);
                         if (!m_bStopExplicitly)
@@ -529,18 +529,18 @@ namespace GoogleMailDownloaderDataSource
                             m_bIsCompleteUser = false;
                         }
                     }
-                    if (m_iErrorCode == 1 || m_iErrorCode == 3)
+                    if (m_iErrorCode == (int)ErrorCode_Messages.NetworkNotAvaliable || m_iErrorCode == (int)ErrorCode_Messages.ServerConnectionDissconnected)
                     {
                         if (OnStatus != null)
                             OnStatus(l_strErrorCode);
                         m_Reader2Obj.Serialize(m_StrSerializePath);
                     }
 
-                    if (m_iErrorCode == 4)
+                    if (m_iErrorCode == (int)ErrorCode_Messages.IncorrectUserNamePwd)
                     {
                         OnLoginFailed(m_UserName);
                     }
-                    if (m_iErrorCode == 2)
+                    if (m_iErrorCode == (int)ErrorCode_Messages.DownloadCompleted)
                     {
                         m_bIsCompleteUser = true;
                         m_bPause = false;

@@ -111,7 +111,7 @@ namespace GoogleMailDownloaderDataSource
         internal void IntializOauthReaderBackup(ArrayList p_UserList)
         {
             string _MethodName = "IntializOauthReader";
-            string strLicenseKeys = string.Empty;
+            string strErrorMessage = string.Empty;
             CreateCloudParams f_objCreateCloudParams = new CreateCloudParams();
             iMailsCount = 0;
             m_objiDocCount = 0;
@@ -241,15 +241,15 @@ namespace GoogleMailDownloaderDataSource
                 if (OnStatus != null)
                     OnStatus("Downloading Started...");
                 m_Reader2Obj.Scan(f_objDNSParams);
-                m_iErrorCode = m_Reader2Obj.GetLastErrorCode(out strLicenseKeys);
+                m_iErrorCode = m_Reader2Obj.GetLastErrorCode(out strErrorMessage);
 
-                m_objExceptionLogger.LogError(CLASS_NAME, _MethodName, strLicenseKeys, null);
+                m_objExceptionLogger.LogError(CLASS_NAME, _MethodName, strErrorMessage, null);
 
                 #region ErrorCode
-                if (m_iErrorCode == 1 || m_iErrorCode == 3)
+                if (m_iErrorCode == (int)ErrorCode_Messages.NetworkNotAvaliable || m_iErrorCode == (int)ErrorCode_Messages.ServerConnectionDissconnected)
                 {
                     if (OnStatus != null)
-                        OnStatus(strLicenseKeys);
+                        OnStatus(strErrorMessage);
                     string Error = "NetworkNorAvaliable";
                     m_objExceptionLogger.LogError(CLASS_NAME, _MethodName, Error, null);
                     m_bPause = true;
@@ -271,14 +271,14 @@ namespace GoogleMailDownloaderDataSource
                 }
 
                 #region ErrorCode 4
-                if (m_iErrorCode == 4)
+                if (m_iErrorCode == (int)ErrorCode_Messages.IncorrectUserNamePwd)
                 {
                     OnLoginFailed(m_UserName);
                 }
                 #endregion
 
                 #region ErrorCode 2
-                if (m_iErrorCode == 2)
+                if (m_iErrorCode == (int)ErrorCode_Messages.DownloadCompleted)
                 {
                     OnUserComplete(m_UserName, m_iErrorCode);
                     m_bIsCompleteUser = true;
@@ -351,7 +351,7 @@ namespace GoogleMailDownloaderDataSource
 
                 #region ErrorCode 2
 
-                if (m_iErrorCode == 2)
+                if (m_iErrorCode == (int)ErrorCode_Messages.DownloadCompleted)
                 {
                     if (m_objClassDownLoadOptions.EMLFORMAT == DataSourceCommon.OUTPUT_MAILSTORE_TYPE.PST)
                     {
@@ -545,7 +545,7 @@ namespace GoogleMailDownloaderDataSource
 
                     m_iErrorCode = m_Reader2Obj.GetLastErrorCode(out m_ErrorMessage);
 
-                    if (m_iErrorCode == 2)
+                    if (m_iErrorCode == (int)ErrorCode_Messages.DownloadCompleted)
                     {
                         m_bPause = false;
                         break;
@@ -554,7 +554,7 @@ namespace GoogleMailDownloaderDataSource
                     if (OnStatus != null)
                         OnStatus(m_ErrorMessage);
 
-                    if (m_bStopExplicitly && m_iErrorCode == 5 && !m_objClassDownLoadOptions.IsOauthCredential)
+                    if (m_bStopExplicitly && m_iErrorCode == (int)ErrorCode_Messages.DownloadingStopExplicitly && !m_objClassDownLoadOptions.IsOauthCredential)
                     {
                         break;
                     }
@@ -627,7 +627,7 @@ namespace GoogleMailDownloaderDataSource
         internal void IntializeReader()
         {
             string _MethodName = "IntializeReader";
-            string strLicenseKeys = string.Empty;
+            string strErrorMessage = string.Empty;
             bool bResult = false;
             string strUserGuid = string.Empty;
             CreateParam f_objCreateParams = new CreateParam();
@@ -759,9 +759,9 @@ namespace GoogleMailDownloaderDataSource
                     bResult = m_Reader2Obj.Scan(f_objDNSParams);
 
                     #region ErrorCode
-                    m_iErrorCode = m_Reader2Obj.GetLastErrorCode(out strLicenseKeys);
+                    m_iErrorCode = m_Reader2Obj.GetLastErrorCode(out strErrorMessage);
                     m_objExceptionLogger.LogError(CLASS_NAME, _MethodName, m_iErrorCode.ToString(), null);
-                    if (m_iErrorCode == 5)
+                    if (m_iErrorCode == (int)ErrorCode_Messages.DownloadingStopExplicitly)
                     {
                         m_objExceptionLogger.LogError(CLASS_NAME, _MethodName, "stopexplicitly", null);
                         if (!m_bStopExplicitly)
@@ -771,13 +771,13 @@ namespace GoogleMailDownloaderDataSource
                         }
                     }
 
-                    if (m_iErrorCode == 1 || m_iErrorCode == 3 || m_iErrorCode == 0)
+                    if (m_iErrorCode == (int)ErrorCode_Messages.NetworkNotAvaliable || m_iErrorCode == (int)ErrorCode_Messages.ServerConnectionDissconnected || m_iErrorCode == 0)
 
                     {
                         try
                         {
                             if (OnStatus != null)
-                                OnStatus(strLicenseKeys);
+                                OnStatus(strErrorMessage);
                             m_Reader2Obj.Serialize(m_StrSerializePath);
                         }
                         catch (Exception ex)
@@ -787,7 +787,7 @@ namespace GoogleMailDownloaderDataSource
                     }
 
 
-                    if (m_iErrorCode == 4)
+                    if (m_iErrorCode == (int)ErrorCode_Messages.IncorrectUserNamePwd)
                     {
                         OnLoginFailed(m_objClassSourceCredentials.STR_USER_NAME);
                     }
@@ -865,8 +865,8 @@ namespace GoogleMailDownloaderDataSource
                 }
                 if (m_objClassDownLoadOptions.IsOauthCredential)
                 {
-                    string ObjUserName = p_objMail.m_objMail_ID.m_objFolderID.m_objMailboxId.m_strMailboxID;
-                    m_UserName = m_UserIDList[ObjUserName].ToString();
+                    string strMailboxID = p_objMail.m_objMail_ID.m_objFolderID.m_objMailboxId.m_strMailboxID;
+                    m_UserName = m_UserIDList[strMailboxID].ToString();
                 }
                 switch (m_objClassDownLoadOptions.EMLFORMAT)
                 {

@@ -77,7 +77,7 @@ namespace GoogleMailDownloaderDataSource
                     if (ConnectionSuccessEvent != null)
                     {
                         BackupErrorMessages objEnum = new BackupErrorMessages();
-                        ConnectionSuccessEvent(this, new ConnectionSuccessEventArgs(@"imap.gmail.com", 3, "LOGIN TO THE SERVER SUCCESSFUL."));
+                        ConnectionSuccessEvent(this, new ConnectionSuccessEventArgs(@"imap.gmail.com", (int)Events.BackupECodeEnum.CONNECTION_TO_THE_IMAP_SERVER_SUCCESS, "LOGIN TO THE SERVER SUCCESSFUL."));
                     }
                     if (p_objSourceCredentials.STR_USER_NAME != null && p_objSourceCredentials.STR_USER_PASSWORD != null)
                     {
@@ -87,7 +87,7 @@ namespace GoogleMailDownloaderDataSource
                             if (OnLoginSuccessEvent != null)
                             {
                                 BackupErrorMessages objEnum = new BackupErrorMessages();
-                                OnLoginSuccessEvent(this, new OnLoginSuccessEventArgs(p_objSourceCredentials.STR_USER_NAME, 4, "LOGIN SUCCEEDED."));
+                                OnLoginSuccessEvent(this, new OnLoginSuccessEventArgs(p_objSourceCredentials.STR_USER_NAME, (int)Events.BackupECodeEnum.LOGIN_SUCCESS, "LOGIN SUCCEEDED."));
                             }
                         }
                         else
@@ -95,7 +95,7 @@ namespace GoogleMailDownloaderDataSource
                             if (OnLoginFailureEvent != null)
                             {
                                 BackupErrorMessages objEnum = new BackupErrorMessages();
-                                OnLoginFailureEvent(this, new OnLoginFailureEventArgs(p_objSourceCredentials.STR_USER_NAME, 2, "LOGIN FAILED BECAUSE OF INCORRECT USER NAME AND PASSWORD."));
+                                OnLoginFailureEvent(this, new OnLoginFailureEventArgs(p_objSourceCredentials.STR_USER_NAME, (int)Events.BackupECodeEnum.USER_NAME_AND_PASSWORD_IS_INCORRECT, "LOGIN FAILED BECAUSE OF INCORRECT USER NAME AND PASSWORD."));
                             }
                         }
 
@@ -274,7 +274,7 @@ namespace GoogleMailDownloaderDataSource
                     }                  
 
                 }
-                else if (m_iErrorCode == 2 && m_bIsCompleteUser)//2 because of IMap provider
+                else if (m_iErrorCode == (int)ErrorCode_Messages.DownloadCompleted && m_bIsCompleteUser)//2 because of IMap provider
                 {
                     
                     OnUserCompletionEventArgs objEventUserCompletion = new OnUserCompletionEventArgs(p_UserName, p_DestPath);
