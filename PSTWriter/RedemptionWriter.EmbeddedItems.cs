@@ -24,7 +24,6 @@ namespace PSTWriter
             {
                 return;
             }
-            //STARTS REVISION -- INV-11.23-18-V1--12/30/2011
             if (!string.IsNullOrEmpty(attach.FileName))
             {
                 strEmbddedMsgPath = attach.FileName;
@@ -33,7 +32,6 @@ namespace PSTWriter
             {
                 strEmbddedMsgPath = "Untitled";
             }
-            //ENDS REVISION -- INV-11.23-18-V1--12/30/2011
 
             strEmbddedMsgPath = removeInvalidChar(strEmbddedMsgPath);
 
@@ -50,9 +48,7 @@ namespace PSTWriter
             Redemption.RDOTaskItem rdoTask = null;
             Redemption.RDOJournalItem rdoJrnl = null;
             Redemption.RDODistListItem rdoDistLst = null;
-            // * START CODE SNIPPET -- INV-04-11-09-Release5.8 -- 24/10/12
             Redemption.RDOFolder rdoFolder = null;
-            // * END CODE SNIPPET -- INV-04-11-09-Release5.8
 
             Redemption.RDOMail rdoMessage = null;
             Redemption.RDOContactItem rdoContMessage = null;
@@ -396,9 +392,7 @@ namespace PSTWriter
                 if (rdoDistLstMessage != null)
                     if (Marshal.IsComObject(rdoDistLstMessage)) Marshal.ReleaseComObject(rdoDistLstMessage);
                 rdoDistLstMessage = null;
-             // * START CODE SNIPPET -- INV-04-11-09-Release5.8 -- 24/10/12
             rdoFolder = null;
-            // * END CODE SNIPPET -- INV-04-11-09-Release5.8
             }
         }
 
