@@ -692,7 +692,7 @@ namespace PrinoVex.GoogleReader
                     { 
                         if (AllCalendarLists.Count > 0)
                         {
-                            foreach (CalendarListEntry AllCalendars in AllCalendarLists)
+                            foreach (CalendarListEntry oCalendarListEntry in AllCalendarLists)
                             {
                                 try
                                 {
@@ -707,7 +707,7 @@ namespace PrinoVex.GoogleReader
                                     {
                                         if (m_bIsResume)
                                         {
-                                            if (eveCheckPreviousDownload(AllCalendars.Id))
+                                            if (eveCheckPreviousDownload(oCalendarListEntry.Id))
                                             {
                                                 continue;
                                             }
@@ -729,7 +729,7 @@ namespace PrinoVex.GoogleReader
                                         }
                                     }
 
-                                    CalendarsResource.GetRequest oCalendarsResourceGetRequest = oCalnderService.Calendars.Get(AllCalendars.Id);
+                                    CalendarsResource.GetRequest oCalendarsResourceGetRequest = oCalnderService.Calendars.Get(oCalendarListEntry.Id);
 
                                     if (oCalendarsResourceGetRequest != null)
                                     {
@@ -777,7 +777,7 @@ namespace PrinoVex.GoogleReader
                                                     {
                                                         try
                                                         {
-                                                            CreateSysMessingAppointmentItem(oResultedEvents, AllCalendars);
+                                                            CreateSysMessingAppointmentItem(oResultedEvents, oCalendarListEntry);
                                                         }
                                                         catch (Exception exp)
                                                         {
@@ -798,10 +798,10 @@ namespace PrinoVex.GoogleReader
                                                 m_objLogFile.LogError(CLASS_NAME, strMethodName + " : Iterating Events :", oEx.Message);
                                             }
 
-                                            m_CalItemsDownloadedList.Add(AllCalendars.Id);
+                                            m_CalItemsDownloadedList.Add(oCalendarListEntry.Id);
                                             //Report progress    
                                             if (eveOnCalendarDownload != null)
-                                                eveOnCalendarDownload(AllCalendars.Id);
+                                                eveOnCalendarDownload(oCalendarListEntry.Id);
                                         }
                                     }
                                 }
@@ -1418,9 +1418,7 @@ namespace PrinoVex.GoogleReader
                                     {
                                         if (EventReminder.Minutes != null)
                                         {
-                                            int m_iMinutes = System.Convert.ToInt32(EventReminder.Minutes);
-
-                                            oAppointmentItem.ReminderMinutesBeforeStart = m_iMinutes;
+                                            oAppointmentItem.ReminderMinutesBeforeStart = System.Convert.ToInt32(EventReminder.Minutes);
                                         }
                                     }
                                     catch (Exception oExp)
@@ -1720,11 +1718,11 @@ namespace PrinoVex.GoogleReader
                     { 
                         if (AllCalendarLists.Count > 0)
                         {
-                            foreach (CalendarListEntry AllCalendars in AllCalendarLists)
+                            foreach (CalendarListEntry oCalendarListEntry in AllCalendarLists)
                             {
                                 try
                                 {
-                                    if (m_CalItemsDownloadedList.Contains(AllCalendars.Id))
+                                    if (m_CalItemsDownloadedList.Contains(oCalendarListEntry.Id))
                                     {
                                         continue;
                                     }
@@ -1734,7 +1732,7 @@ namespace PrinoVex.GoogleReader
                                         return;
                                     }
 
-                                    CalendarsResource.GetRequest oCalendarsResourceGetRequest = oCalnderService.Calendars.Get(AllCalendars.Id);
+                                    CalendarsResource.GetRequest oCalendarsResourceGetRequest = oCalnderService.Calendars.Get(oCalendarListEntry.Id);
 
                                     if (oCalendarsResourceGetRequest != null)
                                     {
@@ -1748,7 +1746,7 @@ namespace PrinoVex.GoogleReader
                                             ////To Read Events from CalendarInstance
                                             Google.Apis.Calendar.v3.Data.Events resultsEvents = data.Execute();
                                             iCalendar iCalNew = new iCalendar();
-                                            m_CalendarEntryID = AllCalendars.Id;
+                                            m_CalendarEntryID = oCalendarListEntry.Id;
                                             do
                                             {
                                             foreach (Google.Apis.Calendar.v3.Data.Event eventResultItem in resultsEvents.Items)
@@ -1775,7 +1773,7 @@ namespace PrinoVex.GoogleReader
                                             if (data.PageToken != null)
                                                 resultsEvents = data.Execute();
                                             } while (data.PageToken != null);
-                                            m_CalItemsDownloadedList.Add(AllCalendars.Id);
+                                            m_CalItemsDownloadedList.Add(oCalendarListEntry.Id);
 
                                             if (iCalNew != null)
                                             {
@@ -1918,8 +1916,7 @@ namespace PrinoVex.GoogleReader
                 while (File.Exists(strModFile))
                 {
                     strFileName = strFileName + "_" + count++;
-                    string strTempFName = strFileName;
-                    strModFile = strTempFName;
+                    strModFile = strFileName;
 
                     p_objWriteCalenderEntry.m_strFileName = strModFile;
 

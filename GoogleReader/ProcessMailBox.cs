@@ -127,29 +127,29 @@ namespace PrinoVex.GoogleReader
                 {
                     case TORTEZA.Reader.Reader2.ICloudReader.ErrorCode_Messages.ERR_NO_ERROR:
                         ErrorMsg = " Download completed successfully.";
-                        Err = 2;
+                        Err = (int)TORTEZA.Reader.Reader2.ICloudReader.ErrorCode_Messages.ERR_NO_ERROR;
                         break;
                     case  TORTEZA.Reader.Reader2.ICloudReader.ErrorCode_Messages.ERR_INVALID_CREDENTIAL:
                         ErrorMsg = " Incorrect credentials entered. Please try again.";
                         if(!string.IsNullOrEmpty(exceptionMsg))
                             ErrorMsg += "/n DETAILS:" +exceptionMsg ;
-                        Err = 4;
+                        Err = (int)TORTEZA.Reader.Reader2.ICloudReader.ErrorCode_Messages.ERR_INVALID_CREDENTIAL;
                         break;
                     case TORTEZA.Reader.Reader2.ICloudReader.ErrorCode_Messages.ERR_SERVER_NOT_CONNECTED:
                         ErrorMsg = " Server connection disconnected.";
-                        Err = 3;
+                        Err = (int)TORTEZA.Reader.Reader2.ICloudReader.ErrorCode_Messages.ERR_SERVER_NOT_CONNECTED;
                         break;
                     case TORTEZA.Reader.Reader2.ICloudReader.ErrorCode_Messages.ERR_NETWORK_NOT_AVAILABLE:
                         ErrorMsg = " Network not available.";
-                        Err = 1;
+                        Err = (int)TORTEZA.Reader.Reader2.ICloudReader.ErrorCode_Messages.ERR_NETWORK_NOT_AVAILABLE;
                         break;
                     case TORTEZA.Reader.Reader2.ICloudReader.ErrorCode_Messages.ERR_FORCEFULLY_STOPPED:
                         ErrorMsg = " Downloading stopped forcefully.";
-                        Err = 5;
+                        Err = (int)TORTEZA.Reader.Reader2.ICloudReader.ErrorCode_Messages.ERR_FORCEFULLY_STOPPED;
                         break;
                     case TORTEZA.Reader.Reader2.ICloudReader.ErrorCode_Messages.ERR_UNKNOWN_ERROR:
                         ErrorMsg = " Unknown error.";
-                        Err = 0;
+                        Err = (int)TORTEZA.Reader.Reader2.ICloudReader.ErrorCode_Messages.ERR_UNKNOWN_ERROR;
                         break;
                 }
             }
@@ -445,7 +445,7 @@ namespace PrinoVex.GoogleReader
                 serializeObj.Serialize(f_objSerFileStream, LastPercentage);
 
                 JavaScriptSerializer js = new JavaScriptSerializer();
-                string File = js.Serialize(MesgIdList_to_Resume);
+                string strMessageIdList = js.Serialize(MesgIdList_to_Resume);
                 if (m_UserLIst != null && m_UserLIst.Count > 0 && MesgIdList_to_Resume != null && MesgIdList_to_Resume.Count > 0)
                     m_objLogFile.LogDebug("In Serailization: Remaining Folder(Labels)  count: "
                         + m_UserLIst[m_UserLIst.Keys.First()].FolderDownloadIncompletedList.Count
@@ -455,7 +455,7 @@ namespace PrinoVex.GoogleReader
                 m_objLogFile.LogDebug("Serailization file name : " + p_strSerialiseFilePath);
 
 
-                serializeObj.Serialize(f_objSerFileStream, File);
+                serializeObj.Serialize(f_objSerFileStream, strMessageIdList);
 
                 return true;
             }

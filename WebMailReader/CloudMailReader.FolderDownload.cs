@@ -25,7 +25,7 @@ namespace TORTEZA.WebMailReader
             {
                 m_objLogFile.LogInformation(this.CLASS_NAME + "  --closeTCPConnection-- In closeTCPConnection method.");
 
-                //TORTEZA18-1339: Clear the earlier connection totally. *Start
+                // Clear the earlier connection totally.
                 if (m_tcpClient != null && !m_tcpClient.Connected)
                 {
                     if (m_tcpClient.Client.Connected)
@@ -46,11 +46,9 @@ namespace TORTEZA.WebMailReader
             catch (Exception exception)
             {
                 m_objLogFile.LogError(this.CLASS_NAME, " closeTCPConnection--", exception);
-                //TORTEZA18-1339
                 m_tcpClient.Close();
             }
             m_objLogFile.LogInformation(this.CLASS_NAME + "  --closeTCPConnection-- Out closeTCPConnection method.");
-            //TORTEZA18-1339
             if(m_tcpClient !=null)
                 m_tcpClient.Close();
             m_tcpClient = null;
@@ -73,7 +71,7 @@ namespace TORTEZA.WebMailReader
                         this.m_tcpClient.ReceiveTimeout = 60000;
                     else
                         this.m_tcpClient.ReceiveTimeout = Convert.ToInt32(this.RECEIVE_tIMEOUT);
-                    //TORTEZA8-1309: use QSL stream instead of tcpClient to connect with server
+                    // use QSL stream instead of tcpClient to connect with server
                     sslStream = new SslStream(m_tcpClient.GetStream());
                     sslStream.ReadTimeout = 180000;
                     if (AuthenticateAndLogin(ref sslStream))
@@ -143,7 +141,7 @@ namespace TORTEZA.WebMailReader
                             isStaus = false;
                             for (int retryCunt = 0; retryCunt < RETRY_DOWNLOADING_COUNT; retryCunt++)
                             {
-                                //TORTEZA8-1309: use QSL stream instead of tcpClient to connect with server
+                                // use QSL stream instead of tcpClient to connect with server
                                 if (RETRY_Connection(ref p_Params.ssl))
                                 {
                                     isStaus = true;
@@ -164,7 +162,7 @@ namespace TORTEZA.WebMailReader
 
                             for (int retryCunt = 0; retryCunt < RETRY_DOWNLOADING_COUNT; retryCunt++)
                             {
-                                //TORTEZA8-1309: use QSL stream instead of tcpClient to connect with server
+                                // use QSL stream instead of tcpClient to connect with server
                                 if (RETRY_Connection(ref p_Params.ssl))
                                 {
                                     isStaus = true;
@@ -245,7 +243,7 @@ namespace TORTEZA.WebMailReader
                             for (int retryCunt = 0; retryCunt < RETRY_DOWNLOADING_COUNT; retryCunt++)
                             {
 
-                                //TORTEZA8-1309: use QSL stream instead of tcpClient to connect with server
+                                // use QSL stream instead of tcpClient to connect with server
                                 if (RETRY_Connection(ref sslStream))
                                 { break; }
                             }
@@ -260,7 +258,7 @@ namespace TORTEZA.WebMailReader
                             isStaus = false;
                             for (int retryCunt = 0; retryCunt < RETRY_DOWNLOADING_COUNT; retryCunt++)
                             {
-                                //TORTEZA8-1309: use QSL stream instead of tcpClient to connect with server
+                                // use QSL stream instead of tcpClient to connect with server
                                 if (RETRY_Connection(ref sslStream))
                                 {
                                     isStaus = true;
@@ -282,7 +280,7 @@ namespace TORTEZA.WebMailReader
                     p_Params = new ReceiveResponseParams();
 
                     p_Params.command = "$ EXPUNGE" + Environment.NewLine;
-                    //TORTEZA8-1309: use QSL stream instead of tcpClient to connect with server
+                    // use QSL stream instead of tcpClient to connect with server
                     p_Params.ssl = sslStream;
                     p_Params.bAppendDataTofile = false;
                     strResponse = receiveResponse(p_Params);
@@ -292,7 +290,7 @@ namespace TORTEZA.WebMailReader
                         for (int retryCunt = 0; retryCunt < RETRY_DOWNLOADING_COUNT; retryCunt++)
                         {
 
-                            //TORTEZA8-1309: use QSL stream instead of tcpClient to connect with server
+                            // use QSL stream instead of tcpClient to connect with server
                             if (RETRY_Connection(ref sslStream))
                             {
                                 isStaus = true;
@@ -305,7 +303,6 @@ namespace TORTEZA.WebMailReader
                         p_Params.ssl = sslStream;
                         p_Params.bAppendDataTofile = false;
                         strResponse = receiveResponse(p_Params);
-                        //TORTEZA4-31384 issue fixed for exit the connection *Start
                         if (isStaus)
                         {
                             receiveResponse(p_Params);
@@ -380,7 +377,6 @@ namespace TORTEZA.WebMailReader
 
 
         /// <summary>
-        /// TORTEZA4-24493,TORTEZA4-28435 FIX
         /// Download every mail in the folder and validate that everymail is retrieved. 
         /// Server commands for download : 
         /// SELECT "INBOX" - to select the folder.
@@ -394,7 +390,7 @@ namespace TORTEZA.WebMailReader
             {
                 m_objLogFile.LogInformation(this.CLASS_NAME + " DownloadFolderMails Start Downloading for folder..." + folderName);
                 m_ManualResetEvent = new ManualResetEvent(false);
-                //TORTEZA4-30296 Exit the mail while the mail downloding in process *Start
+                // Exit the mail while the mail downloding in process
                 if (m_bStopProcess)
                 {
                     m_objLogFile.LogInformation("DownloadFolderMailsError code set as ::: DownloadingStopExplicitly");
@@ -409,7 +405,6 @@ namespace TORTEZA.WebMailReader
                     return;
                 }
 
-                //TORTEZA4-30296 Exit the mail while the mail downloding in process *End
                 p_Params = new ReceiveResponseParams();
                 p_Params.command = "$ SELECT " + folderName + Environment.NewLine;
                 p_Params.ssl = sslStream;
@@ -449,7 +444,7 @@ namespace TORTEZA.WebMailReader
                 UidList_Retried = false;
 
                 m_UidList = new Dictionary<string, string>();
-                //TORTEZA8-1309: use QSL stream instead of tcpClient to connect with server
+                // use QSL stream instead of tcpClient to connect with server
                 m_UidList = GetUIDList(ResumeDownloading, LastDownloadedUid, sslStream);
                 if (m_UidList == null || m_UidList.Count == 0)
                 {
@@ -458,17 +453,16 @@ namespace TORTEZA.WebMailReader
                         m_objLogFile.LogInformation("DownloadFolderMailsRetry getting list of uids.");
                         for (int count = 0; count < RETRY_DOWNLOADING_COUNT; )
                         {
-                            //TORTEZA4-30296 Exit the mail while the mail downloding in process *Start
+                            // Exit the mail while the mail downloding in process
                             if (m_bStopProcess)
                             {
                                 m_objLogFile.LogInformation("DownloadFolderMailsError Set as : :: DownloadingStopExplicitly");
                                 LastErrorCode = Reader.Reader2.ICloudReader.ErrorCode_Messages.DownloadingStopExplicitly;
                                 break;
                             }
-                            //TORTEZA4-30296 Exit the mail while the mail downloding in process *End
 
                             count++;
-                            //TORTEZA8-1309: use QSL stream instead of tcpClient to connect with server
+                            // use QSL stream instead of tcpClient to connect with server
                             if (retryConnection(folderName, ref sslStream))
                             {
                                 UidList_Retried = false;
@@ -492,9 +486,8 @@ namespace TORTEZA.WebMailReader
                 {
                     if (!m_bStopProcess)
                     {
-                        //TORTEZA4-30738: Restore the Previous Download Status. *Start
+                        // Restore the Previous Download Status.
                         m_folderList[p_folderId.m_strFolderID].LastDownloadedUID = "COMPLETED";
-                        //TORTEZA4-30738: Restore the Previous Download Status. *End
                     }
                     return;
                 }
@@ -502,12 +495,11 @@ namespace TORTEZA.WebMailReader
                 int Count = m_UidList.Keys.Count;
                 int count1 = Count / 10;
 
-                //TORTEZA-36448: Restrict the maximum process no more than 25 per session. *Start
+                // Restrict the maximum process no more than 25 per session.
                 if (count1 > 25)
                 {
                     count1 = 25;
                 }
-                //TORTEZA-36448: Restrict the maximum process no more than 25 per session. *End
 
                 if (count1 < 10)
                     count1 = 10;
@@ -627,8 +619,7 @@ namespace TORTEZA.WebMailReader
                             m_objLogFile.LogError(this.CLASS_NAME, "DownloadFolderMails()  ::", "Before Retry download the failed items from current folder " + folderName + "Retrycount = " + rootRetry);
                             m_objLogFile.LogError(this.CLASS_NAME, "DownloadFolderMails()  ::", folderName + "   InvalidIDcount ::" + m_InvalidMailList.Count);
 
-                            //TORTEZA4-28435 Fix. *Start
-                            //TORTEZA4-30296 Exit the mail while the mail downloding in process *Start
+                            // Exit the mail while the mail downloding in process
                             if (m_bStopProcess)
                             {
                                 LastErrorCode = Reader.Reader2.ICloudReader.ErrorCode_Messages.DownloadingStopExplicitly;
@@ -644,22 +635,18 @@ namespace TORTEZA.WebMailReader
                             {
                                 break;
                             }
-                            //TORTEZA4-30296 Exit the mail while the mail downloding in process *End
 
                             downloadInvalidMails(ref p_Params, p_folderId, folderName, folderPath, ResumeDownloading);
-                            //CDTEXCHANGE11-2 SELECT command invalid fix.
                             if (m_InvalidMailList.Count > 0 && (rootRetry <= 3))
                             {
-                                //TORTEZA4-27414 : Variable to handle graceful exit first REVOKE_XML file is not generated fix. *Start
+                                // Variable to handle graceful exit first REVOKE_XML file is not generated fix.
                                 if (!m_bStopProcess && (LastErrorCode != Reader.Reader2.ICloudReader.ErrorCode_Messages.NetworkNorAvaliable
                                         && LastErrorCode != Reader.Reader2.ICloudReader.ErrorCode_Messages.NetConnectionDisconnected)
                                         && m_bInternetConnection)
                                     Thread.Sleep(1000);
 
-                                //TORTEZA4-27414 : Variable to handle graceful exit first REVOKE_XML file is not generated fix. *End
                             }
 
-                            //TORTEZA4-28435 Fix. *End
 
                         }
                         catch (Exception)
@@ -668,16 +655,14 @@ namespace TORTEZA.WebMailReader
 
                         rootRetry++;
                     }
-                    //TORTEZA4-27414 : Variable to handle graceful exit first REVOKE_XML file is not generated fix. *Start
+                    // Variable to handle graceful exit first REVOKE_XML file is not generated fix.
                     if (!m_bStopProcess && (LastErrorCode != Reader.Reader2.ICloudReader.ErrorCode_Messages.NetworkNorAvaliable
                                             && LastErrorCode != Reader.Reader2.ICloudReader.ErrorCode_Messages.NetConnectionDisconnected)
                                             && m_bInternetConnection)
                         m_InvalidMailList.Clear();
-                    //TORTEZA4-27414 : Variable to handle graceful exit first REVOKE_XML file is not generated fix. *End
                 }
 
-                //TORTEZA4-27414 : Variable to handle graceful exit first REVOKE_XML file is not generated fix. *Start
-                //TORTEZA4-28435 Fix. *Start
+                // Variable to handle graceful exit first REVOKE_XML file is not generated fix.
 
 
                 if (!m_bStopProcess && (LastErrorCode != Reader.Reader2.ICloudReader.ErrorCode_Messages.NetworkNorAvaliable
@@ -685,11 +670,9 @@ namespace TORTEZA.WebMailReader
                                             && m_bInternetConnection)
                 {
 
-                    //TORTEZA4-30738: Restore the Previous Download Status. *Start
+                    // Restore the Previous Download Status.
                     m_folderList[p_folderId.m_strFolderID].LastDownloadedUID = "COMPLETED";
-                    //TORTEZA4-30738: Restore the Previous Download Status. *End
                 }
-                //TORTEZA4-27414 : Variable to handle graceful exit first REVOKE_XML file is not generated fix. *End
 
                 m_UidList = null;
             }
@@ -742,9 +725,8 @@ namespace TORTEZA.WebMailReader
                             r_keys.Add(automailInfo.UID, "Read");
 
                         retry_count++;
-                        //TORTEZA-36448: Limit the thread number. *Start
+                        // Limit the thread number.
                         if (retry_count == count1)
-                        //TORTEZA-36448: Limit the thread number. *End
                         {
                             WaitCallback objWait = null;
                             retry_count = 0;
@@ -756,7 +738,7 @@ namespace TORTEZA.WebMailReader
                                     m_ManualResetEvent.WaitOne();
                             }
 
-                            //TORTEZA4-30296 Exit the mail while the mail downloding in process *Start
+                            // Exit the mail while the mail downloding in process
                             if (m_bStopProcess)
                             {
                                 m_objLogFile.LogInformation("downloadInvalidMails() ::::Error Set as : :: DownloadingStopExplicitly");
@@ -765,7 +747,6 @@ namespace TORTEZA.WebMailReader
                                 break;
                             }
 
-                            //TORTEZA4-30296 Exit the mail while the mail downloding in process *End
 
                             ThreadData obThreadData = new ThreadData();
                             obThreadData._Params = f_params;

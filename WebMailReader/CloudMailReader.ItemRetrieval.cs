@@ -28,7 +28,7 @@ namespace TORTEZA.WebMailReader
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void GetDownloadedString(ReceiveResponseParams param, out bool ReadMore)
         {
-            string c = "[ GetDownloadedString1 ] ";
+            string methodName = "[ GetDownloadedString1 ] ";
             byte[] buffer = null;
             string replyString = null;
             StreamWriter objsWriter = null;
@@ -128,7 +128,7 @@ namespace TORTEZA.WebMailReader
                             if (m_NumberOf_Zero_Bytes_occur >= DETECT_BAD_DATA_ATTEMPT_COUNT)
                             {
                                 m_NumberOf_Zero_Bytes_occur = 0;
-                                m_objLogFile.LogError(CLASS_NAME, c + "[Mail Skip because of zero bytes read::]", "");
+                                m_objLogFile.LogError(CLASS_NAME, methodName + "[Mail Skip because of zero bytes read::]", "");
                                 param.isMailProper = false;
                                 break;
                             }
@@ -158,7 +158,7 @@ namespace TORTEZA.WebMailReader
                     catch (Exception oex)
                     {
                         e = oex;
-                        m_objLogFile.LogError(CLASS_NAME, c + "[while creating the directory at temporary]", e);
+                        m_objLogFile.LogError(CLASS_NAME, methodName + "[while creating the directory at temporary]", e);
                     }
                     objsWriter = new StreamWriter(param.fileName, true, Encoding.GetEncoding(28591));
                     objsWriter.Write(stringBuilder.ToString());
@@ -178,7 +178,7 @@ namespace TORTEZA.WebMailReader
             catch (Exception err)
             {
                 e = err;
-                m_objLogFile.LogError(CLASS_NAME, c, e);
+                m_objLogFile.LogError(CLASS_NAME, methodName, e);
                 buffer = null;
                 param.result = false;
                 ReadMore = false;
@@ -304,7 +304,7 @@ namespace TORTEZA.WebMailReader
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void GetAllFolders(SslStream ssl, ref List<string> mailBoxList)
         {
-            String c = " [ GetAllMailBoxes ] ";
+            String methodName = " [ GetAllMailBoxes ] ";
             string[] responseCollection = null;
             string mailFolder = null;
             string encodedMailBoxName = null;
@@ -390,13 +390,13 @@ namespace TORTEZA.WebMailReader
                     }
                     catch (Exception err)
                     {
-                        m_objLogFile.LogError(CLASS_NAME, c + "::foreach :: ", err);
+                        m_objLogFile.LogError(CLASS_NAME, methodName + "::foreach :: ", err);
                     }
                 }
             }
             catch (Exception e)
             {
-                m_objLogFile.LogError(CLASS_NAME, c, e);
+                m_objLogFile.LogError(CLASS_NAME, methodName, e);
             }
             responseCollection = null;
             mailFolder = null;

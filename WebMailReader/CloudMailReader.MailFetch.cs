@@ -36,7 +36,7 @@ namespace TORTEZA.WebMailReader
             string mailIDSection = null;
             string UID = null;
 
-            bool isUnread = false;
+            bool isRead = false;
             bool success = false;
             bool bEmpty = false;
             Mail currentMail = null;
@@ -195,7 +195,7 @@ namespace TORTEZA.WebMailReader
                                 Mail_UID = null;
                                 mailIDSection = null;
                                 UID = null;
-                                isUnread = false;
+                                isRead = false;
                                 success = false;
                                 bEmpty = false;
                                 currentMail = null;
@@ -221,12 +221,12 @@ namespace TORTEZA.WebMailReader
                                 }
 
                                 if (mailIDSectionquery[responderID].Equals(Flags.Unread.ToString()))
-                                    isUnread = false;
+                                    isRead = false;
                                 else
-                                    isUnread = true;
+                                    isRead = true;
 
 
-                                if (isUnread)
+                                if (isRead)
                                 {
                                     UID = responderID + "-1";
                                 }
@@ -350,7 +350,7 @@ namespace TORTEZA.WebMailReader
                                 m_objMailManipulator.eGetAttachment += new AttachmentFound1(m_objMailManipulator_eGetAttachment);
 
                                 m_objMailManipulator.m_objMail = new Mail();
-                                if (!isUnread)
+                                if (!isRead)
                                 {
                                     m_objMailManipulator.m_objMail.UnRead = true;
                                     objResParams = null;

@@ -387,7 +387,7 @@ namespace TORTEZA.WebMailReader
                         l_objMailExaminer = new TORTEZA.MessagingHelper.MailManipulator();
                         l_objMailExaminer.eGetAttachment += new TORTEZA.MessagingHelper.AttachmentFound1(m_objMailManipulator_eGetAttachment);
                         l_objMailExaminer.m_objMail = new Mail();
-                        lock (this.m_UidList = m_UidList)
+                        lock (this.m_UidList)
                         {
                             if (this.m_UidList[uid].Equals(CloudMailReader.Flags.Unread.ToString()))
                             {
@@ -430,7 +430,7 @@ namespace TORTEZA.WebMailReader
                         if (mailFound != null && _ProcessSuccess != false && null != l_objMail && !m_bStopProcess && _Params.isMailProper && _Params.result)
                         {
                             m_objLogFile.LogInformation(CLASS_NAME + " ProcessMail Raise mail event.");
-                            lock (this.mailFound = mailFound)
+                            lock (this.mailFound)
                             {
                                 this.mailFound(l_objMail);
                             }
@@ -516,7 +516,7 @@ namespace TORTEZA.WebMailReader
                 l_objError.FolderId = p_folderId;
                 l_objError.FolderPath = folderName;
                 p_StrUID = mailid.GetUniqueID();
-                lock (this.m_InvalidMailList = m_InvalidMailList)
+                lock (this.m_InvalidMailList)
                 {
                     if (!this.m_InvalidMailList.ContainsKey(p_StrUID))
                     {

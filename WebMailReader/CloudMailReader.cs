@@ -927,7 +927,7 @@ namespace TORTEZA.WebMailReader
                 this.receiveResponse(a_ReceiveResponseParam);
                 if (!a_ReceiveResponseParam.result && attemptToLogoutCnt <= 3)
                 {
-                    this.logout(sslStream, attemptToLogoutCnt = attemptToLogoutCnt + 1);
+                    this.logout(sslStream, attemptToLogoutCnt + 1);
                 }
             }
             catch (Exception exe)
