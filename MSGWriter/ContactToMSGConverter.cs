@@ -30,7 +30,7 @@ namespace MSGWriter
                 log4net.Config.XmlConfigurator.Configure();
                 objMethods = new Methods();
                 objMethods.eDriveFullInfo += new Methods.ExportDriveFullInfo(objMethods_eDriveFullInfo);
-                m_dictPropertyDetails = m_dictPropertyDetails = objMethods.GetPropertyDetailsFromXMLFile(Path.Combine(objMethods.getApplicationPath(), "XML", MessageClass.ContactPropertiesXmlFileName));
+                m_dictPropertyDetails = objMethods.GetPropertyDetailsFromXMLFile(Path.Combine(objMethods.getApplicationPath(), "XML", MessageClass.ContactPropertiesXmlFileName));
             }
             catch (Exception ex)
             {

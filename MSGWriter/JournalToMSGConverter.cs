@@ -121,20 +121,20 @@ namespace MSGWriter
                     return isSavedAsMsg;
                 }
 
-                bool isNameExceedsPathLimit = false;
+                bool isEmlCreated = false;
                 try
                 {
-                    strTempEmlFilePath = objMethods.CreateTemporaryEmlFileWithHtmlBody(strHtmlFormat, ((GenericMessageItem)ObjParams.objGenericMsgItem).Attachments, ObjParams.TempStorageFolderPath, strEmlFolderPath, ObjParams.DestinationFileNameWithoutExtension, out isNameExceedsPathLimit);
+                    strTempEmlFilePath = objMethods.CreateTemporaryEmlFileWithHtmlBody(strHtmlFormat, ((GenericMessageItem)ObjParams.objGenericMsgItem).Attachments, ObjParams.TempStorageFolderPath, strEmlFolderPath, ObjParams.DestinationFileNameWithoutExtension, out isEmlCreated);
                 }
                 catch
                 {
-                    if (!isNameExceedsPathLimit)
+                    if (!isEmlCreated)
                     {
-                        strTempEmlFilePath = objMethods.CreateTemporaryEmlFileWithHtmlBody(strHtmlFormat, ((GenericMessageItem)ObjParams.objGenericMsgItem).Attachments, ObjParams.TempStorageFolderPath, strEmlFolderPath, ObjParams.DestinationFileNameWithoutExtension, out isNameExceedsPathLimit, false);
+                        strTempEmlFilePath = objMethods.CreateTemporaryEmlFileWithHtmlBody(strHtmlFormat, ((GenericMessageItem)ObjParams.objGenericMsgItem).Attachments, ObjParams.TempStorageFolderPath, strEmlFolderPath, ObjParams.DestinationFileNameWithoutExtension, out isEmlCreated, false);
                     }
                 }
 
-                if (!isNameExceedsPathLimit)
+                if (!isEmlCreated)
                 {
                     MessageClass.ObjLogger.Error("JournalToMSGConverter->convertJournalToMSG :: " + MessageClass.ErrMsg_UnableToCreateEmlFile + "Eml File Path: " + ObjParams.TempStorageFolderPath.TrimEnd('\\') + "\\" + MessageClass.TempEmlFolderName + "\\" + ObjParams.DestinationFileNameWithoutExtension + ".eml");
                     return isSavedAsMsg;

@@ -442,7 +442,7 @@ namespace MSGWriter
 
             bool isLongPath = false;
             string originalFilePath = null;
-            bool isDriveFull = DiskFullContinue;
+            bool isDiskFullContinue = DiskFullContinue;
 
             switch (p_Params.objGenericMsgItem.GetType().ToString().ToLower())
             {
@@ -451,7 +451,7 @@ namespace MSGWriter
                         isLongPath = false;
                         originalFilePath = null;
 
-                        itemCreated = this.m_objMailToMSGConverter.SaveMailUsingAspose(p_Params, out p_strFilePath, out isLongPath, isDriveFull, out originalFilePath);
+                        itemCreated = this.m_objMailToMSGConverter.SaveMailUsingAspose(p_Params, out p_strFilePath, out isLongPath, isDiskFullContinue, out originalFilePath);
                         if (!itemCreated)
                         {
                             created = false;
@@ -473,7 +473,7 @@ namespace MSGWriter
                     {
                         isLongPath = false;
                         originalFilePath = null;
-                        itemCreated = this.m_ContactToMSGConverter.SaveContact(p_Params, out p_strFilePath, isDriveFull, out isLongPath, out originalFilePath);
+                        itemCreated = this.m_ContactToMSGConverter.SaveContact(p_Params, out p_strFilePath, isDiskFullContinue, out isLongPath, out originalFilePath);
                         if (!itemCreated && DiskFullContinue)
                         {
                             itemCreated = this.m_ContactToMSGConverter.SaveContact(p_Params, out p_strFilePath, DiskFullContinue, out isLongPath, out originalFilePath);
@@ -499,7 +499,7 @@ namespace MSGWriter
                     {
                         isLongPath = false;
                         originalFilePath = null;
-                        itemCreated = this.m_JournalToMSGConverter.SaveJournal(p_Params, out p_strFilePath, isDriveFull, out isLongPath, out originalFilePath);
+                        itemCreated = this.m_JournalToMSGConverter.SaveJournal(p_Params, out p_strFilePath, isDiskFullContinue, out isLongPath, out originalFilePath);
                         if (!itemCreated && DiskFullContinue)
                         {
                             itemCreated = this.m_JournalToMSGConverter.SaveJournal(p_Params, out p_strFilePath, DiskFullContinue, out isLongPath, out originalFilePath);
@@ -525,7 +525,7 @@ namespace MSGWriter
                     {
                         isLongPath = false;
                         originalFilePath = null;
-                        itemCreated = this.m_TaskToMSGConverter.SaveTask(p_Params, out p_strFilePath, isDriveFull, out isLongPath, out originalFilePath);
+                        itemCreated = this.m_TaskToMSGConverter.SaveTask(p_Params, out p_strFilePath, isDiskFullContinue, out isLongPath, out originalFilePath);
                         if (!itemCreated && DiskFullContinue)
                         {
                             itemCreated = this.m_TaskToMSGConverter.SaveTask(p_Params, out p_strFilePath, DiskFullContinue, out isLongPath, out originalFilePath);
@@ -551,7 +551,7 @@ namespace MSGWriter
                     {
                         isLongPath = false;
                         originalFilePath = null;
-                        itemCreated = this.m_StickyNoteToMSGConverter.SaveStickyNotes(p_Params, out p_strFilePath, isDriveFull, out isLongPath, out originalFilePath);
+                        itemCreated = this.m_StickyNoteToMSGConverter.SaveStickyNotes(p_Params, out p_strFilePath, isDiskFullContinue, out isLongPath, out originalFilePath);
                         if (!itemCreated && DiskFullContinue)
                         {
                             itemCreated = this.m_StickyNoteToMSGConverter.SaveStickyNotes(p_Params, out p_strFilePath, DiskFullContinue, out isLongPath, out originalFilePath);
@@ -577,7 +577,7 @@ namespace MSGWriter
                     {
                         isLongPath = false;
                         originalFilePath = null;
-                        itemCreated = this.m_objCalendarToMSGConverter.SaveCalendar(p_Params, out p_strFilePath, isDriveFull, out isLongPath, out originalFilePath);
+                        itemCreated = this.m_objCalendarToMSGConverter.SaveCalendar(p_Params, out p_strFilePath, isDiskFullContinue, out isLongPath, out originalFilePath);
                         if (!itemCreated && DiskFullContinue)
                         {
                             itemCreated = this.m_objCalendarToMSGConverter.SaveCalendar(p_Params, out p_strFilePath, DiskFullContinue, out isLongPath, out originalFilePath);

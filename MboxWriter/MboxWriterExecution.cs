@@ -31,8 +31,7 @@ namespace TORTEZA.MboxWriter
         {
             try
             {
-                string strDataFilePath = Path.GetDirectoryName(p_objCreateParam.p_strPath);
-                m_DestinationFolder = strDataFilePath;
+                m_DestinationFolder = Path.GetDirectoryName(p_objCreateParam.p_strPath);
                 m_Mode = p_objCreateParam.objMode;
                 m_Size = p_objCreateParam.SizeLimit;
                 m_IsHTML = p_objCreateParam.IsHtml;
@@ -541,13 +540,13 @@ namespace TORTEZA.MboxWriter
         /// Method used to write binary data to the file
         /// </summary>
         /// <param name="sEMLPath">EML file Path</param>
-        /// <param name="sEML">SB from EML file.</param>
-        private void WriteBinary(string sEMLPath, StringBuilder sEML)
+        /// <param name="sFromLine">The mbox "From " line that opens the mail.</param>
+        private void WriteBinary(string sEMLPath, StringBuilder sFromLine)
         {
             try
             {
                 string line;
-                oSW.Write(Encoding.UTF8.GetBytes(sEML.ToString()));
+                oSW.Write(Encoding.UTF8.GetBytes(sFromLine.ToString()));
                 oSW.Write(Encoding.UTF8.GetBytes("\r\n"));
                 System.IO.StreamReader objbody = new System.IO.StreamReader(sEMLPath, Encoding.GetEncoding(28591));
                 while ((line = objbody.ReadLine()) != null)

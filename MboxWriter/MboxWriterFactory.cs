@@ -9,8 +9,7 @@ namespace TORTEZA.MboxWriter
     {
         public override IWriter CreateInstance(Writer.SysWriterCommon.CreateWriterParams p_objCreateParam)
         {
-            MboxWriterExecution obj = new MboxWriterExecution(p_objCreateParam);
-            return obj;
+            return new MboxWriterExecution(p_objCreateParam);
         }
     }
 }

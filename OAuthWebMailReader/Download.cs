@@ -1177,10 +1177,10 @@ namespace TORTEZA.OAuthWebMailReader
           }
           if (!string.IsNullOrEmpty(p_ContactItemObj.FirstName))
           {
-            UnicodeEncoding utf8Encoding = new UnicodeEncoding();
+            UnicodeEncoding unicodeEncoding = new UnicodeEncoding();
             sField = p_ContactItemObj.FirstName.ToString().TrimEnd('\0');
             sEmailId = sField;
-            sBody = sBody + Environment.NewLine + "FN;ENCODING=QUOTED-PRINTABLE:" + utf8Encoding.GetString(utf8Encoding.GetBytes(sField));
+            sBody = sBody + Environment.NewLine + "FN;ENCODING=QUOTED-PRINTABLE:" + unicodeEncoding.GetString(unicodeEncoding.GetBytes(sField));
           }
           if (!string.IsNullOrEmpty((p_ContactItemObj.Gender).ToString()))
           {
@@ -1515,9 +1515,9 @@ namespace TORTEZA.OAuthWebMailReader
           }
           else
           {
-            bool bTrue;
-            bTrue = true;
-            while (feed.NextChunk != null || bTrue == true)
+            bool bFirstPass;
+            bFirstPass = true;
+            while (feed.NextChunk != null || bFirstPass == true)
             {
               if (!this.m_Pause)
               {
@@ -1530,7 +1530,7 @@ namespace TORTEZA.OAuthWebMailReader
                     this.ProcessTheFeedForFindingDocuments(p_User, feed, objParentFolder_All, ref m_DocumentDemoCount);
                   }
                 }
-                bTrue = false;
+                bFirstPass = false;
               }
               else
               {
@@ -1622,16 +1622,16 @@ namespace TORTEZA.OAuthWebMailReader
                     exportFormat = m_CredentailParmsObj.DocumentTypeFormat.DocFormat;
                     if (entry.Title.Text.Contains("."))
                     {
-                      string strDocFolder = entry.Title.Text.Substring(entry.Title.Text.LastIndexOf(".") + 1);
-                      if (strDocFolder.Contains("doc"))
+                      string strDocExtension = entry.Title.Text.Substring(entry.Title.Text.LastIndexOf(".") + 1);
+                      if (strDocExtension.Contains("doc"))
                       {
                         exportFormat = "doc";
                       }
-                      if (strDocFolder.Contains("txt"))
+                      if (strDocExtension.Contains("txt"))
                       {
                         exportFormat = "txt";
                       }
-                      if (strDocFolder.Contains("xls"))
+                      if (strDocExtension.Contains("xls"))
                       {
                         exportFormat = "xls";
                       }

@@ -128,27 +128,27 @@ namespace TORTEZA.OAuthWebMailReader
             {
                 case ErrorCode_Messages.Exports_Complete:
                     ErrorMsg = " Download completed successfully.";
-                    intLastErrorCode = 2;
+                    intLastErrorCode = (int)ErrorCode_Messages.Exports_Complete;
                     break;
                 case ErrorCode_Messages.Login_Failure:
                     ErrorMsg = " Incorrect password or Username entered. Please try again.";
-                    intLastErrorCode = 4;
+                    intLastErrorCode = (int)ErrorCode_Messages.Login_Failure;
                     break;
                 case ErrorCode_Messages.Connection_Lost:
                     ErrorMsg = " Server connection disconnected.";
-                    intLastErrorCode = 3;
+                    intLastErrorCode = (int)ErrorCode_Messages.Connection_Lost;
                     break;
                 case ErrorCode_Messages.No_Internet:
                     ErrorMsg = " Network not available.";
-                    intLastErrorCode = 1;
+                    intLastErrorCode = (int)ErrorCode_Messages.No_Internet;
                     break;
                 case ErrorCode_Messages.Export_Stop:
                     ErrorMsg = " Downloading stop forcefuly.";
-                    intLastErrorCode = 5;
+                    intLastErrorCode = (int)ErrorCode_Messages.Export_Stop;
                     break;
                 case ErrorCode_Messages.Unknown_Error:
                     ErrorMsg = " Unknown error.";
-                    intLastErrorCode = 0;
+                    intLastErrorCode = (int)ErrorCode_Messages.Unknown_Error;
                     break;
             }
             }
@@ -443,8 +443,6 @@ namespace TORTEZA.OAuthWebMailReader
 
             try
             {
-                 MailBoxID = p_objMailBoxId.m_strMailboxID;
-                 count = 0;
 
                 if (m_MailBoxIDListObj.ContainsKey(MailBoxID))
                 {
@@ -487,7 +485,7 @@ namespace TORTEZA.OAuthWebMailReader
                 {
                     try
                     {
-                        string[] sArray = ((string)mailboxId).Split(new[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] sArray = mailboxId.Split(new[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
 
                         int length = sArray.Length - 1;
                         MailboxID mailBoxObj = new MailboxID(m_ReaderGuid.ToString(), mailboxId);
@@ -827,7 +825,7 @@ namespace TORTEZA.OAuthWebMailReader
                 folderPath = mailListObj.FolderObj.m_folderPath;
 
                 string mailboxID = mailListObj.FolderObj.m_objFolderID.m_objMailboxId.m_strMailboxID;
-                string[] sArray = ((string)mailboxID).Split(new[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
+                string[] sArray = mailboxID.Split(new[] { ":" }, StringSplitOptions.RemoveEmptyEntries);
                 int length = sArray.Length;
                 string domainName = sArray[length - 1];
 

@@ -9,8 +9,7 @@ namespace PSTWriter
     {
         public override IWriter CreateInstance(TORTEZA.Writer.SysWriterCommon.CreateWriterParams p_objCreateParam)
         {
-            RedemptionWriter obj = new RedemptionWriter(p_objCreateParam);
-            return obj;
+            return new RedemptionWriter(p_objCreateParam);
         }
     }
 }

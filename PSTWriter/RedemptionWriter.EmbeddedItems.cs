@@ -67,7 +67,7 @@ namespace PSTWriter
             DistListItem clsDistLstMessage = null;
             try
             {
-                string strCallerType;
+                string strEmbeddedType;
                 switch (iCallerType)
                 {
                     case "torteza.sysmessagingitems.mail":
@@ -100,8 +100,8 @@ namespace PSTWriter
                         break;
 
                 }
-                strCallerType = attach.EmbeddedMessage.GetType().ToString().ToLower();
-                switch (strCallerType)
+                strEmbeddedType = attach.EmbeddedMessage.GetType().ToString().ToLower();
+                switch (strEmbeddedType)
                 {
                     case "torteza.sysmessagingitems.mail":
                         rdoMessage = rdoFolder.Items.Add(rdoItemType.olMailItem);
