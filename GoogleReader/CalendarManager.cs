@@ -214,7 +214,6 @@ namespace PrinoVex.GoogleReader
             m_objLogFile.LogDebug("-----In GetCalendarServiceObject");
             CalendarService CalendarService = null;
             X509Certificate2 certificate;
-            Exception oEx;
 
             try
             {
@@ -237,9 +236,8 @@ namespace PrinoVex.GoogleReader
                         Scopes = new[] { CalendarService.Scope.Calendar }
                     }.FromCertificate(certificate));
                 }
-                catch (Exception oRef)
+                catch (Exception oEx)
                 {
-                    oEx = oRef;
                     m_objLogFile.LogError(CLASS_NAME, " GetDriveServiceObject ", oEx);
                     LastErrorCode = ICloudReader.ErrorCode_Messages.GRANT_ACCESS_DENIED;
                 }
@@ -252,16 +250,14 @@ namespace PrinoVex.GoogleReader
                         HttpClientInitializer = m_ServiceCredential
                     });
                 }
-                catch (Exception oRef)
+                catch (Exception oEx)
                 {
-                    oEx = oRef;
                     m_objLogFile.LogError(CLASS_NAME, " GetDriveServiceObject ", oEx);
                     LastErrorCode = ICloudReader.ErrorCode_Messages.GRANT_ACCESS_DENIED;
                 }
             }
-            catch (Exception oRef)
+            catch (Exception oEx)
             {
-                oEx = oRef;
                 m_objLogFile.LogError(CLASS_NAME, " GetDriveServiceObject ", oEx);
             }
 
@@ -1381,21 +1377,21 @@ namespace PrinoVex.GoogleReader
                                     int Minute = 0;
                                     int Second = 0;
 
-                                    year = Convert.ToInt32(eventResultItem.Start.DateTime.Value.Year);
-                                    month = Convert.ToInt32(eventResultItem.Start.DateTime.Value.Month);
-                                    day = Convert.ToInt32(eventResultItem.Start.DateTime.Value.Day);
-                                    Hour = Convert.ToInt32(eventResultItem.Start.DateTime.Value.Hour);
-                                    Minute = Convert.ToInt32(eventResultItem.Start.DateTime.Value.Minute);
-                                    Second = Convert.ToInt32(eventResultItem.Start.DateTime.Value.Second);
+                                    year = eventResultItem.Start.DateTime.Value.Year;
+                                    month = eventResultItem.Start.DateTime.Value.Month;
+                                    day = eventResultItem.Start.DateTime.Value.Day;
+                                    Hour = eventResultItem.Start.DateTime.Value.Hour;
+                                    Minute = eventResultItem.Start.DateTime.Value.Minute;
+                                    Second = eventResultItem.Start.DateTime.Value.Second;
 
                                     oAppointmentItem.Start = new DateTime(year, month, day, Hour, Minute, Second);
 
-                                    year = Convert.ToInt32(eventResultItem.End.DateTime.Value.Year);
-                                    month = Convert.ToInt32(eventResultItem.End.DateTime.Value.Month);
-                                    day = Convert.ToInt32(eventResultItem.End.DateTime.Value.Day);
-                                    Hour = Convert.ToInt32(eventResultItem.End.DateTime.Value.Hour);
-                                    Minute = Convert.ToInt32(eventResultItem.End.DateTime.Value.Minute);
-                                    Second = Convert.ToInt32(eventResultItem.End.DateTime.Value.Second);
+                                    year = eventResultItem.End.DateTime.Value.Year;
+                                    month = eventResultItem.End.DateTime.Value.Month;
+                                    day = eventResultItem.End.DateTime.Value.Day;
+                                    Hour = eventResultItem.End.DateTime.Value.Hour;
+                                    Minute = eventResultItem.End.DateTime.Value.Minute;
+                                    Second = eventResultItem.End.DateTime.Value.Second;
 
                                     oAppointmentItem.End = new DateTime(year, month, day, Hour, Minute, Second);
                                 }
@@ -1645,9 +1641,8 @@ namespace PrinoVex.GoogleReader
                             Scopes = new[] { DriveService.Scope.Drive }
                         }.FromCertificate(certificate));
                     }
-                    catch (Exception oRef)
+                    catch (Exception oEx)
                     {
-                        Exception oEx = oRef;
                         m_objLogFile.LogError(CLASS_NAME, " GetFileData ", oEx);
                     }
                     try
@@ -1658,9 +1653,8 @@ namespace PrinoVex.GoogleReader
                             HttpClientInitializer = xCreden
                         });
                     }
-                    catch (Exception oRef)
+                    catch (Exception oEx)
                     {
-                        Exception oEx = oRef;
                         m_objLogFile.LogError(CLASS_NAME, " GetFileData ", oEx);
                     }
                 }
@@ -1673,9 +1667,8 @@ namespace PrinoVex.GoogleReader
                     FileBody = byteArray.Result;
                 }
             }
-            catch (Exception oRef)
+            catch (Exception oEx)
             {
-                Exception oEx = oRef;
                 m_objLogFile.LogError(CLASS_NAME, " GetFileData ", oEx);
             }
 
@@ -1814,7 +1807,6 @@ namespace PrinoVex.GoogleReader
             m_objLogFile.LogDebug("-----In GetCalendarServiceObject");
             CalendarService CalendarService = null;
             
-            Exception oEx;
 
             try
             {
@@ -1849,16 +1841,14 @@ namespace PrinoVex.GoogleReader
                         ApplicationName = m_ProjectName
                     });
                 }
-                catch (Exception oRef)
+                catch (Exception oEx)
                 {
-                    oEx = oRef;
                     m_objLogFile.LogError(CLASS_NAME, " GetDriveServiceObject ", oEx);
                     LastErrorCode = ICloudReader.ErrorCode_Messages.GRANT_ACCESS_DENIED;
                 }
             }
-            catch (Exception oRef)
+            catch (Exception oEx)
             {
-                oEx = oRef;
                 m_objLogFile.LogError(CLASS_NAME, " GetDriveServiceObject ", oEx);
             }
 

@@ -70,7 +70,7 @@ namespace TORTEZA.WebMailReader
                     if (this.isUse_Max_Value)
                         this.m_tcpClient.ReceiveTimeout = 60000;
                     else
-                        this.m_tcpClient.ReceiveTimeout = Convert.ToInt32(this.RECEIVE_tIMEOUT);
+                        this.m_tcpClient.ReceiveTimeout = this.RECEIVE_tIMEOUT;
                     // use QSL stream instead of tcpClient to connect with server
                     sslStream = new SslStream(m_tcpClient.GetStream());
                     sslStream.ReadTimeout = 180000;
@@ -467,7 +467,7 @@ namespace TORTEZA.WebMailReader
                             {
                                 UidList_Retried = false;
                                 m_UidList = GetUIDList(ResumeDownloading, LastDownloadedUid, sslStream);
-                                count = (int)RETRY_DOWNLOADING_COUNT;
+                                count = RETRY_DOWNLOADING_COUNT;
                             }
                         }
                     }

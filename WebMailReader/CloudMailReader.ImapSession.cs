@@ -225,7 +225,7 @@ namespace TORTEZA.WebMailReader
                         }
                         catch (Exception ex)
                         {
-                            m_objLogFile.LogError(CLASS_NAME, " [DownloadFolderMails:Downloading mail] ", (Exception)ex);
+                            m_objLogFile.LogError(CLASS_NAME, " [DownloadFolderMails:Downloading mail] ", ex);
                         }
 
                         UID = null;
@@ -243,7 +243,7 @@ namespace TORTEZA.WebMailReader
             }
             catch (Exception exc)
             {
-                m_objLogFile.LogError(CLASS_NAME, " [GetUIDList] ", (Exception)exc);
+                m_objLogFile.LogError(CLASS_NAME, " [GetUIDList] ", exc);
             }
             m_objLogFile.LogInformation(CLASS_NAME + " [GetUIDList] Out GetUIDList method");
             return UidContainer;
@@ -267,7 +267,7 @@ namespace TORTEZA.WebMailReader
             }
             catch (Exception exc)
             {
-                m_objLogFile.LogError(CLASS_NAME, " [ModifyMonthForamt] ", (Exception)exc);
+                m_objLogFile.LogError(CLASS_NAME, " [ModifyMonthForamt] ", exc);
             }
             m_objLogFile.LogInformation(CLASS_NAME + " [GetUIDList] Out ModifyMonthForamt method");
         }
@@ -292,7 +292,7 @@ namespace TORTEZA.WebMailReader
             }
             catch (Exception exc)
             {
-                m_objLogFile.LogError(CLASS_NAME, " [getMailFlag] ", (Exception)exc);
+                m_objLogFile.LogError(CLASS_NAME, " [getMailFlag] ", exc);
             }
             m_objLogFile.LogInformation(CLASS_NAME + " getMailFlag Out getMailFlag Method.");
             return attachFlag;
@@ -357,7 +357,7 @@ namespace TORTEZA.WebMailReader
             }
             catch (Exception exc)
             {
-                m_objLogFile.LogError(CLASS_NAME, " [ProcessMail] ", (Exception)exc);
+                m_objLogFile.LogError(CLASS_NAME, " [ProcessMail] ", exc);
             }
             mailProcessing = null;
             key = null;
@@ -539,7 +539,7 @@ namespace TORTEZA.WebMailReader
             }
             catch (Exception exc)
             {
-                m_objLogFile.LogError(CLASS_NAME, " [ generateFolderObject ] ", (Exception)exc);
+                m_objLogFile.LogError(CLASS_NAME, " [ generateFolderObject ] ", exc);
             }
             parentFdrPath = null;
             folderObj = null;
@@ -581,7 +581,7 @@ namespace TORTEZA.WebMailReader
             }
             catch (Exception exc)
             {
-                m_objLogFile.LogError(CLASS_NAME, "createMD5Hash", (Exception)exc);
+                m_objLogFile.LogError(CLASS_NAME, "createMD5Hash", exc);
             }
             return mD5HashStringBuilder.ToString();
         }
@@ -611,7 +611,7 @@ namespace TORTEZA.WebMailReader
             }
             catch (Exception exc)
             {
-                m_objLogFile.LogError(CLASS_NAME, strErrMsg, (Exception)exc);
+                m_objLogFile.LogError(CLASS_NAME, strErrMsg, exc);
                 if (InternetConnectionCheck()) LastErrorCode = ErrorCode_Messages.NetConnectionDisconnected;
             }
             m_objLogFile.LogInformation(CLASS_NAME + " " + strErrMsg + " out CreateTcpClient method.");
@@ -679,7 +679,7 @@ namespace TORTEZA.WebMailReader
             }
             catch (Exception exc)
             {
-                m_objLogFile.LogError(CLASS_NAME, strErrMsg, (Exception)exc);
+                m_objLogFile.LogError(CLASS_NAME, strErrMsg, exc);
             }
             recievedMesssage = null;
             m_objLogFile.LogInformation(CLASS_NAME + " " + strErrMsg + " Out AuthenticateAndLogin method.");
@@ -718,7 +718,7 @@ namespace TORTEZA.WebMailReader
             {
                 if (Callback == null)
                     Callback = ValidateServerCertificate;
-                ServicePointManager.ServerCertificateValidationCallback = (RemoteCertificateValidationCallback)Callback;
+                ServicePointManager.ServerCertificateValidationCallback = Callback;
                 //Identify the server for secure connection......
                 m_objLogFile.LogInformation(CLASS_NAME + "  --AuthenticateASClient-- In AuthenticateASClient method.");
                 if (m_bStopProcess)
@@ -736,7 +736,7 @@ namespace TORTEZA.WebMailReader
             catch (Exception exc)
             {
                 if (!(AttemptToAuthenticateCnt < 4))
-                    m_objLogFile.LogError(CLASS_NAME, " AuthenticateASClient ", (Exception)exc);
+                    m_objLogFile.LogError(CLASS_NAME, " AuthenticateASClient ", exc);
             }
             m_objLogFile.LogInformation(CLASS_NAME + "  --AuthenticateASClient-- out AuthenticateASClient method.");
             return status;
@@ -791,7 +791,7 @@ namespace TORTEZA.WebMailReader
             catch (Exception exc)
             {
                 responseParams.result = false;               
-                m_objLogFile.LogError(CLASS_NAME, strErrMessage, (Exception)exc);
+                m_objLogFile.LogError(CLASS_NAME, strErrMessage, exc);
             }
             message = null;
             return responseParams.DownloadingString;
@@ -838,7 +838,7 @@ namespace TORTEZA.WebMailReader
                         }
                         catch (Exception exc)
                         {
-                            m_objLogFile.LogError(CLASS_NAME, "checkInternet()  loop  ::", (Exception)exc);// exception occurs
+                            m_objLogFile.LogError(CLASS_NAME, "checkInternet()  loop  ::", exc);// exception occurs
                         }
                     }
                 }
@@ -846,7 +846,7 @@ namespace TORTEZA.WebMailReader
             catch (Exception exc)
             {
 
-                m_objLogFile.LogError(CLASS_NAME, "checkInternet", (Exception)exc);
+                m_objLogFile.LogError(CLASS_NAME, "checkInternet", exc);
             }
             
 

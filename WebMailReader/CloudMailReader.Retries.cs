@@ -450,7 +450,7 @@ namespace TORTEZA.WebMailReader
                         else
                             _ProcessSuccess = false;
 
-                        if ((!_Params.isMailProper || !_ProcessSuccess) && null != (object)l_objMail)
+                        if ((!_Params.isMailProper || !_ProcessSuccess) && null != l_objMail)
                         {
                             #region Improper Mail
                             ImproperMailInfo p_objImproperInfo = new ImproperMailInfo();
