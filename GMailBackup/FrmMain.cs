@@ -1235,12 +1235,12 @@ namespace GMailBackup
         }
         private void supportToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            if (Environment.OSVersion.Platform == PlatformID.Unix) Process.Start("xdg-open", "http://messenger.providesupport.com/messenger/support-desk.html"); else Process.Start("http://messenger.providesupport.com/messenger/support-desk.html");
+            GalneVan.Tools.SysUtil.Open("http://messenger.providesupport.com/messenger/support-desk.html");
         }
 
         private void toolStripBtn_Support_Click(object sender, EventArgs e)
         {
-            if (Environment.OSVersion.Platform == PlatformID.Unix) Process.Start("xdg-open", "http://messenger.providesupport.com/messenger/support-desk.html"); else Process.Start("http://messenger.providesupport.com/messenger/support-desk.html");
+            GalneVan.Tools.SysUtil.Open("http://messenger.providesupport.com/messenger/support-desk.html");
         }
 
 
@@ -1530,17 +1530,17 @@ namespace GMailBackup
             Common.BACKUP_TYPE m_objSelected = Common.ObjectHolder.m_objBackUpTypeHolder;
             if (m_objSelected == Common.BACKUP_TYPE.MULTI_USER)
             {
-                if (Environment.OSVersion.Platform == PlatformID.Unix) Process.Start("xdg-open", Common.ConfigurationManager.BUYLINK); else Process.Start(Common.ConfigurationManager.BUYLINK);
+                GalneVan.Tools.SysUtil.Open(Common.ConfigurationManager.BUYLINK);
             }
             else
-                if (Environment.OSVersion.Platform == PlatformID.Unix) Process.Start("xdg-open", Common.ConfigurationManager.BUYLINK_FOR_SINGLEUSER); else Process.Start(Common.ConfigurationManager.BUYLINK_FOR_SINGLEUSER);
+                GalneVan.Tools.SysUtil.Open(Common.ConfigurationManager.BUYLINK_FOR_SINGLEUSER);
         }
 
         private void helpContentsToolStripMenuItem_Click(object sender, EventArgs e)
         {
             try
             {
-                if (Environment.OSVersion.Platform == PlatformID.Unix) Process.Start("xdg-open", @"http://docs.vendor.example/google-apps-backup/"); else Process.Start(@"http://docs.vendor.example/google-apps-backup/");
+                GalneVan.Tools.SysUtil.Open(@"http://docs.vendor.example/google-apps-backup/");
             }
             catch (Exception ex)
             {

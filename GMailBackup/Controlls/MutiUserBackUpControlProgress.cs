@@ -1346,7 +1346,7 @@ namespace GMailBackup.Controlls
                     if (!l_strPath.Equals("In Progress") && !l_strPath.Equals("Pending") && !l_strPath.Equals("Wrong Credentials"))
                     {
                         if (Directory.Exists(l_strPath))
-                            if (Environment.OSVersion.Platform == PlatformID.Unix) System.Diagnostics.Process.Start("xdg-open", l_strPath); else System.Diagnostics.Process.Start(l_strPath);
+                            SysUtil.Open(l_strPath);
                         else SysUtil.ShowAlert(Constants.PRODUCTNAME, "Directory doesn't exist.", Choice.OK, IconType.Exclamation);
 
                     }

@@ -76,6 +76,12 @@ namespace GalneVan.Tools
             foreach (Process objProcess in Process.GetProcessesByName(p_strName))
                 objProcess.Kill();
         }
+
+        /// <summary>Opens a web page or folder: with xdg-open on Unix (Mono cannot shell-execute one there), else by shell-execute.</summary>
+        public static void Open(string p_strTarget)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix) Process.Start("xdg-open", p_strTarget); else Process.Start(p_strTarget);
+        }
     }
 }
 
