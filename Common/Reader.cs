@@ -38,6 +38,43 @@ namespace TORTEZA.Reader
         bool Serialize(string p_strSerialiseFilePath);
         bool DeSerialize(string p_strDeSerialiseFilePath);
     }
+
+    /// <summary>
+    /// The types that a reader's saved state (IReader.Serialize) is read back into: those of the reader's own assembly and of
+    /// this one, and the framework's values and collections of them. Any other type named in the file stops the read, so
+    /// BinaryFormatter builds nothing else from a file that was replaced.
+    /// </summary>
+    public sealed class StateFileBinder : System.Runtime.Serialization.SerializationBinder
+    {
+        private static readonly string[] m_arrFrameworkTypes = { "System.String", "System.Decimal", "System.Guid", "System.DateTime", "System.TimeSpan",
+            "System.Collections.ArrayList", "System.Collections.Generic.List`1", "System.Collections.Generic.Dictionary`2", "System.Collections.Generic.KeyValuePair`2",
+            "System.Collections.Generic.GenericEqualityComparer`1", "System.Collections.Generic.ObjectEqualityComparer`1", "System.Collections.Generic.EnumEqualityComparer`1" };
+        private readonly Assembly m_objReaderAssembly;
+
+        public StateFileBinder(Assembly p_objReaderAssembly)
+        {
+            m_objReaderAssembly = p_objReaderAssembly;
+        }
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type objType = Type.GetType(typeName + ", " + assemblyName, true);
+            if (!IsStateType(objType))
+                throw new System.Runtime.Serialization.SerializationException("A reader's state holds no " + objType.FullName + ".");
+            return objType;
+        }
+
+        private bool IsStateType(Type p_objType)
+        {
+            if (p_objType.IsArray)
+                return IsStateType(p_objType.GetElementType());
+            if (p_objType.Assembly == m_objReaderAssembly || p_objType.Assembly == typeof(StateFileBinder).Assembly || p_objType.IsPrimitive)
+                return true;
+            Type objDefinition = p_objType.IsGenericType ? p_objType.GetGenericTypeDefinition() : p_objType;
+            return objDefinition.Assembly == typeof(object).Assembly && m_arrFrameworkTypes.Contains(objDefinition.FullName)
+                && p_objType.GetGenericArguments().All(IsStateType);
+        }
+    }
 }
 
 namespace TORTEZA.Reader.Reader2

@@ -170,7 +170,7 @@ namespace GMailBackup
             try
             {
                 byte[] encbuff = new byte[f_password.Length];
-                encbuff = System.Text.Encoding.UTF8.GetBytes(f_password);
+                encbuff = System.Security.Cryptography.ProtectedData.Protect(System.Text.Encoding.UTF8.GetBytes(f_password), null, System.Security.Cryptography.DataProtectionScope.CurrentUser);
                 base64encoded = Convert.ToBase64String(encbuff);
 
                 return base64encoded;
@@ -188,7 +188,7 @@ namespace GMailBackup
             System.Text.UTF8Encoding encoder = new System.Text.UTF8Encoding();
             System.Text.Decoder utf8Decode = encoder.GetDecoder();
 
-            byte[] todecode_byte = Convert.FromBase64String(f_passwordEncrypted);
+            byte[] todecode_byte = System.Security.Cryptography.ProtectedData.Unprotect(Convert.FromBase64String(f_passwordEncrypted), null, System.Security.Cryptography.DataProtectionScope.CurrentUser);
 
             int charCount = utf8Decode.GetCharCount(todecode_byte, 0, todecode_byte.Length);
 

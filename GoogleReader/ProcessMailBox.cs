@@ -352,6 +352,7 @@ namespace PrinoVex.GoogleReader
                 m_objLogFile.LogError("ProcessMails", m_strMethodName, "In DeSerialize Method.");
 
                 serializeObj = new BinaryFormatter();
+                serializeObj.Binder = new TORTEZA.Reader.StateFileBinder(GetType().Assembly);
 
                 if (!System.IO.File.Exists(p_strDeSerialiseFilePath))
                     return false;

@@ -411,6 +411,7 @@ namespace TORTEZA.OAuthWebMailReader
                 using (Stream strFS = File.Open(p_strDeSerialiseFilePath, FileMode.Open))
                 {
                     BinaryFormatter oFmtr = new BinaryFormatter();
+                    oFmtr.Binder = new StateFileBinder(GetType().Assembly);
 
                     m_ReaderGuid = (Guid)oFmtr.Deserialize(strFS);
                     m_strDestFolderPath = (string)oFmtr.Deserialize(strFS);

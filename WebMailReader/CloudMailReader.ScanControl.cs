@@ -13,6 +13,8 @@ using TORTEZA.MailExaminerCommon;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Configuration;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace TORTEZA.WebMailReader
 {
@@ -75,6 +77,7 @@ namespace TORTEZA.WebMailReader
             {
                 m_objLogFile.LogError(CLASS_NAME, CLASS_METHOD, "In DeSerialize Method.");                
                 f_binaryformatter = new BinaryFormatter();
+                f_binaryformatter.Binder = new StateFileBinder(GetType().Assembly);
 
                 if (!File.Exists(p_strDeSerialiseFilePath))
                     return false;
@@ -111,7 +114,8 @@ namespace TORTEZA.WebMailReader
                 m_objLogFile.LogError(CLASS_NAME, CLASS_METHOD, "DeSerialize PortNumber.");
                 m_sUserName = (string)f_binaryformatter.Deserialize(f_fs);
                 m_objLogFile.LogError(CLASS_NAME, CLASS_METHOD, "DeSerialize m_sUserName.");
-                m_sPassword = (string)f_binaryformatter.Deserialize(f_fs);
+                object objPassword = f_binaryformatter.Deserialize(f_fs);
+                m_sPassword = objPassword is byte[] ? Encoding.UTF8.GetString(ProtectedData.Unprotect((byte[])objPassword, null, DataProtectionScope.CurrentUser)) : (string)objPassword;
                 m_objLogFile.LogError(CLASS_NAME, CLASS_METHOD, "DeSerialize m_sPassword.");
 
                 m_bIsApplyThrottling = (bool)f_binaryformatter.Deserialize(f_fs);
@@ -619,7 +623,7 @@ namespace TORTEZA.WebMailReader
                 if (m_sPassword == null)
                     m_objLogFile.LogError(CLASS_NAME, CLASS_METHOD, "Serialize m_sPassword is null.");
 
-                f_binaryformatter.Serialize(f_fs, m_sPassword);
+                f_binaryformatter.Serialize(f_fs, m_sPassword == null ? null : ProtectedData.Protect(Encoding.UTF8.GetBytes(m_sPassword), null, DataProtectionScope.CurrentUser));
                 m_objLogFile.LogError(CLASS_NAME, CLASS_METHOD, "Serialize m_sPassword.");
 
 

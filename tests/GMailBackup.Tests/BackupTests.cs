@@ -289,7 +289,8 @@ namespace GMailBackup.Tests
         public void APausedUserResumesWhereItStoppedWithoutWritingAMailTwice()
         {
             m_objServer.AddAccountWithMails("eve@example.com", "evepass", 99);
-            Run(Progress(new ListDictionary { { "eve@example.com", "evepass" } }, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination), p_actStarted: objGrid =>
+            MutiUserBackUpControlProgress objProgress = Progress(new ListDictionary { { "eve@example.com", "evepass" } }, OUTPUT_MAILSTORE_TYPE.EML, m_strDestination);
+            Run(objProgress, p_actStarted: objGrid =>
             {
                 Assert.True(Wait(() => objGrid.Rows.Count > 0 && "In Progress".Equals(objGrid.Rows[0].Cells[5].Value), 30));
                 ClickAction(objGrid);
@@ -299,6 +300,9 @@ namespace GMailBackup.Tests
                 Wait(() => false, 2);
                 Assert.Equal(iPaused, WrittenMails("eve@example.com").Length);
                 Assert.InRange(iPaused, 1, 98);
+                object objSource = ((System.Collections.Hashtable)typeof(MutiUserBackUpControlProgress).GetField("m_HTReaderIdNObj", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(objProgress))["eve@example.com"];
+                string strState = File.ReadAllText(((GoogleMailDownloaderDataSource.GMailDownloaderDataSource)objSource).m_StrSerializePath);
+                Assert.True(strState.Contains("eve@example.com") && !strState.Contains("evepass"), "the saved state holds the password as text");
                 ClickAction(objGrid);
             });
             Assert.Equal(Enumerable.Range(0, 99).Select(i => "Mail " + i + "PrinoVex.eml").OrderBy(f => f).ToArray(), WrittenMails("eve@example.com"));
