@@ -1307,7 +1307,7 @@ namespace GMailBackupLib
 					if (this.connectionFailure != null)
 					{
 						new BackupErrorMessages();
-						this.connectionFailure(this, new ConnectionFailureEventArgs("imap.gmail.com", 3, "LOGIN TO THE SERVER SUCCESSFUL."));
+						this.connectionFailure(this, new ConnectionFailureEventArgs("imap.gmail.com", 1, "CONNECTION TO THE IMAP SERVER FAILED."));
 					}
 					m_objLogFile.Error("CONNECTION TO THE IMAP SERVER FAILED.");
 				}

@@ -1130,7 +1130,7 @@ namespace GoogleMailDownloaderDataSource
                     if (ConnectionFailureEvent != null)
                     {
                         GoogleMailDownloaderDataSource.Events.BackupErrorMessages backerr = new GoogleMailDownloaderDataSource.Events.BackupErrorMessages();
-                        ConnectionFailureEvent(this, new GoogleMailDownloaderDataSource.Events.ConnectionFailureEventArgs("imap.gmail.com", 3, "CONNECTION TO THE IMAP SERVER FAILED."));
+                        ConnectionFailureEvent(this, new GoogleMailDownloaderDataSource.Events.ConnectionFailureEventArgs("imap.gmail.com", 1, "CONNECTION TO THE IMAP SERVER FAILED."));
                     }
                     #endregion
                     m_objLogFile.Error("CONNECTION TO THE IMAP SERVER FAILED.");

@@ -529,6 +529,7 @@ namespace GoogleMailDownloaderDataSource
                         {
                             strName = "UnknownName";
                         }
+                        Directory.CreateDirectory(destinationFilePath);
                         SaveSingleVCard(destinationFilePath, vCardData, strName);
 
                         if (p_objOnWriteContactEntry.IsPSt)
@@ -1784,6 +1785,7 @@ namespace GoogleMailDownloaderDataSource
                         m_objFileWriterMgr = fileWriter;
                         break;
                 }
+                retValue = true;
             }
             catch (Exception ex)
             {
@@ -2411,14 +2413,14 @@ namespace GoogleMailDownloaderDataSource
                 dest = f_DestPath + '\\' + i + ".ics";
                 sr = new StreamReader(p_Path);
                 sw = new StreamWriter(dest);
-                s += sr.ReadLine().ToUpper();
+                s += sr.ReadLine();
                 while (!s.Equals("END:VEVENT"))
                 {
                     try
                     {
                         filecopy = filecopy + s + '\r' + '\n';
 
-                        s = sr.ReadLine().ToUpper();
+                        s = sr.ReadLine();
                     }
                     catch (Exception ex4)
                     {
@@ -2454,12 +2456,12 @@ namespace GoogleMailDownloaderDataSource
                         filecopy = filecopy + "VERSION:2.0" + '\r' + '\n';
                         filecopy = filecopy + "PRODID:-//ddaysoftware.com//NONSGML DDay.iCal 1.0//EN)" + '\r' + '\n';
 
-                        s += sr.ReadLine().ToUpper();
+                        s += sr.ReadLine();
                         while (!s.Equals("END:VEVENT") && !s.Equals("END:VCALENDAR"))
                         {
                             filecopy = filecopy + s + '\r' + '\n';
 
-                            s = sr.ReadLine().ToUpper();
+                            s = sr.ReadLine();
                         }
                         if (s.Equals("END:VCALENDAR"))
                         {

@@ -489,7 +489,7 @@ namespace GoogleMailDownloaderDataSource
                     if (ConnectionFailureEvent != null)
                     {
                         errmsg = new BackupErrorMessages();
-                        ConnectionFailureEvent(this, new ConnectionFailureEventArgs("imap.gmail.com", (int)Events.BackupECodeEnum.CONNECTION_TO_THE_IMAP_SERVER_SUCCESS, "LOGIN TO THE SERVER SUCCESSFUL."));
+                        ConnectionFailureEvent(this, new ConnectionFailureEventArgs("imap.gmail.com", (int)Events.BackupECodeEnum.CONNECTION_TO_THE_IMAP_SERVER_FAILED, "CONNECTION TO THE IMAP SERVER FAILED."));
                     }
 
                     m_objExceptionLogger.LogError(CLASS_NAME, "ConnectToImapServer", "CONNECTION TO THE IMAP SERVER FAILED.");

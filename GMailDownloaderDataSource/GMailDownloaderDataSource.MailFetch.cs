@@ -756,7 +756,7 @@ namespace GoogleMailDownloaderDataSource
                     if (ConnectionFailureEvent != null)
                     {
                         BackupErrorMessages objBackupError = new BackupErrorMessages();
-                        ConnectionFailureEvent(this, new ConnectionFailureEventArgs("imap.gmail.com", 3, "CONNECTION TO THE SERVER FAILED."));
+                        ConnectionFailureEvent(this, new ConnectionFailureEventArgs("imap.gmail.com", 1, "CONNECTION TO THE SERVER FAILED."));
                     }
                     m_objExceptionLogger.LogError(CLASS_NAME, "ConnectToImapServer", "CONNECTION TO THE IMAP SERVER FAILED.");
                 }

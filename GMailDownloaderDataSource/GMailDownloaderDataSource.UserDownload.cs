@@ -107,7 +107,7 @@ namespace GoogleMailDownloaderDataSource
                     if (ConnectionFailureEvent != null)
                     {
                         BackupErrorMessages objEnum = new BackupErrorMessages();
-                        ConnectionFailureEvent(this, new ConnectionFailureEventArgs(@"imap.gmail.com", 3, "LOGIN TO THE SERVER SUCCESSFUL."));
+                        ConnectionFailureEvent(this, new ConnectionFailureEventArgs(@"imap.gmail.com", 1, "CONNECTION TO THE IMAP SERVER FAILED."));
                     }
                     m_objExceptionLogger.LogError(CLASS_NAME, "AuthenticateSourceUser", "CONNECTION TO THE IMAP SERVER FAILED.");
                 }
@@ -327,7 +327,7 @@ namespace GoogleMailDownloaderDataSource
         {
             const string METHOD_NAME = @"PauseResume()";
             bool blnRetVal = false;
-            ICloudReader objClsEmail = null;
+            ICloudReader objClsEmail = m_Reader2Obj;
             try
             {
                 if (p_IsPause)

@@ -1952,8 +1952,8 @@ namespace PrinoVex.GoogleReader
                         m_CalendarFolder.m_objFolderID.m_strFolderID = System.Guid.NewGuid().ToString();
                         m_CalendarFolder.m_strMailboxName = "Calendar";
 
-                        m_CalendarFolder.m_objFolderID.m_objMailboxId = oCalFolder.m_objFolderID.m_objMailboxId;
-                        m_CalendarFolder.m_parentFolderID = oCalFolder.m_objFolderID.m_strFolderID;
+                        m_CalendarFolder.m_objFolderID.m_objMailboxId = oCalFolder?.m_objFolderID.m_objMailboxId;
+                        m_CalendarFolder.m_parentFolderID = oCalFolder?.m_objFolderID.m_strFolderID;
                     }
 
                     string _attachmentPath = strCalendarAddress + "\\" + strFileName;
@@ -2024,14 +2024,14 @@ namespace PrinoVex.GoogleReader
                 oEventReader = new StreamReader(p_Path);
                 oOLendCalendarWriter = new StreamWriter(targetPath);
 
-                currentLine += oEventReader.ReadLine().ToUpper();
+                currentLine += oEventReader.ReadLine();
 
                 while (!currentLine.Equals("END:VEVENT"))
                 {
                     try
                     {
                         content += currentLine + Environment.NewLine;
-                        currentLine = oEventReader.ReadLine().ToUpper();
+                        currentLine = oEventReader.ReadLine();
                     }
                     catch (Exception oEx)
                     {
@@ -2068,12 +2068,12 @@ namespace PrinoVex.GoogleReader
                         content += "VERSION:2.0" + Environment.NewLine;
                         content += "PRODID:-//ddaysoftware.com//NONSGML DDay.iCal 1.0//EN)" + Environment.NewLine;
 
-                        currentLine += oEventReader.ReadLine().ToUpper();
+                        currentLine += oEventReader.ReadLine();
 
                         while (!currentLine.Equals("END:VEVENT") && !currentLine.Equals("END:VCALENDAR"))
                         {
                             content += currentLine + Environment.NewLine;
-                            currentLine = oEventReader.ReadLine().ToUpper();
+                            currentLine = oEventReader.ReadLine();
                         }
                         if (currentLine.Equals("END:VCALENDAR"))
                         {

@@ -27,7 +27,8 @@ namespace TORTEZA.MboxWriter
 
         public enum ECreationDisposition : uint
         {
-            CreateAlways = 2
+            CreateAlways = 2,
+            OpenAlways = 4
         }
 
         [Flags]

@@ -51,6 +51,7 @@ namespace TORTEZA.MboxWriter
         {
             try
             {
+                SaveMBox();
                 if (m_Mode == Mode.create)
                 {
                     oMBoxFile = new FileStream(p_FilePath, FileMode.Create);
@@ -72,7 +73,7 @@ namespace TORTEZA.MboxWriter
                         FilePathCreation.EFileAccess.GenericWrite,
                         FilePathCreation.EFileShare.None,
                         IntPtr.Zero,
-                        FilePathCreation.ECreationDisposition.CreateAlways,
+                        m_Mode == Mode.append ? FilePathCreation.ECreationDisposition.OpenAlways : FilePathCreation.ECreationDisposition.CreateAlways,
                         default(FilePathCreation.EFileAttributes),
                         IntPtr.Zero);
 
@@ -92,6 +93,7 @@ namespace TORTEZA.MboxWriter
                         if (m_Mode == Mode.append)
                         {
                             oMBoxFile = new FileStream(handle, FileAccess.Write);
+                            oMBoxFile.Seek(0, SeekOrigin.End);
                         }
                         oSW = new BinaryWriter(oMBoxFile);
                     }

@@ -702,7 +702,7 @@ namespace PSTWriter
                 }
                 if (_iSecond > 0)
                 {
-                    iPreSeconds = _iSecond - 1;
+                    iPreSeconds = _iSecond;
                     if (iPreSeconds < 10)
                     {
                         _sSecond = "0" + iPreSeconds.ToString();

@@ -82,7 +82,7 @@ namespace GoogleMailDownloaderDataSource.Classes
 
                 objAttachment[i].m_AttachmentExtension = email.GetAttachmentContentType(i);
 
-                objAttachment[i].m_AttachmentHeader = email.GetAttachmentHeader(i, email.GetAttachmentFilename(i));
+                objAttachment[i].m_AttachmentHeader = email.GetAttachmentHeader(i, "Content-Disposition");
 
                 objAttachment[i].m_AttachmentId = email.GetAttachmentContentID(i);
 

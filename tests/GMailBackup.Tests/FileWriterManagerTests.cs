@@ -54,7 +54,7 @@ namespace GMailBackup.Tests
         private static FileWriterManager EmlWriter()
         {
             var writer = new FileWriterManager();
-            writer.CreateBackupFile(new OnWriteOutputFileFromUserName("ann@example.com", Path.GetDirectoryName(Path.GetTempPath()), OUTPUT_MAILSTORE_TYPE.EML));
+            Assert.True(writer.CreateBackupFile(new OnWriteOutputFileFromUserName("ann@example.com", Path.GetDirectoryName(Path.GetTempPath()), OUTPUT_MAILSTORE_TYPE.EML)));
             return writer;
         }
 

@@ -378,7 +378,7 @@ namespace GoogleMailDownloaderDataSource.Events
                 objAttachment[i] = new Attachment();
                 objAttachment[i].m_AttachmentFileName = email.GetAttachmentFilename(i);
                 objAttachment[i].m_AttachmentExtension = email.GetAttachmentContentType(i);
-                objAttachment[i].m_AttachmentHeader = email.GetAttachmentHeader(i, email.GetAttachmentFilename(i));
+                objAttachment[i].m_AttachmentHeader = email.GetAttachmentHeader(i, "Content-Disposition");
                 objAttachment[i].m_AttachmentId = email.GetAttachmentContentID(i);
                 objAttachment[i].m_AttachmentSize = email.GetAttachmentSize(i);
                 objAttachment[i].m_AttachmentData = email.GetAttachmentData(i);
