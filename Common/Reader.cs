@@ -46,9 +46,8 @@ namespace TORTEZA.Reader
     /// </summary>
     public sealed class StateFileBinder : System.Runtime.Serialization.SerializationBinder
     {
-        private static readonly string[] m_arrFrameworkTypes = { "System.String", "System.Decimal", "System.Guid", "System.DateTime", "System.TimeSpan",
-            "System.Collections.ArrayList", "System.Collections.Generic.List`1", "System.Collections.Generic.Dictionary`2", "System.Collections.Generic.KeyValuePair`2",
-            "System.Collections.Generic.GenericEqualityComparer`1", "System.Collections.Generic.ObjectEqualityComparer`1", "System.Collections.Generic.EnumEqualityComparer`1" };
+        private static readonly string[] m_arrFrameworkTypes = { "System.String", "System.Guid", "System.DateTime", "System.Collections.ArrayList",
+            "System.Collections.Generic.List`1", "System.Collections.Generic.Dictionary`2", "System.Collections.Generic.KeyValuePair`2", "System.Collections.Generic.GenericEqualityComparer`1" };
         private readonly Assembly m_objReaderAssembly;
 
         public StateFileBinder(Assembly p_objReaderAssembly)

@@ -94,6 +94,13 @@ namespace GMailBackup.Tests
             return p_funcDone();
         }
 
+        /// <summary>The data source that the progress grid runs for a user.</summary>
+        private static GoogleMailDownloaderDataSource.GMailDownloaderDataSource DataSourceOf(MutiUserBackUpControlProgress p_objProgress, string p_strUser)
+        {
+            System.Reflection.FieldInfo objField = typeof(MutiUserBackUpControlProgress).GetField("m_HTReaderIdNObj", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            return (GoogleMailDownloaderDataSource.GMailDownloaderDataSource)((System.Collections.Hashtable)objField.GetValue(p_objProgress))[p_strUser];
+        }
+
         /// <summary>The Pause / Resume link of the grid's first row, as a click on it raises it.</summary>
         private static void ClickAction(DataGridView p_objGrid)
         {
@@ -300,8 +307,7 @@ namespace GMailBackup.Tests
                 Wait(() => false, 2);
                 Assert.Equal(iPaused, WrittenMails("eve@example.com").Length);
                 Assert.InRange(iPaused, 1, 98);
-                object objSource = ((System.Collections.Hashtable)typeof(MutiUserBackUpControlProgress).GetField("m_HTReaderIdNObj", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(objProgress))["eve@example.com"];
-                string strState = File.ReadAllText(((GoogleMailDownloaderDataSource.GMailDownloaderDataSource)objSource).m_StrSerializePath);
+                string strState = File.ReadAllText(DataSourceOf(objProgress, "eve@example.com").m_StrSerializePath);
                 Assert.True(strState.Contains("eve@example.com") && !strState.Contains("evepass"), "the saved state holds the password as text");
                 ClickAction(objGrid);
             });
@@ -400,7 +406,7 @@ namespace GMailBackup.Tests
 
             Assert.Equal("4", Run(objProgress).Single().Cells[1].Value.ToString());
             System.Reflection.BindingFlags enumFlags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance;
-            object objSource = ((System.Collections.Hashtable)typeof(MutiUserBackUpControlProgress).GetField("m_HTReaderIdNObj", enumFlags).GetValue(objProgress))["ann@example.com"];
+            object objSource = DataSourceOf(objProgress, "ann@example.com");
             object objReader = objSource.GetType().GetField("m_Reader2Obj", enumFlags).GetValue(objSource);
             TORTEZA.MailExaminerCommon.DownloadParams objParams = (TORTEZA.MailExaminerCommon.DownloadParams)objReader.GetType().GetField("m_downLoadParams", enumFlags).GetValue(objReader);
             TORTEZA.MailExaminerCommon.ThrottleOptions objSlot = objParams.ThrottleValueList.Single();
